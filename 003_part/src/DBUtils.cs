@@ -1,0 +1,407 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Text;
+using System.Windows.Forms;
+
+using SQLiteWrapper;
+using TagLib;
+using TagLib.Id3v2;
+
+public class DBUtils
+{
+	
+	public static string normalize(string value)
+	{
+		StringBuilder retVal = new StringBuilder(value);
+		retVal = retVal.Replace("'", "''");
+		return retVal.ToString();
+	}
+	
+	public static int getID(string fname , string table , string column , string cond_var , string cond_val )
+	{
+		return getID( fname ,  table ,  column ,  cond_var ,  cond_val , true );
+	}
+		
+	public static int getID(string fname , string table , string column , string cond_var , string cond_val , bool addedDelim  )
+	{
+		if ( !addedDelim ) cond_val = "'" + cond_val + "'";
+
+		string query = "select " + column + " from " + table + " where " + cond_var + " = " + cond_val;	
+		int returnValue = -1;
+		SQLiteBase db = new SQLiteBase(fname);
+		
+		try
+		{	
+			DataTable ret = db.ExecuteQuery(query);
+			db.CloseDatabase();
+			if(ret.Rows.Count == 0) return -1;
+			
+			returnValue = (int.Parse((ret.Rows[0])[0].ToString()));
+
+		}
+		catch(Exception exp)
+		{
+			returnValue = -1;
+			Console.WriteLine("Get ID Excp " + exp.Message);
+		}
+		return returnValue;
+	}
+	
+	public static int GetIDField(string fname , string table , string column , string cond_var , string cond_val, bool showQuery )
+	{
+		
+		cond_val = "'" + cond_val + "'";
+		string query = "select " + column + " from " + table + " where " + cond_var + " = " + cond_val;
+			if ( showQuery == true )	MessageBox.Show("GETIDFIEL: " + query);		
+		int returnValue = -1;
+		SQLiteBase db = new SQLiteBase(fname);
+		
+		try
+		{	
+			DataTable ret = db.ExecuteQuery(query);
+			db.CloseDatabase();
+			if(ret.Rows.Count == 0) return -1;
+			
+			returnValue = (int.Parse((ret.Rows[0])[0].ToString()));
+
+		}
+		catch(Exception exp)
+		{
+			returnValue = -1;
+			Console.WriteLine("GetIDField Excp " + exp.Message);
+			MessageBox.Show("GetIDField Excp: " + query + "\n" + exp.Message);
+		}
+		return returnValue;
+	}
+		
+	public static int GetIDField(string fname , string table , string column , string cond_var , string cond_val )
+	{
+		return GetIDField(fname , table , column , cond_var, cond_val, false );
+	}	
+		
+	
+	public static void updateTable(string fname , string table , string value)
+	{
+		string insertQuery = "insert into " + table + "(Name) values('" + normalize(value) + "')";
+		string checkQuery = "select * from " + table + " where Name='" + normalize(value) + "'";
+		
+		SQLiteBase db = new SQLiteBase();
+		
+		DataTable ret = null;		
+		try
+		{
+			db.OpenDatabase(fname);
+			ret = db.ExecuteQuery(checkQuery);
+			db.CloseDatabase();		
+		}
+		catch(Exception exp)
+		{
+			Console.WriteLine("UPDATE TABLE Excp Get Value " + exp.Message);
+			throw exp;
+		}
+		
+		if(ret == null || ret.Rows.Count == 0)
+		{
+			try
+			{
+				db.OpenDatabase(fname);
+				db.ExecuteNonQuery(insertQuery);
+				db.CloseDatabase();
+			}
+			catch(Exception ex)
+			{
+				Console.WriteLine("UPDATE TABLE Excp Put Value " + ex.Message);
+				throw ex;
+			}
+		}	
+	}
+	
+	public static void executeNonQuery(string fname , string query )
+	{
+		SQLiteBase db = new SQLiteBase();
+		db.OpenDatabase(fname);
+		db.ExecuteNonQuery(query);
+		db.CloseDatabase();
+	}
+	
+	public static ArrayList executeQuery(string fname , string query )
+	{
+		SQLiteBase db = new SQLiteBase(fname);
+		DataTable retVal = db.ExecuteQuery(query);
+		ArrayList retVal2 = new ArrayList(retVal.Rows.Count);
+		for(int i = 0 ; i < retVal2.Capacity ; i ++)	
+			retVal2.Add( (retVal.Rows[i])[0]);		
+		db.CloseDatabase();
+		return retVal2;
+	}
+	
+	
+	public static ArrayList RemoveDuplicates(ArrayList list)
+	{		
+		return list;
+	}
+	
+	public static string[] GetGenres(File file)
+	{
+		string[] str = file.Tag.Genres;
+		ArrayList finalValue = new ArrayList();
+		if ( str != null && str.Length != 0 )
+			for (int i = 0 ; i < str.Length ; i++)
+			{
+				if(str[i].Trim().Length != 0 )
+					finalValue.Add(str[i]);				
+			}
+		
+		finalValue = RemoveDuplicates(finalValue);
+		if (finalValue.Count > 0 )
+		{
+			string[] retVal = new string[finalValue.Count];
+			for (int i = 0 ; i < finalValue.Count ; i ++) retVal[i] = finalValue[i].ToString();
+			return retVal;
+		}
+		return null;
+	}
+
+	
+	public static string[] GetGenres(string dbFileName , string path)
+	{
+		string query = "select Genre.Name from Genre, File, File_Genre where path = '" + normalize(path) + "' and File.File_ID=File_Genre.File_ID and Genre.Genre_ID = File_Genre.Genre_ID";
+		ArrayList genreList = executeQuery(dbFileName , query);		
+		if(genreList.Count == 0) return null;
+		string[] retVal = new string[genreList.Count];
+		for(int i = 0 ; i < genreList.Count ; i ++) retVal[i] = genreList[i].ToString();
+		
+		return retVal;			
+	}
+	
+	public static string[] GetArtists(File file)
+	{
+		string[] str = file.Tag.Performers;
+		ArrayList finalValue = new ArrayList();
+		if ( str != null && str.Length != 0 )
+			for (int i = 0 ; i < str.Length ; i++)
+			{
+				if(str[i].Trim().Length != 0 )				
+					finalValue.Add(str[i]);
+			}
+		
+		finalValue = RemoveDuplicates(finalValue);
+		if (finalValue.Count > 0 )
+		{
+			string[] retVal = new string[finalValue.Count];
+			for (int i = 0 ; i < finalValue.Count ; i ++) retVal[i] = finalValue[i].ToString();
+			return retVal;
+		}
+		return null;		
+	}
+	
+	public static string[] GetArtists(string dbFileName , string path)
+	{
+		string query = "select artist.Name from Artist, File, File_Artist where path = '" + normalize(path) + "' and File.File_ID=File_Artist.File_ID and Artist.Artist_ID = File_Artist.Artist_ID";
+		ArrayList artistList = executeQuery(dbFileName , query);		
+		if(artistList.Count == 0) return null;
+		string[] retVal = new string[artistList.Count];
+		for(int i = 0 ; i < artistList.Count ; i++)  retVal[i] = artistList[i].ToString();
+		
+		return retVal;				
+	}	
+	
+	public static bool AddVideoFileToDatabase(string dbFileName , string catName, string vidCategory ,string fname)
+	{
+		string tableName = catName + "_Category";
+
+		string lvidCategory = normalize(vidCategory);
+		updateTable(dbFileName, tableName ,lvidCategory);
+
+		int categoryID = GetIDField(dbFileName, tableName, tableName + ".Category_ID" , "Name" , normalize(vidCategory));
+
+		string videoQuery = "insert into " + catName + "(path,Category_ID) Values('" + normalize(fname) + "', " + categoryID + ")";
+		executeNonQuery(dbFileName, videoQuery);
+		return true;
+	}
+	
+	public static double GetRating(File tag)
+	{
+		double rating =-1.0;
+		
+		try
+		{
+			if(tag.MimeType == "taglib/mp3")
+			{
+				TagLib.Id3v2.Tag curTag = tag.GetTag(TagTypes.Id3v2) as TagLib.Id3v2.Tag;
+				if(curTag != null) 
+					foreach(TagLib.Id3v2.Frame frame in curTag)
+					{
+						TagLib.Id3v2.PopularimeterFrame poppyframe = frame as TagLib.Id3v2.PopularimeterFrame; 		
+						if(poppyframe != null) rating = poppyframe.Rating;
+					}
+			}				
+		}
+		catch(Exception)
+		{
+		}
+		rating = GetReducedRating(rating );	
+		return rating;
+	}
+	
+	private static double GetReducedRating(double rating)
+	{
+		
+		if(rating == -1.0 || rating == 0.0) rating = 0.0 ;
+		else  if ( rating >= 24 && rating <= 26 )	rating = 0.5 ;
+		else  if ( rating >= 50 && rating <= 52 )	rating = 1.0 ;
+		else  if ( rating >= 75 && rating <= 78 )	rating = 1.5 ;
+		else  if ( rating >= 100 && rating <= 104 )	rating = 2.0 ;
+		else  if ( rating >= 125 && rating <= 130 )	rating = 2.5 ;
+		else  if ( rating >= 150 && rating <= 155 )	rating = 3.0 ;
+		else  if ( rating >= 175 && rating <= 180 )	rating = 3.5 ;
+		else  if ( rating >= 200 && rating <= 206 )	rating = 4.0 ;
+		else  if ( rating >= 225 && rating <= 230 )	rating = 4.5 ;
+		else  if ( rating >= 250 )	rating = 5.0 ;
+		return rating;
+	}
+	public static int WriteToFile(string dbFileName , File file)
+	{
+		string path = file.Name;
+		string album = file.Tag.Album;
+		string year = "" + file.Tag.Year;
+		string rating = GetRating(file).ToString();
+		string lastWriteTime = "Today";
+		lastWriteTime = (new System.IO.FileInfo(path)).LastWriteTime.ToString();	
+		if(album == null || album.Trim().Length == 0) album = "Unknown Album";
+		album = "'" + normalize(album) + "'";
+		rating = "'" + normalize(rating) + "'";
+		year = "'" + year + "'";
+		lastWriteTime = "'" + lastWriteTime + "'";
+		path = normalize(path);
+		
+		string insertFileQuery = "insert into File(Path, Album, Rating, Year, LastWriteTime) Values('" + path + "'," + album + "," + rating + "," + year + "," + lastWriteTime + ")";			
+		executeNonQuery(dbFileName , insertFileQuery);
+		
+		string table = "File";
+		string column = "File_ID";
+		string cond_var = "path";
+		string cond_val = path;
+		int fileID = -1;
+		try
+		{
+			fileID = GetIDField(dbFileName , table , column  , cond_var , cond_val );			
+		}
+		catch(Exception)
+		{
+			fileID = -1;
+		}
+		
+			
+		return fileID;
+	}
+	
+	public static void WriteToArtist(string dbFileName , string[] str, string fname , int fileID)
+	{
+		if(str == null) 
+		{
+			str = new string[1];
+			str[0] = "Unknown Artist";
+		}
+		
+		for(int strIndex = 0 ; strIndex < str.Length ; strIndex++)
+		{
+			string[] sparr = seprateEachItem(str[strIndex]);
+			if(sparr != null)
+			{
+				if (sparr.Length == 1)
+					WriteToArtist(dbFileName , str[strIndex] , fname , fileID );
+				else
+					for ( int i = 0 ; i < sparr.Length ; i ++ )
+						WriteToArtist(dbFileName , sparr[i] , fname , fileID );
+			}
+		}
+	}
+
+	
+	public static void WriteToArtist(string dbFileName , string artistName , string fname , int fileID)
+	{
+		if(artistName == null || artistName.Length == 0) artistName = "Unknown Artist";
+		artistName = artistName.Trim();
+		
+		updateTable(dbFileName, "Artist" , artistName);
+		
+		string table = "Artist";
+		string column = "Artist_ID";
+		string cond_var = "Name";
+		string cond_val = normalize(artistName);
+		int artid = GetIDField(dbFileName , table , column  , cond_var , cond_val );		
+				
+		string file_artistTable = "insert into File_Artist values(" + fileID + ", " + artid +")";
+		executeNonQuery(dbFileName, file_artistTable);
+	}	
+	
+	public static void WriteToGenre(string dbFileName , string[] str, string fname , int fileID)
+	{
+		if(str == null) 
+		{
+			str = new string[1];
+			str[0] = "Unknown Genre";
+		}
+		
+		for(int strIndex = 0 ; strIndex < str.Length ; strIndex++)
+		{
+			string[] sparr = seprateEachItem(str[strIndex]);
+			if(sparr != null)
+			{
+				if (sparr.Length == 1)
+					WriteToGenre(dbFileName , str[strIndex] , fname , fileID );
+				else
+					for ( int i = 0 ; i < sparr.Length ; i ++ )
+						WriteToGenre(dbFileName , sparr[i] , fname , fileID );
+			}
+		}
+	}	
+	public static void WriteToGenre(string dbFileName , string genreName, string fname , int fileID)
+	{
+		if(genreName == null || genreName.Length == 0) genreName = "Unknown Genre";
+		genreName = genreName.Trim();
+		
+		updateTable(dbFileName, "Genre" , genreName);
+		
+		string table = "Genre";
+		string column = "Genre_ID";
+		string cond_var = "Name";
+		string cond_val = normalize(genreName);
+		int artid = GetIDField(dbFileName , table , column  , cond_var , cond_val );
+		
+		string file_genreTable = "insert into File_Genre values(" + fileID + ", " + artid +")";
+		executeNonQuery(dbFileName, file_genreTable);
+	}	
+	
+	private static string[] seprateEachItem(string artistString)
+	{
+		int prevIndex = 0;
+		int curIndex = 0;
+		ArrayList retVal = new ArrayList();
+		
+		for ( int i = 0 ; i < artistString.Length ;  i++ , curIndex++)
+			if(isSeperator(artistString[i]))
+			{
+				retVal.Add(artistString.Substring(prevIndex, curIndex - prevIndex));
+				prevIndex = curIndex + 1;
+			}
+		retVal.Add(artistString.Substring(prevIndex, curIndex - prevIndex));
+		
+			if (retVal.Count > 0) 
+			{
+				string[] retValue = new string[retVal.Count];
+				for ( int i = 0 ; i < retVal.Count ; i++) retValue[i] = retVal[i].ToString();
+				return retValue;
+			}
+		return null;
+	}
+	
+	private static bool isSeperator(char ch)
+	{
+		if ( ch == ',' || ch == '/' || ch == ';' )
+		return true;
+		return false;
+	}	
+}
