@@ -23,7 +23,7 @@ namespace Database_Builder
         static private void setCWD()
         {
             string path = Application.ExecutablePath;
-            int pos = path.LastIndexOf('\\');
+            int pos = path.LastIndexOf(Path.DirectorySeparatorChar);
             Directory.SetCurrentDirectory(path.Substring(0, pos));
         }
     }

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
-using LetsYoUtils;
 using LetsYoControls;
 using LetsYoMedia;
 using System.Threading;
@@ -1079,7 +1078,7 @@ namespace LetsYo {
 		private	static void setCWD()
 		{
 			string exePath = Application.ExecutablePath;
-			int idx = exePath.LastIndexOf('\\');
+			int idx = exePath.LastIndexOf(Path.DirectorySeparatorChar);
 			Directory.SetCurrentDirectory(exePath.Substring(0, idx));
 		}
 	}

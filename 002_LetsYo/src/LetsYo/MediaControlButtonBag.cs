@@ -8,7 +8,6 @@ using System.Resources;
 using System.Security.Cryptography;
 
 
-using GlassButton;
 using LetsYoMedia;
 using LetsYoControls;
 

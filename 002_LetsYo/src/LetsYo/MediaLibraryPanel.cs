@@ -9,7 +9,6 @@ using System.ComponentModel;
 
 using LetsYoMedia;
 using LetsYoControls;
-using GlassButton;
 
 namespace LetsYo
 {

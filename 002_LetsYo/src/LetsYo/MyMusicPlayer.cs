@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-namespace LetsYo
+namespace LetsYoMedia
 {
     /// <summary>
     /// Only the three static instances below can exist because the constructor is private, so
@@ -151,10 +151,18 @@ namespace LetsYo
             }
         }
         public MediaEvent Type;
+        // Whole seconds, read by the engine before the clip is closed.
+        public int Duration;
+        public int CurrentLocation;
         public MediaEventArgs(MediaEvent type, string fname)
         {
             Type = type;
             this.fname = fname;
+        }
+        public MediaEventArgs(MediaEvent type, string fname, int duration, int currentLocation) : this(type, fname)
+        {
+            Duration = duration;
+            CurrentLocation = currentLocation;
         }
         /// <summary>
         /// Matches Type by reference against the MediaEvent statics; any event without its own case

@@ -3,19 +3,18 @@ using System.Windows.Forms;
 namespace LetsYo
 {
 	/// <summary>
-	/// Panels shown by FullScreenForm in setting mode; implementers must be Controls.
+	/// Panels shown by FullScreenForm in setting mode.
 	/// </summary>
-	public interface SettingControl
+	public abstract class SettingControl : Panel
 	{
-		void StartWork();
-		void BringToFront();
+		public abstract void StartWork();
 		// to handle key up events in setting mode
-		void handleKeyUpEvent(KeyEventArgs ev);
+		public abstract bool handleKeyUpEvent(KeyEventArgs ev);
 		// to handle key down events in setting mode
-		void handleKeyDownEvent(KeyEventArgs ev);
+		public abstract bool handleKeyDownEvent(KeyEventArgs ev);
 
 		// handle keyPressEvent
-		void handleKeyPressEvent(KeyPressEventArgs ev);
+		public virtual void handleKeyPressEvent(KeyPressEventArgs ev) { }
 
 	}
 }

@@ -5,7 +5,6 @@ using System.Drawing;
 
 using System.IO;
 using DirectShowLib;
-using LetsYoUtils;
 using System.Drawing.Drawing2D;
 
 namespace LetsYo

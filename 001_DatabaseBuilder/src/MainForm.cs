@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace Database_Builder
+{
+	public class MainForm : Form
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace LetsYo
+{
+	public class AboutForm : Form
+	{
+	}
+}

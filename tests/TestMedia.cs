@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using Xunit;
+
+// The player's classes share static settings and one WinForms driver: run tests one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Real media files made by the tests: a PCM WAV of silence, tagged with TagLibSharp if asked.
+/// </summary>
+public static class TestMedia
+{
+	public static string NewDir()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "letsyo-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	public static string Wav(string path, double seconds)
+	{
+		int rate = 8000, bytes = (int)(rate * seconds) * 2;
+		using (BinaryWriter w = new BinaryWriter(File.Create(path)))
+		{
+			w.Write("RIFF".ToCharArray()); w.Write(36 + bytes); w.Write("WAVE".ToCharArray());
+			w.Write("fmt ".ToCharArray()); w.Write(16); w.Write((short)1); w.Write((short)1);
+			w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
+			w.Write("data".ToCharArray()); w.Write(bytes); w.Write(new byte[bytes]);
+		}
+		return path;
+	}
+
+	public static string TaggedWav(string path, double seconds, string title, string album, string[] artists, string[] genres)
+	{
+		Wav(path, seconds);
+		using (TagLib.File f = TagLib.File.Create(path))
+		{
+			f.Tag.Title = title;
+			f.Tag.Album = album;
+			f.Tag.Performers = artists;
+			f.Tag.Genres = genres;
+			f.Save();
+		}
+		return path;
+	}
+}
