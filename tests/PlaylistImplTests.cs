@@ -1,21 +1,65 @@
-using System.IO;
+using System.Collections.Generic;
 using LetsYoMedia;
 using Xunit;
 
 public class PlaylistImplTests
 {
-	[Fact]
-	public void TaggedWavReadsBack()
+	static PlaylistImpl Make(int n)
 	{
-		string dir = TestMedia.NewDir();
-		string f = TestMedia.TaggedWav(Path.Combine(dir, "a.wav"), 1, "T", "Al", new[] { "A1, A2" }, new[] { "Rock" });
-		using (TagLib.File t = TagLib.File.Create(f))
-		{
-			Assert.Equal("Al", t.Tag.Album);
-			Assert.Equal("A1, A2", t.Tag.Performers[0]);
-			Assert.Equal("Rock", t.Tag.Genres[0]);
-			Assert.InRange(t.Properties.Duration.TotalSeconds, 0.9, 1.1);
-		}
-		Assert.Equal(0, new PlaylistImpl().Count());
+		PlaylistImpl p = new PlaylistImpl();
+		for (int i = 0; i < n; i++)
+			p.Add("f" + i + ".wav");
+		return p;
+	}
+
+	[Fact]
+	public void NextThenPrevWalksBackThroughTheHistory()
+	{
+		PlaylistImpl p = Make(4);
+		Assert.Equal(0, p.getIDToPlay());
+		Assert.Equal(1, p.GetNext());
+		Assert.Equal(2, p.GetNext());
+		Assert.Equal(1, p.GetPrev());
+		Assert.Equal(0, p.GetPrev());
+		Assert.Equal(0, p.getPlayID());
+	}
+
+	[Fact]
+	public void AtTheEndLoopingWrapsAndNoLoopingStops()
+	{
+		PlaylistImpl p = Make(2);
+		p.setPlayID(1);
+		Assert.Equal(0, p.GetNext());
+		p.setPlayID(1);
+		p.Looping(false);
+		Assert.Equal(-1, p.GetNext());
+		Assert.Equal(1, p.getPlayID());
+	}
+
+	[Fact]
+	public void DeleteDropsTheTrackAndRenumbersTheHistory()
+	{
+		PlaylistImpl p = Make(5);
+		p.setPlayID(3);
+		p.GetNext();
+		p.GetNext();                    // history 4, 0
+		Assert.True(p.Delete(3));       // 4 becomes 3
+		Assert.False(p.Delete(4));
+		Assert.Equal(4, p.Count());
+		Assert.Equal("f4.wav", p.getFileNameForID(3));
+		Assert.Equal(3, p.GetPrev());
+	}
+
+	[Fact]
+	public void ClearEmptiesAndRaisesCleared()
+	{
+		PlaylistImpl p = Make(2);
+		List<PlaylistEventArgs> seen = new List<PlaylistEventArgs>();
+		p.PlaylistChanged += seen.Add;
+		p.Clear();
+		Assert.True(p.Empty());
+		Assert.Single(seen);
+		Assert.Same(PlaylistEvent.Cleared, seen[0].Type);
+		Assert.Equal(-1, p.GetNext());
 	}
 }
