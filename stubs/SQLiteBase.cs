@@ -29,7 +29,18 @@ namespace SQLiteWrapper
 			DataTable table = new DataTable();
 			using (SqliteCommand command = new SqliteCommand(query, connection))
 			using (SqliteDataReader reader = command.ExecuteReader())
-				table.Load(reader);
+			{
+				// Every row as it comes, as SQLiteWrapper gives it: DataTable.Load would merge rows
+				// that repeat a key column (a join).
+				for (int i = 0; i < reader.FieldCount; i++)
+					table.Columns.Add("", typeof(object));
+				while (reader.Read())
+				{
+					object[] values = new object[reader.FieldCount];
+					reader.GetValues(values);
+					table.Rows.Add(values);
+				}
+			}
 			return table;
 		}
 
