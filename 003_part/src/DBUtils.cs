@@ -211,7 +211,7 @@ public class DBUtils
 	{
 		string tableName = catName + "_Category";
 
-		string lvidCategory = normalize(vidCategory);
+		string lvidCategory = vidCategory;
 		updateTable(dbFileName, tableName ,lvidCategory);
 
 		int categoryID = GetIDField(dbFileName, tableName, tableName + ".Category_ID" , "Name" , normalize(vidCategory));
