@@ -101,6 +101,29 @@ public class PlaybackControlTests
 	}
 
 	[Fact]
+	public void VisualiserShowsTheDefaultWithShowImagesOff()
+	{
+		string dir = TestMedia.NewDir();
+		string wav = TestMedia.Wav(Path.Combine(dir, "song.wav"), 2);
+		Picture(Path.Combine(dir, "cover.png"), Color.Red);
+		Panel display = new Panel();
+		MediaEngine engine = Engine(display);
+		Visualiser vis = new Visualiser(engine);
+		LetsYoConfig.ShowImages = false;
+		try
+		{
+			Assert.True(engine.AddAndPlay(wav));
+			Assert.NotEqual(Color.Red.ToArgb(), Pixel(display).ToArgb());
+		}
+		finally
+		{
+			LetsYoConfig.ShowImages = true;
+			engine.Stop();
+			vis.CleanUp();
+		}
+	}
+
+	[Fact]
 	public void VisualiserChangesImagesOnTheTimeOut()
 	{
 		string dir = TestMedia.NewDir();
@@ -143,6 +166,19 @@ public class PlaybackControlTests
 		Assert.Contains(shown, s => s.Contains("My Album"));
 		Assert.Contains(shown, s => s.Contains("Jazz"));
 		Assert.Contains(shown, s => s.EndsWith("/00:03"));
+		engine.Stop();
+	}
+
+	[Fact]
+	public void InfoPanelTitleFallsBackToTheFileName()
+	{
+		string wav = TestMedia.Wav(Path.Combine(TestMedia.NewDir(), "plain.wav"), 2);
+		MediaEngine engine = Engine(new Panel());
+		InfoSettingPanel info = new InfoSettingPanel(engine);
+		Assert.True(engine.AddAndPlay(wav));
+
+		info.StartWork();
+		Assert.Contains("plain.wav", info.Controls.Cast<Control>().Select(c => c.Text));
 		engine.Stop();
 	}
 }
