@@ -346,6 +346,7 @@ namespace LetsYoMedia
 			// The flag flips even without a graph. PlayMovieInWindow applies it when the next
 			// graph is built.
 			IsMute = !IsMute;
+			RaiseVolumeChanged(currentFileName);
 			if(graphBuilder == null || basicAudio == null)return 0;
 			bool isMute = Mute;
 			int hr = 0;
