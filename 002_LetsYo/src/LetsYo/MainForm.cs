@@ -395,6 +395,8 @@ namespace LetsYo {
 				debugWin.Dispose();
 
 				Console.WriteLine("CleanUp Complete");
+				// Mono's Application.Exit raises Closing too (.NET's does not), which would run cleanUp again.
+				Closing	-= new CancelEventHandler(cancelHandler);
 				Application.Exit();
 				return false;
 		}
@@ -1028,6 +1030,8 @@ namespace LetsYo {
 
 			splash	= new SplashScreen();
 			splash.Show();
+			// Paints the splash now: no message is handled before Application.Run.
+			splash.Refresh();
 			mainForm	= new MainForm();
 			mainForm.Shown += new EventHandler((object o, EventArgs ev) =>
 			{

@@ -22,8 +22,8 @@ namespace LetsYo
 			Size = im.Size;
 			// Reading Handle creates the window. Redraw is locked while the background and
 			// transparency key are set, and the finally block releases the lock even if loading
-			// fails.
-			LockWindowUpdate(Handle);
+			// fails. Where User32 is missing (Mono on Linux) the call throws and is skipped.
+			try { LockWindowUpdate(Handle); } catch (TypeLoadException) { }
 			try
 			{
 				// White is both the back colour and the transparency key, so white pixels in the
@@ -34,7 +34,7 @@ namespace LetsYo
 			}
 			finally
 			{
-				LockWindowUpdate(IntPtr.Zero);
+				try { LockWindowUpdate(IntPtr.Zero); } catch (TypeLoadException) { }
 			}
 		}
 		private void SetSplashScreenPosition(int w,int h)

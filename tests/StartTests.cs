@@ -1,0 +1,177 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using LetsYo;
+using Xunit;
+
+/// <summary>
+/// The player's start, each in a temporary copy of the output folder with the runtime files the
+/// build puts there: the settings load, and LetsYo.exe run as the README says, then closed.
+/// </summary>
+public class StartTests
+{
+	static string CopyOfOutput()
+	{
+		string src = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'), dst = TestMedia.NewDir();
+		foreach (string d in Directory.GetDirectories(src, "*", SearchOption.AllDirectories))
+			Directory.CreateDirectory(dst + d.Substring(src.Length));
+		foreach (string f in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
+			File.Copy(f, dst + f.Substring(src.Length));
+		return dst;
+	}
+
+	// Settings.ini and the theme file fill these private tables; a key already there ends a read.
+	static void ClearConfigTables()
+	{
+		foreach (string name in new string[] { "progTable", "themetable" })
+			((Hashtable)typeof(LetsYoConfig).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+	}
+
+	[Fact]
+	public void LoadDefaultsReadsTheShippedSettingsAndTheTheme()
+	{
+		string dir = CopyOfOutput(), cwd = Directory.GetCurrentDirectory();
+		File.WriteAllText(Path.Combine(dir, "Themes/default/ThemeSettings.ini"), "// test theme\nMessageBackColor = Red\n" +
+			"SeekSelectColor = 1, 2, 3\nlistFont = Arial, 12, bold italic\nMessageShowShadow = yes\nno equals sign\ninfoShowShadow = true\n");
+		Color back = LetsYoConfig.MessageBackColor, seek = LetsYoConfig.SeekSelectColor;
+		Font font = LetsYoConfig.listFont;
+		int startUp = LetsYoConfig.StartUpIndex;
+		try
+		{
+			ClearConfigTables();
+			Directory.SetCurrentDirectory(dir);
+			LetsYoConfig.loadDefaults();
+
+			Assert.Equal(0, LetsYoConfig.StartUpIndex);
+			Assert.True(LetsYoConfig.PlaylistLooping);
+			Assert.Equal(Color.Red.ToArgb(), LetsYoConfig.MessageBackColor.ToArgb());
+			Assert.Equal(Color.FromArgb(1, 2, 3), LetsYoConfig.SeekSelectColor);
+			Assert.Equal(12f, LetsYoConfig.listFont.Size);
+			Assert.Equal(FontStyle.Bold | FontStyle.Italic, LetsYoConfig.listFont.Style);
+			Assert.True(LetsYoConfig.MessageShowShadow);
+			Assert.False(LetsYoConfig.infoShowShadow);	// after the line with no '=', so never read
+		}
+		finally
+		{
+			Directory.SetCurrentDirectory(cwd);
+			Directory.Delete(dir, true);
+			ClearConfigTables();
+			LetsYoConfig.MessageBackColor = back;
+			LetsYoConfig.SeekSelectColor = seek;
+			LetsYoConfig.listFont = font;
+			LetsYoConfig.StartUpIndex = startUp;
+			LetsYoConfig.MessageShowShadow = false;
+			LetsYoConfig.titleShowShadow = LetsYoConfig.infoShowShadow = true;
+		}
+	}
+
+	[Fact]
+	public void LetsYoStartsFromItsFolderAndSavesPlaylistAndVolumeWhenClosed()
+	{
+		string dir = CopyOfOutput(), media = TestMedia.NewDir();
+		string wav = TestMedia.Wav(Path.Combine(media, "a.wav"), 30);	// still playing when closed
+		File.WriteAllText(Path.Combine(dir, "Data/Playlist.txt"), wav + "\n" + Path.Combine(media, "gone.wav") + "\n");
+		File.WriteAllText(Path.Combine(dir, "Data/SavedSettings.ini"), "Volume = 30\n");
+		try
+		{
+			IntPtr x = XOpenDisplay(null);
+			List<IntPtr> before = ShownLetsYoWindows(x);
+			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "LetsYo.exe") + "\" \"" + wav + "\"");
+			psi.WorkingDirectory = media;	// setCWD moves to the program's folder
+			psi.UseShellExecute = false;
+			psi.RedirectStandardOutput = true;
+			psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+			using (Process p = Process.Start(psi))
+			{
+				IntPtr win = IntPtr.Zero;
+				for (int i = 0; i < 600 && win == IntPtr.Zero && !p.HasExited; i++)
+				{
+					Thread.Sleep(100);
+					win = ShownLetsYoWindows(x).Find(w => !before.Contains(w));
+				}
+				if (win != IntPtr.Zero)
+				{
+					// What a window manager sends when the user closes the window.
+					XClientMessageEvent ev = new XClientMessageEvent();
+					ev.type = 33;	// ClientMessage
+					ev.window = win;
+					ev.format = 32;
+					ev.message_type = XInternAtom(x, "WM_PROTOCOLS", false);
+					ev.l0 = XInternAtom(x, "WM_DELETE_WINDOW", false);
+					XSendEvent(x, win, false, IntPtr.Zero, ref ev);
+					XFlush(x);
+				}
+				XCloseDisplay(x);
+				bool exited = p.WaitForExit(60000);
+				if (!exited)
+					p.Kill();
+				string output = p.StandardOutput.ReadToEnd();
+				Assert.True(win != IntPtr.Zero && exited && p.ExitCode == 0, output.Substring(0, Math.Min(output.Length, 2000)));
+			}
+			Assert.Equal(wav + "\n", File.ReadAllText(Path.Combine(dir, "Data/Playlist.txt")));
+			string saved = File.ReadAllText(Path.Combine(dir, "Data/SavedSettings.ini"));
+			Assert.Contains("Volume = 30", saved);
+			Assert.Contains("PlaylistShuffle = False", saved);
+		}
+		finally
+		{
+			Directory.Delete(dir, true);
+			Directory.Delete(media, true);
+		}
+	}
+
+	const string X11 = "libX11.so.6";
+	[DllImport(X11)] static extern IntPtr XOpenDisplay(string name);
+	[DllImport(X11)] static extern int XCloseDisplay(IntPtr display);
+	[DllImport(X11)] static extern IntPtr XDefaultRootWindow(IntPtr display);
+	[DllImport(X11)] static extern int XQueryTree(IntPtr display, IntPtr w, out IntPtr root, out IntPtr parent, out IntPtr children, out int count);
+	[DllImport(X11)] static extern int XFetchName(IntPtr display, IntPtr w, out IntPtr name);
+	[DllImport(X11)] static extern int XGetWindowAttributes(IntPtr display, IntPtr w, byte[] attributes);
+	[DllImport(X11)] static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+	[DllImport(X11)] static extern int XSendEvent(IntPtr display, IntPtr w, bool propagate, IntPtr mask, ref XClientMessageEvent ev);
+	[DllImport(X11)] static extern int XFlush(IntPtr display);
+	[DllImport(X11)] static extern int XFree(IntPtr data);
+
+	[StructLayout(LayoutKind.Sequential, Size = 192)]
+	struct XClientMessageEvent
+	{
+		public int type;
+		public IntPtr serial;
+		public int send_event;
+		public IntPtr display, window, message_type;
+		public int format;
+		public IntPtr l0, l1, l2, l3, l4;
+	}
+
+	/// <summary>
+	/// Top-level windows titled LetsYo that are mapped and viewable.
+	/// </summary>
+	static List<IntPtr> ShownLetsYoWindows(IntPtr x)
+	{
+		List<IntPtr> found = new List<IntPtr>();
+		IntPtr root, parent, children, name;
+		int count;
+		byte[] attributes = new byte[256];
+		XQueryTree(x, XDefaultRootWindow(x), out root, out parent, out children, out count);
+		for (int i = 0; i < count; i++)
+		{
+			IntPtr w = Marshal.ReadIntPtr(children, i * IntPtr.Size);
+			if (XFetchName(x, w, out name) == 0)
+				continue;
+			bool letsYo = Marshal.PtrToStringAnsi(name) == "LetsYo";
+			XFree(name);
+			XGetWindowAttributes(x, w, attributes);
+			if (letsYo && BitConverter.ToInt32(attributes, 92) == 2)	// map_state (x86-64 layout) is IsViewable
+				found.Add(w);
+		}
+		if (children != IntPtr.Zero)
+			XFree(children);
+		return found;
+	}
+}
