@@ -1,0 +1,74 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using LetsYo;
+using LetsYoMedia;
+using Xunit;
+
+public class ScreenTests
+{
+	static PlayListPanel NewPlaylistPanel(out MediaEngine engine)
+	{
+		engine = new MediaEngine();
+		engine.setPlaylist(new PlaylistImpl());
+		return new PlayListPanel(null, new DebugWindow(), engine);
+	}
+
+	static YoButton Button(PlayListPanel p, string text)
+	{
+		return p.disp.Controls.OfType<YoButton>().First(b => b.Text.StartsWith(text));
+	}
+
+	static void Pump(Func<bool> done)
+	{
+		for (int i = 0; i < 100 && !done(); i++) { Application.DoEvents(); Thread.Sleep(20); }
+	}
+
+	[Fact]
+	public void EnterOnFocusedButtonRaisesSelectionOnce()
+	{
+		MediaEngine engine;
+		PlayListPanel p = NewPlaylistPanel(out engine);
+		using (Form f = new Form())
+		{
+			p.disp.Size = f.ClientSize;
+			f.Controls.Add(p.disp);
+			f.Show();
+			YoButton clear = Button(p, "Clear");
+			int count = 0;
+			clear.Selection += delegate { count++; };
+			clear.Focus();
+			Pump(() => clear.Focused);
+			Message m = Message.Create(clear.Handle, 0x100, (IntPtr) Keys.Return, IntPtr.Zero);
+			clear.PreProcessMessage(ref m);
+			Pump(() => false);
+			Assert.Equal(1, count);
+		}
+	}
+
+	[Fact]
+	public void ShuffleButtonFlipsShuffleAndShineColor()
+	{
+		MediaEngine engine;
+		PlayListPanel p = NewPlaylistPanel(out engine);
+		YoButton shuffle = Button(p, "Shuffle");
+		Assert.Equal(LetsYoConfig.ToggleOffColor, shuffle.ShineColor);
+		shuffle.PerformClick();
+		Assert.True(engine.getPlaylist().Shuffling());
+		Assert.Equal(LetsYoConfig.ToggleOnColor, shuffle.ShineColor);
+		Assert.Equal("Shuffle ON", shuffle.Text);
+	}
+
+	[Fact]
+	public void SetInfoShowsOnInfoLine()
+	{
+		MediaEngine engine;
+		PlayListPanel p = NewPlaylistPanel(out engine);
+		TimeOutYoLabel info = p.disp.Controls.OfType<TimeOutYoLabel>().Single();
+		Assert.Equal("Playlist Management", info.Text);
+		// Remove with nothing selected reports it through disp.setInfo.
+		Button(p, "Remove").PerformClick();
+		Assert.Equal("No Item Selected for Deletion", info.Text);
+	}
+}
