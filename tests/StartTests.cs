@@ -16,27 +16,10 @@ using Xunit;
 /// </summary>
 public class StartTests
 {
-	static string CopyOfOutput()
-	{
-		string src = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'), dst = TestMedia.NewDir();
-		foreach (string d in Directory.GetDirectories(src, "*", SearchOption.AllDirectories))
-			Directory.CreateDirectory(dst + d.Substring(src.Length));
-		foreach (string f in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
-			File.Copy(f, dst + f.Substring(src.Length));
-		return dst;
-	}
-
-	// Settings.ini and the theme file fill these private tables; a key already there ends a read.
-	static void ClearConfigTables()
-	{
-		foreach (string name in new string[] { "progTable", "themetable" })
-			((Hashtable)typeof(LetsYoConfig).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-	}
-
 	[Fact]
 	public void LoadDefaultsReadsTheShippedSettingsAndTheTheme()
 	{
-		string dir = CopyOfOutput(), cwd = Directory.GetCurrentDirectory();
+		string dir = TestPlayer.CopyOfOutput(), cwd = Directory.GetCurrentDirectory();
 		File.WriteAllText(Path.Combine(dir, "Themes/default/ThemeSettings.ini"), "// test theme\nMessageBackColor = Red\n" +
 			"SeekSelectColor = 1, 2, 3\nlistFont = Arial, 12, bold italic\nMessageShowShadow = yes\nno equals sign\ninfoShowShadow = true\n");
 		Color back = LetsYoConfig.MessageBackColor, seek = LetsYoConfig.SeekSelectColor;
@@ -44,7 +27,7 @@ public class StartTests
 		int startUp = LetsYoConfig.StartUpIndex;
 		try
 		{
-			ClearConfigTables();
+			TestPlayer.ClearConfigTables();
 			Directory.SetCurrentDirectory(dir);
 			LetsYoConfig.loadDefaults();
 
@@ -61,7 +44,7 @@ public class StartTests
 		{
 			Directory.SetCurrentDirectory(cwd);
 			Directory.Delete(dir, true);
-			ClearConfigTables();
+			TestPlayer.ClearConfigTables();
 			LetsYoConfig.MessageBackColor = back;
 			LetsYoConfig.SeekSelectColor = seek;
 			LetsYoConfig.listFont = font;
@@ -74,7 +57,7 @@ public class StartTests
 	[Fact]
 	public void LetsYoStartsFromItsFolderAndSavesPlaylistAndVolumeWhenClosed()
 	{
-		string dir = CopyOfOutput(), media = TestMedia.NewDir();
+		string dir = TestPlayer.CopyOfOutput(), media = TestMedia.NewDir();
 		string wav = TestMedia.Wav(Path.Combine(media, "a.wav"), 30);	// still playing when closed
 		File.WriteAllText(Path.Combine(dir, "Data/Playlist.txt"), wav + "\n" + Path.Combine(media, "gone.wav") + "\n");
 		File.WriteAllText(Path.Combine(dir, "Data/SavedSettings.ini"), "Volume = 30\n");
