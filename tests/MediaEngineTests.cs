@@ -39,17 +39,6 @@ public class MediaEngineTests
 		}
 	}
 
-	static bool PumpUntil(Func<bool> done)
-	{
-		Stopwatch sw = Stopwatch.StartNew();
-		while (!done() && sw.ElapsedMilliseconds < 5000)
-		{
-			Application.DoEvents();
-			Thread.Sleep(10);
-		}
-		return done();
-	}
-
 	[Fact]
 	public void PlaysPausesSeeksThenCompletesAndAdvances()
 	{
@@ -61,7 +50,7 @@ public class MediaEngineTests
 		Assert.True(me.At(MediaEvent.Playing, a) >= 0);
 		Assert.True(me.Playing && me.ContaninsAudioOnly());
 		Assert.Equal(3, me.getDurationInSeconds());
-		Assert.True(PumpUntil(() => me.getCurrentPosition() > 0));
+		Assert.True(TestPlayer.Pump(() => me.getCurrentPosition() > 0));
 
 		me.Pause = true;
 		long held = me.getCurrentPosition();
@@ -75,7 +64,7 @@ public class MediaEngineTests
 		Assert.Equal(me.getDuration(), me.getCurrentPosition());
 
 		me.Pause = false;
-		Assert.True(PumpUntil(() => me.At(MediaEvent.Playing, b) >= 0));
+		Assert.True(TestPlayer.Pump(() => me.At(MediaEvent.Playing, b) >= 0));
 		Assert.True(me.At(MediaEvent.Completed, a) < me.At(MediaEvent.Playing, b));
 		Assert.Equal(1, me.getPlayID());
 		me.Stop();

@@ -10,16 +10,6 @@ using Xunit;
 
 public class PlaybackControlTests
 {
-	static bool Pump(Func<bool> done, int ms)
-	{
-		DateTime end = DateTime.Now.AddMilliseconds(ms);
-		while (!done() && DateTime.Now < end)
-		{
-			Application.DoEvents();
-			Thread.Sleep(10);
-		}
-		return done();
-	}
 
 	static Color Shown(Control c, int x)
 	{
@@ -65,12 +55,12 @@ public class PlaybackControlTests
 			int paints = 0;
 			vol.Paint += delegate { paints++; };
 			f.Show();
-			Assert.True(Pump(() => paints > 0, 3000));
+			Assert.True(TestPlayer.Pump(() => paints > 0, 3000));
 			Assert.Equal(Color.Red.ToArgb(), Shown(vol, 95).ToArgb());
 
 			paints = 0;
 			engine.setVolume(0.5f);
-			Assert.True(Pump(() => paints > 0, 3000));
+			Assert.True(TestPlayer.Pump(() => paints > 0, 3000));
 			Assert.Equal(Color.Red.ToArgb(), Shown(vol, 45).ToArgb());
 			Assert.Equal(Color.Black.ToArgb(), Shown(vol, 55).ToArgb());
 
@@ -139,8 +129,8 @@ public class PlaybackControlTests
 		{
 			Assert.True(engine.AddAndPlay(wav));
 			int first = Pixel(display).ToArgb();
-			Assert.True(Pump(() => Pixel(display).ToArgb() != first, 3000));
-			Assert.True(Pump(() => Pixel(display).ToArgb() == first, 3000));
+			Assert.True(TestPlayer.Pump(() => Pixel(display).ToArgb() != first, 3000));
+			Assert.True(TestPlayer.Pump(() => Pixel(display).ToArgb() == first, 3000));
 		}
 		finally
 		{

@@ -20,11 +20,6 @@ public class ScreenTests
 		return p.disp.Controls.OfType<YoButton>().First(b => b.Text.StartsWith(text));
 	}
 
-	static void Pump(Func<bool> done)
-	{
-		for (int i = 0; i < 100 && !done(); i++) { Application.DoEvents(); Thread.Sleep(20); }
-	}
-
 	[Fact]
 	public void EnterOnFocusedButtonRaisesSelectionOnce()
 	{
@@ -39,10 +34,10 @@ public class ScreenTests
 			int count = 0;
 			clear.Selection += delegate { count++; };
 			clear.Focus();
-			Pump(() => clear.Focused);
+			TestPlayer.Pump(() => clear.Focused);
 			Message m = Message.Create(clear.Handle, 0x100, (IntPtr) Keys.Return, IntPtr.Zero);
 			clear.PreProcessMessage(ref m);
-			Pump(() => false);
+			TestPlayer.Pump(() => false, 2000);
 			Assert.Equal(1, count);
 		}
 	}
