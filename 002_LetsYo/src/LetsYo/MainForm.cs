@@ -159,10 +159,12 @@ namespace LetsYo {
 			mainInfoLbl.ShowShadow	= LetsYoConfig.MessageShowShadow;
 
 			dbUpdateThread = new UpdaterThread(this);
-			// The library update thread starts at launch only when UpdateDatabase is set.
-			// UpdateMediaLibrary starts it on demand when it isn't running.
+			// The library update thread starts at launch only when UpdateDatabase is set, once the
+			// form is shown: its first setInfo would otherwise create the info line's window on the
+			// thread, before the label is on the form. UpdateMediaLibrary starts it on demand when
+			// it isn't running.
 			if (LetsYoConfig.UpdateDatabase)
-				dbUpdateThread.Start();
+				this.Shown	+= new EventHandler( (object o, EventArgs ev) => { dbUpdateThread.Start(); });
 
 			this.Controls.Add(mainInfoLbl);
 			mainInfoLbl.BringToFront();

@@ -1,0 +1,93 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using LetsYo;
+using LetsYoControls;
+using Xunit;
+
+public class LibraryTests
+{
+	static ArrayList Query(string sql)
+	{
+		return DBUtils.executeQuery(LetsYoConfig.DatabaseFileName, sql);
+	}
+
+	// Ctrl+U, as the user starts it, until the thread ends (its setInfo calls are marshalled, so pump).
+	static void Update(TestPlayer p)
+	{
+		UpdaterThread u = TestPlayer.Get<UpdaterThread>(p.Form, "dbUpdateThread");
+		p.KeyUp(Keys.Control | Keys.U);
+		Assert.True(TestPlayer.Pump(() => !u.IsAlive, 30000));
+		Assert.Equal("Database Update Complete", p.Info);
+	}
+
+	[Fact]
+	public void UpdateAddsListedFoldersAndPrunesDeletedFiles()
+	{
+		using (TestPlayer p = new TestPlayer())
+		{
+			string music = Directory.CreateDirectory(Path.Combine(p.Dir, "Music")).FullName;
+			string videos = Directory.CreateDirectory(Path.Combine(p.Dir, "Rock's")).FullName;
+			string a = TestMedia.TaggedWav(Path.Combine(music, "a.wav"), 1, "A", "Al", new[] { "Art One" }, new[] { "Rock" });
+			string b = TestMedia.TaggedWav(Path.Combine(music, "b.wav"), 1, "B", "Al", new[] { "Art Two" }, new[] { "Jazz" });
+			// A RIFF file TagLib reads; for the Video category only the extension counts.
+			string v = TestMedia.Wav(Path.Combine(videos, "v.avi"), 1);
+			File.WriteAllText(LetsYoConfig.audioFilePath, "true," + music + "\n");
+			File.WriteAllText(LetsYoConfig.videoFilePath, "false," + videos + "\n");
+			// The program's folder has Logs\ (the build makes it), the tests' output folder not.
+			Directory.CreateDirectory("Logs");
+
+			Update(p);
+			Assert.Equal(new object[] { a, b, v }, Query("select Path from File order by Path").ToArray());
+			Assert.Equal(new[] { "Art One" }, DBUtils.GetArtists(LetsYoConfig.DatabaseFileName, a));
+			Assert.Equal(new[] { "Jazz" }, DBUtils.GetGenres(LetsYoConfig.DatabaseFileName, b));
+			Assert.Equal(new object[] { "Rock's" }, Query("select Video_Category.Name from Video, Video_Category where Video.Category_ID = Video_Category.Category_ID").ToArray());
+
+			object bID = Query("select File_ID from File where Path = '" + DBUtils.normalize(b) + "'")[0];
+			File.Delete(b);
+			Update(p);
+			Assert.Empty(Query("select Path from File where Path = '" + DBUtils.normalize(b) + "'"));
+			Assert.Empty(Query("select File_ID from File_Artist where File_ID = " + bID));
+			Assert.Empty(Query("select File_ID from File_Genre where File_ID = " + bID));
+			Assert.Equal(new object[] { "Art One", "Unknown Artist" }, Query("select Name from Artist order by Name").ToArray());
+		}
+	}
+
+	[Fact]
+	public void ArtistCategoryListsArtistsAndAddsChosenArtistsFiles()
+	{
+		using (TestPlayer p = new TestPlayer())
+		{
+			string music = Directory.CreateDirectory(Path.Combine(p.Dir, "Music")).FullName;
+			string a = TestMedia.TaggedWav(Path.Combine(music, "a.wav"), 1, "A", "Al", new[] { "Art One" }, new[] { "Rock" });
+			TestMedia.TaggedWav(Path.Combine(music, "b.wav"), 1, "B", "Al", new[] { "Art Two" }, new[] { "Rock" });
+			string c = TestMedia.TaggedWav(Path.Combine(music, "c.wav"), 1, "C", "Al", new[] { "Art One" }, new[] { "Jazz" });
+			using (Database_Builder.MainForm builder = new Database_Builder.MainForm())
+				Assert.Equal(3, builder.Build(music));
+
+			p.KeyUp(Keys.Control | Keys.J);
+			MediaLibraryPanel lib = TestPlayer.Get<MediaLibraryPanel>(p.Form, "mediaLibPanel");
+			// Change opens the categories of Data\Categories.txt with Artist, the first, preselected:
+			// Return takes it.
+			OptionsForm options = TestPlayer.Get<OptionsForm>(lib, "optionForm");
+			options.Shown += delegate { TestPlayer.Call(options, "keyUp", null, new KeyEventArgs(Keys.Return)); };
+			Button(lib, "Change").PerformClick();
+			YoList list = TestPlayer.Get<YoList>(lib, "list");
+			Assert.Equal(2, list.Items.Count);
+			Assert.Equal(new object[] { "Art One", "Art Two" }, new[] { list.Items[0], list.Items[1] });
+
+			int before = p.Engine.getPlaylist().Count();
+			list.SelectedIndex = 0;
+			Button(lib, "Add To Playlist").PerformClick();
+			Assert.Equal(before + 2, p.Engine.getPlaylist().Count());
+			Assert.Equal(new[] { a, c }, new[] { before, before + 1 }.Select(i => p.Engine.getPlaylist().getFileNameForID(i)).OrderBy(s => s));
+		}
+	}
+
+	static YoButton Button(MediaLibraryPanel lib, string text)
+	{
+		return lib.disp.Controls.OfType<YoButton>().First(b => b.Text == text);
+	}
+}
