@@ -36,8 +36,6 @@ public class LibraryTests
 			string v = TestMedia.Wav(Path.Combine(videos, "v.avi"), 1);
 			File.WriteAllText(LetsYoConfig.audioFilePath, "true," + music + "\n");
 			File.WriteAllText(LetsYoConfig.videoFilePath, "false," + videos + "\n");
-			// The program's folder has Logs\ (the build makes it), the tests' output folder not.
-			Directory.CreateDirectory("Logs");
 
 			Update(p);
 			Assert.Equal(new object[] { a, b, v }, Query("select Path from File order by Path").ToArray());

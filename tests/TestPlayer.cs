@@ -25,6 +25,7 @@ public class TestPlayer : IDisposable
 		Dir = CopyOfOutput();
 		cwd = Directory.GetCurrentDirectory();
 		Directory.SetCurrentDirectory(Dir);
+		Directory.CreateDirectory("Logs");	// the build makes it beside LetsYo.exe, not in the tests' folder
 		Directory.CreateDirectory("Database");
 		DBUtils.executeNonQuery(LetsYoConfig.DatabaseFileName, File.ReadAllText("letsyodb.sql"));
 		ClearConfigTables();
