@@ -6,6 +6,7 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using LetsYo;
 using Xunit;
@@ -55,29 +56,39 @@ public class StartTests
 	}
 
 	[Fact]
-	public void LetsYoStartsFromItsFolderAndSavesPlaylistAndVolumeWhenClosed()
+	public void LetsYoStartsFromItsFolderPlaysTheNamedFileAndSavesPlaylistAndSettingsWhenClosed()
 	{
 		string dir = TestPlayer.CopyOfOutput(), media = TestMedia.NewDir();
 		string wav = TestMedia.Wav(Path.Combine(media, "a.wav"), 30);	// still playing when closed
+		string named = TestMedia.Wav(Path.Combine(media, "named.wav"), 1);
 		File.WriteAllText(Path.Combine(dir, "Data/Playlist.txt"), wav + "\n" + Path.Combine(media, "gone.wav") + "\n");
-		File.WriteAllText(Path.Combine(dir, "Data/SavedSettings.ini"), "Volume = 30\n");
+		File.WriteAllText(Path.Combine(dir, "Data/SavedSettings.ini"), "Volume = 30\nPlaylistShuffle = true\nrecurse = true\n");
+		Directory.CreateDirectory(Path.Combine(dir, "Database"));
+		DBUtils.executeNonQuery(Path.Combine(dir, "Database/letsyodb.s3db"), File.ReadAllText(Path.Combine(dir, "letsyodb.sql")));
+		StringBuilder output = new StringBuilder();
+		Func<bool> namedPlayed = () => { lock (output) return output.ToString().Contains("Sending Complete " + named); };
 		try
 		{
 			IntPtr x = XOpenDisplay(null);
 			List<IntPtr> before = ShownLetsYoWindows(x);
-			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "LetsYo.exe") + "\" \"" + wav + "\"");
+			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "LetsYo.exe") + "\" \"" + named + "\"");
 			psi.WorkingDirectory = media;	// setCWD moves to the program's folder
 			psi.UseShellExecute = false;
 			psi.RedirectStandardOutput = true;
 			psi.EnvironmentVariables["MONO_IOMAP"] = "all";
 			using (Process p = Process.Start(psi))
 			{
+				p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+				p.BeginOutputReadLine();
 				IntPtr win = IntPtr.Zero;
 				for (int i = 0; i < 600 && win == IntPtr.Zero && !p.HasExited; i++)
 				{
 					Thread.Sleep(100);
 					win = ShownLetsYoWindows(x).Find(w => !before.Contains(w));
 				}
+				// The file named on the command line plays to its end; then the playlist plays.
+				for (int i = 0; i < 200 && !namedPlayed() && !p.HasExited; i++)
+					Thread.Sleep(100);
 				if (win != IntPtr.Zero)
 				{
 					// What a window manager sends when the user closes the window.
@@ -94,13 +105,16 @@ public class StartTests
 				bool exited = p.WaitForExit(60000);
 				if (!exited)
 					p.Kill();
-				string output = p.StandardOutput.ReadToEnd();
-				Assert.True(win != IntPtr.Zero && exited && p.ExitCode == 0, output.Substring(0, Math.Min(output.Length, 2000)));
+				p.WaitForExit();
+				string text = output.ToString();
+				Assert.True(win != IntPtr.Zero && exited && p.ExitCode == 0 && namedPlayed(), text.Substring(0, Math.Min(text.Length, 2000)));
 			}
+			// Loaded at the start and written back at exit.
 			Assert.Equal(wav + "\n", File.ReadAllText(Path.Combine(dir, "Data/Playlist.txt")));
 			string saved = File.ReadAllText(Path.Combine(dir, "Data/SavedSettings.ini"));
 			Assert.Contains("Volume = 30", saved);
-			Assert.Contains("PlaylistShuffle = False", saved);
+			Assert.Contains("PlaylistShuffle = True", saved);
+			Assert.Contains("recurse = True", saved);
 		}
 		finally
 		{

@@ -44,8 +44,11 @@ namespace LetsYo
             // setting panel themselves.
             KeyPreview = true;
             // Topmost, maximized and borderless together make the form cover the whole screen,
-            // including the taskbar.
+            // including the taskbar. Without a window manager to maximize it, the bounds give it
+            // the screen.
             TopMost = true;
+            StartPosition = FormStartPosition.Manual;
+            Bounds = Screen.PrimaryScreen.Bounds;
             WindowState = FormWindowState.Maximized;
             FormBorderStyle = FormBorderStyle.None;
             this.engine = engine;

@@ -75,6 +75,8 @@ namespace LetsYo {
 			int Height			= Screen.PrimaryScreen.Bounds.Height;
 			WindowState			= FormWindowState.Maximized;
 			this.Size				= new Size(Width,Height);
+			// Placed at the screen origin where no window manager maximizes it.
+			StartPosition		= FormStartPosition.Manual;
 			this.FormBorderStyle = FormBorderStyle.None;
 
 			//Setting up the Display Area and the Display Area Container container!!!
