@@ -69,9 +69,10 @@ namespace LetsYo
 		private MediaEngine engine;
 
 		/// <summary>
-		/// Subdirectory toggle used when adding directories
+		/// Subdirectory toggle used when adding directories; it starts from the stored setting the
+		/// button shows.
 		/// </summary>
-		private bool recurse = true;
+		private bool recurse = LetsYoConfig.Recurse;
 
 		/// <summary>
 		/// variables maintaining directory Recursion and such
@@ -212,11 +213,11 @@ namespace LetsYo
 			if (!ev.Control && !ev.Alt && !ev.Shift)
 				if (ev.KeyCode == Keys.Left)
 				{
-					// Left moves focus to the previous control in tab order.
-					Control next = disp.GetNextControl(disp, false);
+					// Left moves focus to the previous control in tab order among the panel's own
+					// controls: from the list it wraps to the last button, passing over the display
+					// area that MainForm adds to the panel.
 					// Keep in mind, directions are reversed coz of right-to-left nature
-					if (next != null)
-						next.Focus();
+					disp.SelectNextControl(list, false, true, false, true);
 				}
 
 			// The insert key adds the selection without playing it.
@@ -421,9 +422,9 @@ namespace LetsYo
 				if (Directory.Exists(info.FullName) || info.Attributes == FileAttributes.Directory)
 				{
 				
-					// parentDir always ends in a backslash here, so parentDir + item name forms a
+					// parentDir always ends in one separator here, so parentDir + item name forms a
 					// full path.
-					parentDir = info.FullName + "\\";
+					parentDir = info.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 					fillList(info.FullName, info.FullName);
 
 				}
@@ -594,7 +595,7 @@ namespace LetsYo
 				{
 					// parentDir stays at the folder that holds the added directory, so the listing
 					// context is unchanged.
-					parentDir = info.Parent.FullName + "\\";
+					parentDir = info.Parent.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 					mainForm.setInfo("Adding " + info.Name, InfoType.INFO);
 			
 					// Directories are added on a background thread, and andPlay has no effect for
@@ -774,7 +775,7 @@ namespace LetsYo
 				for (int i = 0; i < subdirList.Length; i++)
 				{
 					string name = subdirList[i];
-					int index = name.LastIndexOf('\\');
+					int index = name.LastIndexOf(Path.DirectorySeparatorChar);
 					string fileDesc = name.Substring(index + 1);
 					// The "System Volume Information" folder is never listed, whatever its case.
 					if (fileDesc.ToLower().Equals("system volume information".ToLower()))
@@ -896,8 +897,8 @@ namespace LetsYo
 
 		private void addFileToList(string completePath, YoList list)
 		{
-			int index = completePath.LastIndexOf('\\');
-			// With no backslash, LastIndexOf gives -1 and Substring(0) keeps the whole string.
+			int index = completePath.LastIndexOf(Path.DirectorySeparatorChar);
+			// With no separator, LastIndexOf gives -1 and Substring(0) keeps the whole string.
 			string fileDesc = completePath.Substring(index + 1);
 			list.Items.Add(fileDesc);
 		}
@@ -931,9 +932,9 @@ namespace LetsYo
 				{
 					for (int i = 0; i < dirLst.Length; i++)
 					{
-						// Entries are matched with and without a trailing backslash, because the
+						// Entries are matched with and without a trailing separator, because the
 						// remembered text can come in either form.
-						if ( (dirLst[i].ToString() + "\\").Equals(selectedParent) || dirLst[i].ToString().Equals(selectedParent))
+						if ( (dirLst[i].ToString() + Path.DirectorySeparatorChar).Equals(selectedParent) || dirLst[i].ToString().Equals(selectedParent))
 							return i+1;
 					}
 				}

@@ -230,10 +230,12 @@ namespace LetsYo {
 
 			this.SizeChanged		+= new EventHandler(resizeHandler);
 
-			// Focus goes back to the Open File button on every layout pass.
+			// Focus goes back to the Open File button on every layout pass but those a label's new
+			// text brings (Mono lays the form out for every one, even on another panel).
 			this.Layout	+= new LayoutEventHandler((object o, LayoutEventArgs ev) =>
 			{
-				openFileBtn.Focus();
+				if (ev.AffectedProperty != "Text")
+					openFileBtn.Focus();
 			});
 
 			setUpTrayIcon();

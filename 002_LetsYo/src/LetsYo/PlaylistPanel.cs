@@ -74,11 +74,12 @@ namespace LetsYo{
     private delegate void ListFocusCallBack();
     private void FocusList(){
       // Media events may arrive off the UI thread, so the focus call is marshalled with Invoke.
+      // Only a list on the form takes the focus: a panel MainForm has taken off stays Visible.
       if(list.InvokeRequired){
         ListFocusCallBack cb = new ListFocusCallBack(FocusList);
         list.Invoke(cb, null);
       }else{
-        if(list.Visible)
+        if(list.Visible && list.FindForm() != null)
             list.Focus();
       }
     }
@@ -146,16 +147,13 @@ namespace LetsYo{
     }
     
     protected void listKeyUpHandler(object sender, KeyEventArgs kev){
-      // Only unmodified keys are handled. Left moves focus to the previous control in the display
-      // panel.
+      // Only unmodified keys are handled. Left moves focus to the previous control among the
+      // display panel's own controls: from the list, the last button.
       if(!kev.Control && !kev.Alt & !kev.Shift){
 	if(kev.KeyCode == Keys.Return)
 	  handleListSelection();
-	else if(kev.KeyCode == Keys.Left){
-	  Control ctrl = disp.GetNextControl(disp, false);
-	  if(ctrl != null)
-	    ctrl.Focus();
-	}
+	else if(kev.KeyCode == Keys.Left)
+	  disp.SelectNextControl(list, false, true, false, true);
       }
     }
     
@@ -169,10 +167,10 @@ namespace LetsYo{
       string name = "";
       name = extractTags(fname);
       // Falls back to the file name without folder or extension: "C:\Music\song.mp3" gives "song".
-      // With no dot, or a dot before the last backslash, Substring throws and the tag result is
+      // With no dot, or a dot before the last separator, Substring throws and the tag result is
       // kept.
       if(name == null || name.Trim().Length == 0){
-	int pos1 = fname.LastIndexOf('\\');
+	int pos1 = fname.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
 	int pos2 = fname.LastIndexOf('.');
 	try{
 	  name = fname.Substring(pos1+1, pos2 - pos1 -1);

@@ -80,6 +80,17 @@ namespace LetsYo
 			return base.IsInputKey(keyData);
 		}
 
+		/// <summary>
+		/// An arrow key that is not an input key moves the focus among the parent's controls, Up and
+		/// Left back, Down and Right on, wrapping, as Windows Forms does; Mono leaves it unmoved.
+		/// </summary>
+		protected override bool ProcessDialogKey(Keys keyData)
+		{
+			if (Parent != null && (keyData == Keys.Up || keyData == Keys.Down || keyData == Keys.Left || keyData == Keys.Right))
+				return Parent.SelectNextControl(this, keyData == Keys.Down || keyData == Keys.Right, false, false, true);
+			return base.ProcessDialogKey(keyData);
+		}
+
 		protected GraphicsPath GetPath(Rectangle rc, int r)
 		{
 			GraphicsPath gp = new GraphicsPath();

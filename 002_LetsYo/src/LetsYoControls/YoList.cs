@@ -824,8 +824,22 @@ namespace LetsYoControls
 		}
 		#endregion
 
+        /// <summary>
+        /// The key of the last KeyDown since the list took the focus. A KeyUp of another key is not
+        /// passed on: its KeyDown went to the control that had the focus, such as a button whose
+        /// Enter moved the focus here.
+        /// </summary>
+        private Keys keyDownCode = Keys.None;
+
+        protected override void OnGotFocus(EventArgs e)
+        {
+            keyDownCode = Keys.None;
+            base.OnGotFocus(e);
+        }
+
         protected override void OnKeyDown(KeyEventArgs e)
 		{
+			keyDownCode = e.KeyCode;
 			// Ctrl with an arrow is swallowed here and never reaches KeyDown subscribers.
 			e.Handled = e.Control && e.KeyCode == (Keys.Right) || e.Control && e.KeyCode == (Keys.Left) || e.Control && e.KeyCode == (Keys.Down) || e.Control && e.KeyCode == (Keys.Up);
 			if(e.Handled)
@@ -880,6 +894,8 @@ namespace LetsYoControls
 
 		protected override void OnKeyUp(KeyEventArgs e)
 		{
+			if (e.KeyCode != keyDownCode)
+				return;
 			// Up and Down are marked handled but still passed to base, so KeyUp subscribers see
 			// them with Handled set.
 			if
