@@ -14,7 +14,7 @@ using Xunit;
 /// </summary>
 public class BrowserPlaylistTests
 {
-	static Control Focused(Control c)
+	internal static Control Focused(Control c)
 	{
 		foreach (Control k in c.Controls)
 		{
@@ -34,7 +34,7 @@ public class BrowserPlaylistTests
 			TestPlayer.Call(c, "WndProc", m);
 	}
 
-	static void Press(TestPlayer p, params Keys[] keys)
+	internal static void Press(TestPlayer p, params Keys[] keys)
 	{
 		foreach (Keys key in keys)
 		{

@@ -66,4 +66,24 @@ public class ScreenTests
 		Button(p, "Remove").PerformClick();
 		Assert.Equal("No Item Selected for Deletion", info.Text);
 	}
+
+	[Fact]
+	public void ScreensOpenFromTheirKeysAndHomeKeepsTheKeyboard()
+	{
+		using (TestPlayer p = new TestPlayer())
+		{
+			Panel back = TestPlayer.Get<Panel>(p.Form, "mainBackPanel");
+			string[] screens = { "fileBrowserPanel", "playListPanel", "mediaLibPanel" };
+			Keys[] keys = { Keys.O, Keys.L, Keys.J };
+			for (int i = 0; i < keys.Length; i++)
+			{
+				BrowserPlaylistTests.Press(p, Keys.Control | keys[i]);
+				DisplayPanel disp = TestPlayer.Get<DisplayPanel>(TestPlayer.Get<object>(p.Form, screens[i]), "disp");
+				Assert.True(back.Controls.Contains(disp));
+				BrowserPlaylistTests.Press(p, Keys.Control | Keys.H);
+				Assert.False(back.Controls.Contains(disp));
+				Assert.NotNull(BrowserPlaylistTests.Focused(p.Form));
+			}
+		}
+	}
 }

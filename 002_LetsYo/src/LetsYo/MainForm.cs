@@ -933,7 +933,7 @@ namespace LetsYo {
 
 		/// <summary>
 		/// retCtrl is the panel object, not its disp, and it picks which button gets focus on
-		/// return. null focuses none of them.
+		/// return; the form itself (the home key) focuses Open File. null focuses none of them.
 		/// </summary>
 		public void showMainPanel(Object retCtrl)
 		{
@@ -942,7 +942,7 @@ namespace LetsYo {
 
 			if (retCtrl == mediaLibPanel)
 				mediaLibBtn.Focus();
-			if (retCtrl == fileBrowserPanel)
+			if (retCtrl == fileBrowserPanel || retCtrl == this)
 				openFileBtn.Focus();
 			if (retCtrl == playListPanel)
 				playlistBtn.Focus();
