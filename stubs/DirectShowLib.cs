@@ -120,8 +120,6 @@ namespace DirectShowLib
 	public interface IBasicAudio
 	{
 		int put_Volume(int lVolume);
-		// Only the tests read it, to see the level the engine set.
-		int get_Volume(out int plVolume);
 	}
 
 	public interface IBasicVideo
@@ -447,12 +445,6 @@ namespace DirectShowLib
 		public int put_Volume(int lVolume)
 		{
 			volume = lVolume;
-			return S_OK;
-		}
-
-		public int get_Volume(out int plVolume)
-		{
-			plVolume = volume;
 			return S_OK;
 		}
 		#endregion

@@ -26,11 +26,10 @@ public class MediaEngineTests
 			setPlaylist(pl);
 			notify += delegate(object s, MediaEventArgs e) { Log.Add(e); };
 		}
+		// The level the graph was last given.
 		public int GraphVolume()
 		{
-			int v;
-			basicAudio.get_Volume(out v);
-			return v;
+			return TestPlayer.Get<int>(basicAudio, "volume");
 		}
 		// Index of the first event of this type for this file, -1 if none.
 		public int At(MediaEvent type, string file)
