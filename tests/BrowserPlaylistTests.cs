@@ -87,11 +87,6 @@ public class BrowserPlaylistTests
 		return Enumerable.Range(0, list.Items.Count).Select(i => list.Items[i].ToString()).ToArray();
 	}
 
-	static YoButton Button(DisplayPanel disp, string text)
-	{
-		return disp.Controls.OfType<YoButton>().First(b => b.Text.StartsWith(text));
-	}
-
 	[Fact]
 	public void OpenFileBrowsesListsPreviewsAndGoesBackByKeyboard()
 	{
@@ -125,9 +120,9 @@ public class BrowserPlaylistTests
 
 			// Left goes to the panel's last button, Up climbs to Back.
 			Press(p, Keys.Left);
-			Assert.True(Button(fb.disp, "Add To Playlist").Focused);
+			Assert.True(TestPlayer.Button(fb.disp, "Add To Playlist").Focused);
 			Press(p, Keys.Up, Keys.Up, Keys.Up);
-			Assert.True(Button(fb.disp, "Back").Focused);
+			Assert.True(TestPlayer.Button(fb.disp, "Back").Focused);
 			Press(p, Keys.Return);
 			Assert.Null(fb.disp.Parent);
 			Assert.True(openFile.Focused);
@@ -150,12 +145,12 @@ public class BrowserPlaylistTests
 				Action addSub = () =>
 				{
 					Select(list, "Sub\\");
-					Button(fb.disp, "Add To Playlist").PerformClick();
+					TestPlayer.Button(fb.disp, "Add To Playlist").PerformClick();
 					TestPlayer.Get<Thread>(TestPlayer.Get<object>(fb, "listAdder"), "th").Join();
 				};
 
 				// The button shows the stored setting, and adding follows it.
-				YoButton recurse = Button(fb.disp, "Recurse");
+				YoButton recurse = TestPlayer.Button(fb.disp, "Recurse");
 				Assert.Equal("Recurse OFF", recurse.Text);
 				addSub();
 				Assert.Equal(new string[] { "Sub/c.wav" }, Tracks(pl, music));
@@ -168,12 +163,12 @@ public class BrowserPlaylistTests
 				// Rows 2 and 3 are the two files, in the folder's order; adding one selects the next.
 				string first = Items(list)[2], second = Items(list)[3];
 				list.SelectedIndex = 2;
-				Button(fb.disp, "Add To Playlist").PerformClick();
+				TestPlayer.Button(fb.disp, "Add To Playlist").PerformClick();
 				Assert.Equal(4, pl.Count());
 				Assert.False(p.Engine.Playing);
 				Assert.Equal(3, list.SelectedIndex);
 
-				Button(fb.disp, "Add And Play").PerformClick();
+				TestPlayer.Button(fb.disp, "Add And Play").PerformClick();
 				Assert.Equal(new string[] { "Sub/c.wav", "Sub/c.wav", "Sub/Deeper/d.wav", first, second }, Tracks(pl, music));
 				Assert.True(p.Engine.Playing);
 				Assert.Equal(4, pl.getPlayID());
@@ -214,20 +209,20 @@ public class BrowserPlaylistTests
 			// Enter on Remove drops the selected entry from both; its key up, on the list, plays
 			// nothing.
 			Press(p, Keys.Left);
-			Assert.True(Button(pp.disp, "Remove").Focused);
+			Assert.True(TestPlayer.Button(pp.disp, "Remove").Focused);
 			Press(p, Keys.Return);
 			Assert.Equal(new string[] { "Alpha - Ann, Bob", "c" }, Items(list));
 			Assert.Equal(Path.Combine(music, "Sub", "c.wav"), pl.getFileNameForID(1));
 			Assert.Equal(Path.Combine(music, "b.wav"), p.Engine.getCurrentFile());
 
 			Press(p, Keys.Left, Keys.Up, Keys.Up);
-			Assert.True(Button(pp.disp, "Clear").Focused);
+			Assert.True(TestPlayer.Button(pp.disp, "Clear").Focused);
 			Press(p, Keys.Return);
 			Assert.Equal(0, list.Items.Count);
 			Assert.Equal(0, pl.Count());
 
 			// Back to the home panel: a track played later leaves the focus on its Playlist button.
-			Button(pp.disp, "Back").PerformClick();
+			TestPlayer.Button(pp.disp, "Back").PerformClick();
 			YoButton playlistBtn = TestPlayer.Get<YoButton>(p.Form, "playlistBtn");
 			Assert.True(playlistBtn.Focused);
 			p.Engine.AddAndPlay(Path.Combine(music, "a.wav"));

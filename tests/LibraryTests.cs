@@ -71,21 +71,16 @@ public class LibraryTests
 			// Return takes it.
 			OptionsForm options = TestPlayer.Get<OptionsForm>(lib, "optionForm");
 			options.Shown += delegate { TestPlayer.Call(options, "keyUp", null, new KeyEventArgs(Keys.Return)); };
-			Button(lib, "Change").PerformClick();
+			TestPlayer.Button(lib.disp, "Change").PerformClick();
 			YoList list = TestPlayer.Get<YoList>(lib, "list");
 			Assert.Equal(2, list.Items.Count);
 			Assert.Equal(new object[] { "Art One", "Art Two" }, new[] { list.Items[0], list.Items[1] });
 
 			int before = p.Engine.getPlaylist().Count();
 			list.SelectedIndex = 0;
-			Button(lib, "Add To Playlist").PerformClick();
+			TestPlayer.Button(lib.disp, "Add To Playlist").PerformClick();
 			Assert.Equal(before + 2, p.Engine.getPlaylist().Count());
 			Assert.Equal(new[] { a, c }, new[] { before, before + 1 }.Select(i => p.Engine.getPlaylist().getFileNameForID(i)).OrderBy(s => s));
 		}
-	}
-
-	static YoButton Button(MediaLibraryPanel lib, string text)
-	{
-		return lib.disp.Controls.OfType<YoButton>().First(b => b.Text == text);
 	}
 }

@@ -15,11 +15,6 @@ public class ScreenTests
 		return new PlayListPanel(null, new DebugWindow(), engine);
 	}
 
-	static YoButton Button(PlayListPanel p, string text)
-	{
-		return p.disp.Controls.OfType<YoButton>().First(b => b.Text.StartsWith(text));
-	}
-
 	[Fact]
 	public void EnterOnFocusedButtonRaisesSelectionOnce()
 	{
@@ -30,7 +25,7 @@ public class ScreenTests
 			p.disp.Size = f.ClientSize;
 			f.Controls.Add(p.disp);
 			f.Show();
-			YoButton clear = Button(p, "Clear");
+			YoButton clear = TestPlayer.Button(p.disp, "Clear");
 			int count = 0;
 			clear.Selection += delegate { count++; };
 			clear.Focus();
@@ -47,7 +42,7 @@ public class ScreenTests
 	{
 		MediaEngine engine;
 		PlayListPanel p = NewPlaylistPanel(out engine);
-		YoButton shuffle = Button(p, "Shuffle");
+		YoButton shuffle = TestPlayer.Button(p.disp, "Shuffle");
 		Assert.Equal(LetsYoConfig.ToggleOffColor, shuffle.ShineColor);
 		shuffle.PerformClick();
 		Assert.True(engine.getPlaylist().Shuffling());
@@ -63,7 +58,7 @@ public class ScreenTests
 		TimeOutYoLabel info = p.disp.Controls.OfType<TimeOutYoLabel>().Single();
 		Assert.Equal("Playlist Management", info.Text);
 		// Remove with nothing selected reports it through disp.setInfo.
-		Button(p, "Remove").PerformClick();
+		TestPlayer.Button(p.disp, "Remove").PerformClick();
 		Assert.Equal("No Item Selected for Deletion", info.Text);
 	}
 

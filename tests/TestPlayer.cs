@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -68,6 +69,14 @@ public class TestPlayer : IDisposable
 	public string Info
 	{
 		get { return Get<Control>(Form, "mainInfoLbl").Text; }
+	}
+
+	/// <summary>
+	/// The panel's button whose label starts with text.
+	/// </summary>
+	public static YoButton Button(DisplayPanel disp, string text)
+	{
+		return disp.Controls.OfType<YoButton>().First(b => b.Text.StartsWith(text));
 	}
 
 	public static T Get<T>(object o, string field)
