@@ -30,6 +30,9 @@ public class DatabaseBuilderTests
 		string b = TestMedia.TaggedWav(Path.Combine(music, "sub", "b.wav"), 1, "Tb", "Al", new[] { "B1/A1" }, new[] { "Jazz" });
 		string c = TestMedia.Wav(Path.Combine(music, "c.wav"), 1);
 		File.WriteAllText(Path.Combine(music, "notes.txt"), "not media");
+		// Pictures TagLib opens as photos are no media.
+		TestMedia.Picture(Path.Combine(music, "cover.jpg"), System.Drawing.Color.Red);
+		TestMedia.Picture(Path.Combine(music, "sub", "back.png"), System.Drawing.Color.Blue);
 
 		string db = InProgramFolder(delegate
 		{

@@ -25,16 +25,6 @@ public class PlaybackControlTests
 		return ((Bitmap)display.BackgroundImage).GetPixel(0, 0);
 	}
 
-	static void Picture(string path, Color c)
-	{
-		using (Bitmap b = new Bitmap(8, 8))
-		{
-			using (Graphics g = Graphics.FromImage(b))
-				g.Clear(c);
-			b.Save(path, System.Drawing.Imaging.ImageFormat.Png);
-		}
-	}
-
 	static MediaEngine Engine(Control display)
 	{
 		MediaEngine engine = new MediaEngine();
@@ -74,7 +64,7 @@ public class PlaybackControlTests
 	{
 		string dir = TestMedia.NewDir();
 		string wav = TestMedia.Wav(Path.Combine(dir, "song.wav"), 2);
-		Picture(Path.Combine(dir, "cover.png"), Color.Red);
+		TestMedia.Picture(Path.Combine(dir, "cover.png"), Color.Red);
 		Panel display = new Panel();
 		MediaEngine engine = Engine(display);
 		Visualiser vis = new Visualiser(engine);
@@ -95,7 +85,7 @@ public class PlaybackControlTests
 	{
 		string dir = TestMedia.NewDir();
 		string wav = TestMedia.Wav(Path.Combine(dir, "song.wav"), 2);
-		Picture(Path.Combine(dir, "cover.png"), Color.Red);
+		TestMedia.Picture(Path.Combine(dir, "cover.png"), Color.Red);
 		Panel display = new Panel();
 		MediaEngine engine = Engine(display);
 		Visualiser vis = new Visualiser(engine);
@@ -118,8 +108,8 @@ public class PlaybackControlTests
 	{
 		string dir = TestMedia.NewDir();
 		string wav = TestMedia.Wav(Path.Combine(dir, "song.wav"), 5);
-		Picture(Path.Combine(dir, "a.png"), Color.Red);
-		Picture(Path.Combine(dir, "b.jpg"), Color.Blue);
+		TestMedia.Picture(Path.Combine(dir, "a.png"), Color.Red);
+		TestMedia.Picture(Path.Combine(dir, "b.jpg"), Color.Blue);
 		Panel display = new Panel();
 		MediaEngine engine = Engine(display);
 		Visualiser vis = new Visualiser(engine);

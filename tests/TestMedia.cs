@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using Xunit;
 
@@ -42,5 +44,16 @@ public static class TestMedia
 			f.Save();
 		}
 		return path;
+	}
+
+	// A one-colour picture, JPEG or PNG by its extension.
+	public static void Picture(string path, Color c)
+	{
+		using (Bitmap b = new Bitmap(8, 8))
+		{
+			using (Graphics g = Graphics.FromImage(b))
+				g.Clear(c);
+			b.Save(path, path.EndsWith(".jpg") ? ImageFormat.Jpeg : ImageFormat.Png);
+		}
 	}
 }

@@ -7,8 +7,8 @@ namespace Database_Builder
 {
 	/// <summary>
 	/// Builds the music library the player reads: the user picks a folder and presses Build. The
-	/// tables are created when missing, then every file under the folder that TagLib can read and
-	/// that is not in the database yet is added with its genres and artists.
+	/// tables are created when missing, then every file under the folder that TagLib reads as audio
+	/// or video and that is not in the database yet is added with its genres and artists.
 	/// </summary>
 	public class MainForm : Form
 	{
@@ -90,6 +90,11 @@ namespace Database_Builder
 					}
 					catch (Exception)
 					{
+						continue;
+					}
+					if ((f.Properties.MediaTypes & (TagLib.MediaTypes.Audio | TagLib.MediaTypes.Video)) == 0)
+					{
+						f.Dispose();
 						continue;
 					}
 					int fileID = DBUtils.WriteToFile(DatabaseFileName, f);
