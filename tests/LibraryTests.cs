@@ -67,11 +67,17 @@ public class LibraryTests
 
 			p.KeyUp(Keys.Control | Keys.J);
 			MediaLibraryPanel lib = TestPlayer.Get<MediaLibraryPanel>(p.Form, "mediaLibPanel");
-			// Change opens the categories of Data\Categories.txt with Artist, the first, preselected:
-			// Return takes it.
+			// Change opens the categories of Data\Categories.txt with Artist, the first, preselected;
+			// its list has the keyboard, and Return takes it.
 			OptionsForm options = TestPlayer.Get<OptionsForm>(lib, "optionForm");
-			options.Shown += delegate { TestPlayer.Call(options, "keyUp", null, new KeyEventArgs(Keys.Return)); };
+			bool listFocused = false;
+			options.Shown += delegate
+			{
+				listFocused = TestPlayer.Get<YoList>(options, "list").Focused;
+				TestPlayer.Call(options, "keyUp", null, new KeyEventArgs(Keys.Return));
+			};
 			TestPlayer.Button(lib.disp, "Change").PerformClick();
+			Assert.True(listFocused);
 			YoList list = TestPlayer.Get<YoList>(lib, "list");
 			Assert.Equal(2, list.Items.Count);
 			Assert.Equal(new object[] { "Art One", "Art Two" }, new[] { list.Items[0], list.Items[1] });

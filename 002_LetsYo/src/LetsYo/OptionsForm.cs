@@ -60,6 +60,8 @@ namespace LetsYo{
       Bitmap b = new Bitmap(Width, Height);
       Graphics g = Graphics.FromImage(b);
       this.BackgroundImage = b;
+      // The list is no tab stop, so the form's activation gives it no focus; its keys need it.
+      list.Focus();
     }
     private void showHandler1(object o, EventArgs ev){
       formBrush = new SolidBrush(LetsYoConfig.ListItemDeSelectStartColor);
