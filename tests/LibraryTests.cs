@@ -50,6 +50,24 @@ public class LibraryTests
 			Assert.Empty(Query("select File_ID from File_Artist where File_ID = " + bID));
 			Assert.Empty(Query("select File_ID from File_Genre where File_ID = " + bID));
 			Assert.Equal(new object[] { "Art One", "Unknown Artist" }, Query("select Name from Artist order by Name").ToArray());
+
+			// Library > Change > Video: the category's untagged clip shows and plays by its name alone.
+			p.KeyUp(Keys.Control | Keys.J);
+			MediaLibraryPanel lib = TestPlayer.Get<MediaLibraryPanel>(p.Form, "mediaLibPanel");
+			OptionsForm options = TestPlayer.Get<OptionsForm>(lib, "optionForm");
+			options.Shown += delegate
+			{
+				TestPlayer.Get<YoList>(options, "list").SelectedIndex = 4;
+				TestPlayer.Call(options, "keyUp", null, new KeyEventArgs(Keys.Return));
+			};
+			TestPlayer.Button(lib.disp, "Change").PerformClick();
+			YoList list = TestPlayer.Get<YoList>(lib, "list");
+			TestPlayer.Call(lib, "doListKeyUp", list, new KeyEventArgs(Keys.Return));
+			Assert.True(TestPlayer.Pump(() => list.Items.Count == 2));
+			Assert.Equal("v", list.Items[1]);
+			TestPlayer.Call(lib, "doListKeyUp", list, new KeyEventArgs(Keys.Return));
+			Assert.Equal("Play v.avi", TestPlayer.Get<Control>(lib.disp, "infoLbl").Text);
+			Assert.Equal("v.avi (00:01)", p.Info);
 		}
 	}
 

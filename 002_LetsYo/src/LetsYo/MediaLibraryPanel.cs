@@ -699,8 +699,8 @@ namespace LetsYo
         }
         /// <summary>
         /// Uses tag text when there is any; otherwise the file name without folder or extension,
-        /// e.g. "C:\Music\a.mp3" gives "a". A name with no dot makes Substring throw, and that
-        /// exception is caught, leaving the tag result.
+        /// e.g. "/music/a.mp3" ("C:\Music\a.mp3" on Windows) gives "a". A name with no dot makes
+        /// Substring throw, and that exception is caught, leaving the tag result.
         /// </summary>
         protected string getEntryName(string fname)
         {
@@ -710,7 +710,7 @@ namespace LetsYo
 
             if (r == null || r.Trim().Length == 0)
             {
-                int nameStart = fname.LastIndexOf('\\');
+                int nameStart = fname.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                 int suffix = fname.LastIndexOf('.');
                 try
                 {

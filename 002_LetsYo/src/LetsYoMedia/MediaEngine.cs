@@ -1522,9 +1522,9 @@ namespace LetsYoMedia
 			{
 				// Null and empty input are returned as given.
 				if(fN == null ||fN == string.Empty || fN.Length == 0)return fN;
-				// Only '\\' counts as a separator. Without one, LastIndexOf gives -1 and the whole
-				// string is returned. Example: C:\Music\a.mp3 gives a.mp3.
-				int slash = fN.LastIndexOf('\\');
+				// The system's separator counts. Without one, LastIndexOf gives -1 and the whole
+				// string is returned. Example: /music/a.mp3 (C:\Music\a.mp3 on Windows) gives a.mp3.
+				int slash = fN.LastIndexOf(Path.DirectorySeparatorChar);
 				string extractedFile = fN.Substring(slash + 1, fN.Length - slash-1);
 				return extractedFile;
 			}

@@ -285,8 +285,8 @@ namespace LetsYoMedia
 
             string displayString = "";
             displayString = extractTags(fname);
-            // With no usable tags, the display text falls back to the file name after the last
-            // backslash.
+            // With no usable tags, the display text falls back to the file name after the system's
+            // last separator.
             if (displayString == null || displayString.Trim().Length == 0)
             {
                 displayString = reduceEntryName(fname, false);
@@ -308,12 +308,12 @@ namespace LetsYoMedia
         }
         /// <summary>
         /// With ShowExt true, the text from the last '.' onward is dropped. With false, everything
-        /// after the last backslash is kept.
+        /// after the system's last separator is kept.
         /// </summary>
         protected static string reduceEntryName(string fname, bool ShowExt)
         {
             string entry = "";
-            int s = fname.LastIndexOf('\\');
+            int s = fname.LastIndexOf(Path.DirectorySeparatorChar);
             int e = fname.LastIndexOf('.');
             if (ShowExt)
                 entry = fname.Substring(s + 1, e - s - 1);
