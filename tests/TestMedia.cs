@@ -8,7 +8,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Real media files made by the tests: a PCM WAV of silence, tagged with TagLibSharp if asked.
+/// Real media files made by the tests: a PCM WAV of silence, tagged with TagLibSharp if asked, and pictures.
 /// </summary>
 public static class TestMedia
 {
