@@ -23,6 +23,25 @@ public class LibraryTests
 		Assert.Equal("Database Update Complete", p.Info);
 	}
 
+	// Library > Change, as the user takes a category: the dialog's row, then Return. Gives whether
+	// the dialog's list had the keyboard when it was shown.
+	static bool Change(MediaLibraryPanel lib, int row)
+	{
+		OptionsForm options = TestPlayer.Get<OptionsForm>(lib, "optionForm");
+		bool listFocused = false;
+		EventHandler take = delegate
+		{
+			YoList list = TestPlayer.Get<YoList>(options, "list");
+			listFocused = list.Focused;
+			list.SelectedIndex = row;
+			TestPlayer.Call(options, "keyUp", null, new KeyEventArgs(Keys.Return));
+		};
+		options.Shown += take;
+		TestPlayer.Button(lib.disp, "Change").PerformClick();
+		options.Shown -= take;
+		return listFocused;
+	}
+
 	[Fact]
 	public void UpdateAddsListedFoldersAndPrunesDeletedFiles()
 	{
@@ -54,13 +73,7 @@ public class LibraryTests
 			// Library > Change > Video: the category's untagged clip shows and plays by its name alone.
 			p.KeyUp(Keys.Control | Keys.J);
 			MediaLibraryPanel lib = TestPlayer.Get<MediaLibraryPanel>(p.Form, "mediaLibPanel");
-			OptionsForm options = TestPlayer.Get<OptionsForm>(lib, "optionForm");
-			options.Shown += delegate
-			{
-				TestPlayer.Get<YoList>(options, "list").SelectedIndex = 4;
-				TestPlayer.Call(options, "keyUp", null, new KeyEventArgs(Keys.Return));
-			};
-			TestPlayer.Button(lib.disp, "Change").PerformClick();
+			Change(lib, 4);
 			YoList list = TestPlayer.Get<YoList>(lib, "list");
 			TestPlayer.Call(lib, "doListKeyUp", list, new KeyEventArgs(Keys.Return));
 			Assert.True(TestPlayer.Pump(() => list.Items.Count == 2));
@@ -87,15 +100,7 @@ public class LibraryTests
 			MediaLibraryPanel lib = TestPlayer.Get<MediaLibraryPanel>(p.Form, "mediaLibPanel");
 			// Change opens the categories of Data\Categories.txt with Artist, the first, preselected;
 			// its list has the keyboard, and Return takes it.
-			OptionsForm options = TestPlayer.Get<OptionsForm>(lib, "optionForm");
-			bool listFocused = false;
-			options.Shown += delegate
-			{
-				listFocused = TestPlayer.Get<YoList>(options, "list").Focused;
-				TestPlayer.Call(options, "keyUp", null, new KeyEventArgs(Keys.Return));
-			};
-			TestPlayer.Button(lib.disp, "Change").PerformClick();
-			Assert.True(listFocused);
+			Assert.True(Change(lib, 0));
 			YoList list = TestPlayer.Get<YoList>(lib, "list");
 			Assert.Equal(2, list.Items.Count);
 			Assert.Equal(new object[] { "Art One", "Art Two" }, new[] { list.Items[0], list.Items[1] });
