@@ -22,6 +22,11 @@ public class PlaylistImplTests
 		Assert.Equal(1, p.GetPrev());
 		Assert.Equal(0, p.GetPrev());
 		Assert.Equal(0, p.getPlayID());
+
+		p = Make(4);
+		p.setPlayID(2);                 // chosen directly: no history yet
+		p.GetPrev();
+		Assert.Equal(3, p.GetNext());
 	}
 
 	[Fact]
@@ -48,6 +53,11 @@ public class PlaylistImplTests
 		Assert.Equal(4, p.Count());
 		Assert.Equal("f4.wav", p.getFileNameForID(3));
 		Assert.Equal(3, p.GetPrev());
+
+		Assert.True(p.Delete(1));       // before the playing f4
+		Assert.Equal("f4.wav", p.getFileNameForID(p.getPlayID()));
+		Assert.True(p.Delete(2));       // the playing, last track
+		Assert.Equal(0, p.GetNext());
 	}
 
 	[Fact]
@@ -61,5 +71,12 @@ public class PlaylistImplTests
 		Assert.Single(seen);
 		Assert.Same(PlaylistEvent.Cleared, seen[0].Type);
 		Assert.Equal(-1, p.GetNext());
+
+		p.Add("g0.wav");
+		p.Add("g1.wav");
+		p.setPlayID(1);                 // playing g1
+		p.Clear();
+		p.Add("h0.wav");
+		Assert.Equal("h0.wav", p.getFileNameForID(p.getIDToPlay()));
 	}
 }

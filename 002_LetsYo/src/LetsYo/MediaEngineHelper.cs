@@ -65,8 +65,8 @@ namespace LetsYo
 
 		/// <summary>
 		/// Maps a 0-255 popularimeter byte to 0-5 stars in half steps, e.g. 128 -&gt; 2.5 and 196
-		/// -&gt; 3.0. Values between the bands, such as 30 or 60, are returned unchanged, so
-		/// callers can see numbers above 5.
+		/// -&gt; 4.0. Values between the bands, such as 30 or 60, go to the nearest half star, at
+		/// least 0.5.
 		/// </summary>
 		private static double GetReducedRating(double rating)
 		{
@@ -81,6 +81,7 @@ namespace LetsYo
 			else if (rating >= 200 && rating  <= 206)	rating = 4.0;
 			else if (rating >= 225 && rating  <= 230)	rating = 4.5;
 			else if (rating >= 250)						rating = 5.0;
+			else										rating = Math.Max(0.5, Math.Round(rating / 25.5) / 2);
 
 			return rating;
 		}
@@ -261,13 +262,12 @@ namespace LetsYo
 				string sanat = "";
 				for(int i=0;i<bands.Length;i++)
 				{
-						sanat += bands[i];
-						// Re-splits everything gathered so far, so separators inside one artist
-						// name also become " & ", e.g. "A/B" -> "A & B".
-						sanat = seprateEachArtist(sanat);
+						// Splits each artist on its own, so separators inside one artist name
+						// also become " & ", e.g. "A/B" -> "A & B".
+						sanat += seprateEachArtist(bands[i]);
 					
 						if(i != bands.Length-1)
-							sanat += "& ";
+							sanat += " & ";
 				}
 				
 				// With no title, the file name without extension followed by the artists stands in

@@ -92,9 +92,10 @@ namespace LetsYo
 
 		public void Clear()
 		{
-			// playID is not reset here, so after Clear and Add it can still point at an old index.
+			// playID is reset too, so after Clear and Add play starts again at track 0.
 			playlist.Clear();
 			NextPrevList.Clear();
+			playID = -1;
 
 			RaisePlaylistChanged();
 		}
@@ -213,8 +214,9 @@ namespace LetsYo
 					
 			Console.WriteLine("Calc Prev "+prevId);
 			showNextPrev();
-			// playID is set even for the -1 result, which stands for a history with no entries.
-			playID = prevId;
+			// The -1 result stands for a history with no entries; playID is then kept.
+			if(prevId != -1)
+				playID = prevId;
 			return prevId;
 		}
 
@@ -297,8 +299,11 @@ namespace LetsYo
 				return false;
 
 			// Indexes after deleteID shift down by one. The loop below applies the same shift to
-			// the history and drops entries for the deleted track. playID is not adjusted.
+			// the history and drops entries for the deleted track. playID shifts too; deleting the
+			// playing track steps it back one, so GetNext plays the track that followed it.
 			playlist.RemoveAt(deleteID);
+			if(playID >= deleteID)
+				playID--;
 
 			try
 			{

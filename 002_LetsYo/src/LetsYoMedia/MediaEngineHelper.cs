@@ -107,7 +107,8 @@ namespace LetsYoMedia
 
         /// <summary>
         /// Maps a 0 to 255 popularimeter value onto half stars, for example 128 gives 2.5 and 255
-        /// gives 5. Values outside the listed bands are returned unchanged, so 60 stays 60.
+        /// gives 5. Values between the bands go to the nearest half star, at least 0.5, so 1 gives
+        /// 0.5, 64 gives 1.5 and 196 gives 4.
         /// </summary>
         private static double GetReducedRating(double rating)
         {
@@ -154,6 +155,10 @@ namespace LetsYoMedia
             else if (rating >= 250)
             {
                 rating = 5;
+            }
+            else
+            {
+                rating = Math.Max(0.5, Math.Round(rating / 25.5) / 2);
             }
             return rating;
         }
@@ -342,10 +347,9 @@ namespace LetsYoMedia
                     string lstArtists = "";
                     for (int i = 0; i < artists.Length; i++)
                     {
-                        lstArtists += artists[i];
-                        lstArtists = seprateEachArtist(lstArtists);
+                        lstArtists += seprateEachArtist(artists[i]);
                         if (i != artists.Length - 1)
-                            lstArtists += "& ";
+                            lstArtists += " & ";
                     }
 
                     if (tagString == null || tagString.Trim().Length == 0)

@@ -75,6 +75,7 @@ namespace LetsYoMedia{
 		public void Clear(){
 			playlist.Clear();
 			NextPrevList.Clear();
+			playID = -1;
 			RaisePlaylistChanged();
 		}
 		
@@ -152,7 +153,7 @@ namespace LetsYoMedia{
       }
 			int retID = -1;
 			// Previous is the history entry before the last. With one entry it replays that entry.
-			// With an empty history and more than one track, the result is -1.
+			// With an empty history and more than one track, the result is -1 and playID is kept.
 			if(NextPrevList.Count > 0){
 			  try{
           if(NextPrevList.Last.Previous!= null)
@@ -170,7 +171,8 @@ namespace LetsYoMedia{
   		}
   		Console.WriteLine("Calc Prev " + retID);
   		showNextPrev();
-  		playID = retID;
+  		if(retID != -1)
+  			playID = retID;
 			return retID;
 		}
 		
@@ -237,8 +239,11 @@ namespace LetsYoMedia{
 				return false;
 			// Later IDs shift down by one, so the history is rebuilt: entries of the deleted ID
 			// are dropped and higher ones are decremented. History 1,4,2 with 2 deleted becomes
-			// 1,3.
+			// 1,3. The play ID shifts too; deleting the playing track steps it back one, so Next
+			// plays the track that followed it.
 			playlist.RemoveAt(deleteID);
+			if(playID >= deleteID)
+				--playID;
 			//Delete from NPList
 			try{
 		 		if(NextPrevList.Count > 0){
