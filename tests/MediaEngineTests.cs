@@ -70,6 +70,23 @@ public class MediaEngineTests
 	}
 
 	[Fact]
+	public void VideoWindowIsHiddenWhenTheClipCompletesOrStops()
+	{
+		string dir = TestMedia.NewDir();
+		string a = TestMedia.Avi(Path.Combine(dir, "a.avi"), 1), b = TestMedia.Avi(Path.Combine(dir, "b.avi"), 3);
+		Engine me = new Engine(a, b);
+
+		Assert.True(me.Play());
+		Assert.False(me.ContaninsAudioOnly());
+		object first = TestPlayer.Get<object>(me, "graphBuilder");
+		Assert.True(TestPlayer.Pump(() => me.At(MediaEvent.Playing, b) >= 0));
+		object second = TestPlayer.Get<object>(me, "graphBuilder");
+		me.Stop();
+		Assert.Equal(OABool.False, TestPlayer.Get<OABool>(first, "visible"));
+		Assert.Equal(OABool.False, TestPlayer.Get<OABool>(second, "visible"));
+	}
+
+	[Fact]
 	public void MissingAndUnreadableFilesFailAndAdvance()
 	{
 		string dir = TestMedia.NewDir();

@@ -56,4 +56,24 @@ public static class TestMedia
 			b.Save(path, path.EndsWith(".jpg") ? ImageFormat.Jpeg : ImageFormat.Png);
 		}
 	}
+
+	// An uncompressed AVI with one 16x16 video stream at 25 frames a second and no frames stored:
+	// enough for TagLib to read its duration and video size.
+	public static string Avi(string path, double seconds)
+	{
+		using (BinaryWriter w = new BinaryWriter(File.Create(path)))
+		{
+			w.Write("RIFF".ToCharArray()); w.Write(4 + 8 + 192 + 12); w.Write("AVI ".ToCharArray());
+			w.Write("LIST".ToCharArray()); w.Write(192); w.Write("hdrl".ToCharArray());
+			w.Write("avih".ToCharArray()); w.Write(56);
+			w.Write(40000); w.Write(0); w.Write(0); w.Write(0); w.Write((int)(seconds * 25)); w.Write(0);
+			w.Write(1); w.Write(0); w.Write(16); w.Write(16); w.Write(new byte[16]);
+			w.Write("LIST".ToCharArray()); w.Write(116); w.Write("strl".ToCharArray());
+			w.Write("strh".ToCharArray()); w.Write(56); w.Write("vidsDIB ".ToCharArray()); w.Write(new byte[48]);
+			w.Write("strf".ToCharArray()); w.Write(40); w.Write(40); w.Write(16); w.Write(16);
+			w.Write((short)1); w.Write((short)24); w.Write(new byte[24]);
+			w.Write("LIST".ToCharArray()); w.Write(4); w.Write("movi".ToCharArray());
+		}
+		return path;
+	}
 }

@@ -322,13 +322,14 @@ public class MediaEngine
 
 
         int tempVol = 0;
-        tempVol = (int)((double)currentVolume - VolumeUnit * (-1) * (getMinVolume() + getMaxVolume()));
+        tempVol = (int)((double)currentVolume - VolumeUnit);
 
         if (tempVol < VolumeSilence) //overflow failed
             currentVolume = VolumeSilence;
         else
             currentVolume = tempVol; // we are ok...
 
+        RaiseVolumeChanged(currentFileName);
         if (graphBuilder == null || basicAudio == null) return;
 
         basicAudio.put_Volume(currentVolume);
@@ -349,10 +350,10 @@ public class MediaEngine
         else
             currentVolume = tempVol; // we are ok...
 
+        RaiseVolumeChanged(currentFileName);
         if (graphBuilder == null || basicAudio == null) return;
 
         basicAudio.put_Volume(currentVolume);
-        RaiseVolumeChanged(currentFileName);
 
 
     }
@@ -618,6 +619,7 @@ public class MediaEngine
         catch (Exception ex)
         {
             Console.WriteLine("Exception in PlayFile for " + filename + " Msg " + ex.Message + "\nClosing Clip");
+            CloseClip();
             return false;
         }
     }
@@ -646,6 +648,7 @@ public class MediaEngine
         catch (Exception ex)
         {
             Console.WriteLine("Graph Building Failed " + ex.Message);
+            CloseInterfaces();
             if (notifyHandlers != null)
             {
                 notifyHandlers(this, new MediaEventArgs(MediaEvent.Failed, filename));
@@ -736,6 +739,7 @@ public class MediaEngine
         catch (Exception ex)
         {
             Console.WriteLine("Graph Building Failed " + ex);
+            CloseInterfaces();
             if (notifyHandlers != null)
                 notifyHandlers(this, new MediaEventArgs(MediaEvent.Failed, filename));
             if (playlist.AutoAdvance())
@@ -1083,9 +1087,9 @@ public class MediaEngine
         // The state passes through Stopped but ends as Init, which Playing and Pause also report
         // as false.
         currentState = PlayState.Stopped;
+        CloseInterfaces();
         isAudioOnly = true;
         isSampling = false;
-        CloseInterfaces();
         filename = String.Empty;
         currentFileName = String.Empty;
         currentState = PlayState.Init;
@@ -1451,6 +1455,8 @@ public class MediaEngine
     public bool canSeekForward()
     {
         OABool val;
+        if (mediaPosition == null)
+            return false;
         mediaPosition.CanSeekForward(out val);
         // Any value other than OABool.False counts as seekable.
         if (val.Equals(OABool.False))
@@ -1461,6 +1467,8 @@ public class MediaEngine
     public bool canSeekBackward()
     {
         OABool val;
+        if (mediaPosition == null)
+            return false;
         mediaPosition.CanSeekBackward(out val);
         if (val.Equals(OABool.False))
             return false;
@@ -1595,7 +1603,7 @@ public class MediaEngine
 
     protected string currentFileName = string.Empty;
 
-    protected bool isAudioOnly = false;
+    protected bool isAudioOnly = true;
     protected bool isFullScreen = false;
     protected bool isSampling = false;
     protected bool IsMute = false;

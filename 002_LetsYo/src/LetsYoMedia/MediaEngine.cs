@@ -67,7 +67,7 @@ namespace LetsYoMedia
 		public int SeekUnit 
 		{ 
 			get{ return (int) (seekUnit/10000000);}
-			set{ seekUnit = value*10000000;}
+			set{ seekUnit = value*10000000L;}
 		}
 		#endregion
 
@@ -85,7 +85,7 @@ namespace LetsYoMedia
 
 		#region Status
 		private string filename = string.Empty;
-		protected bool isAudioOnly = false;
+		protected bool isAudioOnly = true;
 		protected bool isFullScreen = false;
 		protected bool isSampling = false;
 		protected bool IsMute = false;
@@ -397,9 +397,9 @@ namespace LetsYoMedia
 			// The inverse of getVolume: 0.8 gives (1 - 0.8) * -10000 = -2000, 1 gives 0 and 0
 			// gives -10000.
 			int newVolume = ((int)((1 - vol)* (getMinVolume()+getMaxVolume())));
-			// Setting any level always clears the mute flag.
+			// Setting any level always clears the mute flag, and unmutes even at the current level.
+			if(newVolume == currentVolume && !IsMute)return;
 			IsMute = false;
-			if(newVolume == currentVolume)return;
 			currentVolume = newVolume;
 			RaiseVolumeChanged(currentFileName);
 			if(graphBuilder == null || basicAudio == null)return;
@@ -725,6 +725,7 @@ namespace LetsYoMedia
 			catch (Exception ex)
 			{
 				Console.WriteLine("Exception in PlayFile for " + filename + " Msg " + ex.Message + "\nClosing Clip");				
+				CloseClip();
 				return false;
 			}
 		}
@@ -748,6 +749,7 @@ namespace LetsYoMedia
 			catch(Exception ex)
 			{
 				Console.WriteLine("Graph Building Failed " + ex.Message);
+				CloseInterfaces();
 				RaiseFailedToPlay(filename);
 				if(playlist.AutoAdvance())
 					PlayNext();
@@ -795,7 +797,7 @@ namespace LetsYoMedia
 			// it. Disposed in CloseInterfaces.
 			rot = new DsROTEntry(graphBuilder);
 			hr = mediaControl.Run();
-			// A failure here throws; PlayFile catches it and returns false.
+			// A failure here throws; PlayFile catches it, closes the clip and returns false.
 			DsError.ThrowExceptionForHR(hr);
 			currentState = PlayState.Running;
 			return true;
@@ -814,6 +816,7 @@ namespace LetsYoMedia
 			catch(Exception ex)
 			{
 				Console.WriteLine("Graph Building Failed " + ex);
+				CloseInterfaces();
 				if(evt != null)evt(this, new MediaEventArgs(MediaEvent.Failed,filename));
 				if(playlist.AutoAdvance())
 					PlayNext();
@@ -1123,9 +1126,9 @@ namespace LetsYoMedia
 				}
 
 			currentState = PlayState.Stopped;
+			CloseInterfaces();
 			//reset default values
 			isAudioOnly = true; isSampling = false;
-			CloseInterfaces();
 			filename =  string.Empty;
 			currentFileName = string.Empty;
 			// Init, not Stopped, is the resting state after a close. Stop and CleanUp treat it as
@@ -1486,8 +1489,9 @@ namespace LetsYoMedia
 		public bool canSeekForward()
 		{
 			OABool res;
-			// Needs a loaded graph, since mediaPosition is null otherwise. Anything but
-			// OABool.False counts as seekable.
+			// Without a loaded graph nothing can be sought. Anything but OABool.False counts as
+			// seekable.
+			if(mediaPosition == null) return false;
 			mediaPosition.CanSeekForward(out res);
 			if(res.Equals(OABool.False))return false;
 			return true;
@@ -1495,6 +1499,7 @@ namespace LetsYoMedia
 		public bool canSeekBackward()
 		{
 			OABool res;
+			if(mediaPosition == null) return false;
 			mediaPosition.CanSeekBackward(out res);
 			if(res.Equals(OABool.False))return false;
 			return true;
