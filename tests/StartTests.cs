@@ -23,9 +23,13 @@ public class StartTests
 		string dir = TestPlayer.CopyOfOutput(), cwd = Directory.GetCurrentDirectory();
 		File.WriteAllText(Path.Combine(dir, "Themes/default/ThemeSettings.ini"), "// test theme\nMessageBackColor = Red\n" +
 			"SeekSelectColor = 1, 2, 3\nlistFont = Arial, 12, bold italic\nMessageShowShadow = yes\nno equals sign\ninfoShowShadow = true\n");
+		// A default in Settings.ini that the saved file overrides.
+		File.AppendAllText(Path.Combine(dir, "Data/Settings.ini"), "Volume = 50\n");
+		File.WriteAllText(Path.Combine(dir, "Data/SavedSettings.ini"), "Volume = 30\nPlaylistShuffle = true\n");
 		Color back = LetsYoConfig.MessageBackColor, seek = LetsYoConfig.SeekSelectColor;
 		Font font = LetsYoConfig.listFont;
 		int startUp = LetsYoConfig.StartUpIndex;
+		float volume = LetsYoConfig.Volume;
 		try
 		{
 			TestPlayer.ClearConfigTables();
@@ -39,7 +43,10 @@ public class StartTests
 			Assert.Equal(12f, LetsYoConfig.listFont.Size);
 			Assert.Equal(FontStyle.Bold | FontStyle.Italic, LetsYoConfig.listFont.Style);
 			Assert.True(LetsYoConfig.MessageShowShadow);
-			Assert.False(LetsYoConfig.infoShowShadow);	// after the line with no '=', so never read
+			Assert.True(LetsYoConfig.infoShowShadow);	// read after the line with no '='
+			Assert.True(LetsYoConfig.titleShowShadow);	// not in the theme: keeps its default
+			Assert.Equal(0.3f, LetsYoConfig.Volume);
+			Assert.True(LetsYoConfig.PlaylistShuffle);
 		}
 		finally
 		{
@@ -50,6 +57,8 @@ public class StartTests
 			LetsYoConfig.SeekSelectColor = seek;
 			LetsYoConfig.listFont = font;
 			LetsYoConfig.StartUpIndex = startUp;
+			LetsYoConfig.Volume = volume;
+			LetsYoConfig.PlaylistShuffle = false;
 			LetsYoConfig.MessageShowShadow = false;
 			LetsYoConfig.titleShowShadow = LetsYoConfig.infoShowShadow = true;
 		}

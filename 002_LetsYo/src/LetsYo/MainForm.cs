@@ -360,7 +360,8 @@ namespace LetsYo {
 		/// Shuts down in this order: the library updater is stopped and joined, then the playlist
 		/// loader is aborted so it adds nothing while the playlist is saved. Next come the saved
 		/// files and the resume position, which still need live engine state. After that the engine
-		/// and the forms are released. The method always returns false.
+		/// and the forms are released. The method returns true once done, so a close that called it
+		/// goes on.
 		/// </summary>
 		protected bool cleanUp()
 		{
@@ -401,10 +402,10 @@ namespace LetsYo {
 				debugWin.Dispose();
 
 				Console.WriteLine("CleanUp Complete");
-				// Mono's Application.Exit raises Closing too (.NET's does not), which would run cleanUp again.
+				// Application.Exit raises Closing again, which would run cleanUp a second time.
 				Closing	-= new CancelEventHandler(cancelHandler);
 				Application.Exit();
-				return false;
+				return true;
 		}
 
 		/// <summary>
@@ -758,8 +759,7 @@ namespace LetsYo {
 			}
 		}
 		/// <summary>
-		/// cleanUp always returns false, so the close is cancelled here and the process ends
-		/// through its Application.Exit call.
+		/// Cleans up before the window closes; the close goes on when cleanUp returns true.
 		/// </summary>
 		private void cancelHandler(Object Sender, CancelEventArgs cev)
 		{	if (!cleanUp()) cev.Cancel = true;	}
@@ -970,7 +970,8 @@ namespace LetsYo {
 		/// </summary>
 		protected override void WndProc (ref Message m) {
 			if (m.Msg == WM_SYSCOMMAND) {
-				if ( (m.WParam.ToInt32() == SC_SCREENSAVE) ||  (m.WParam.ToInt32() == SC_MONITORPOWER) ) {
+				// The low four bits of wParam are the system's own, so they are masked off.
+				if ( ((m.WParam.ToInt32() & 0xFFF0) == SC_SCREENSAVE) ||  ((m.WParam.ToInt32() & 0xFFF0) == SC_MONITORPOWER) ) {
 					m.Result = System.IntPtr.Zero;
 					return;
 				}

@@ -40,9 +40,8 @@ namespace LetsYo
         public static void loadDefaults()
         {            
             loadKeyValPair(progTable, DataPath + "\\Settings.ini");
-            // Both files feed one table. A key already added from Settings.ini makes Hashtable.Add
-            // throw here, which ends reading SavedSettings.ini at that line and keeps the first
-            // value.
+            // Both files feed one table, so a key in SavedSettings.ini replaces the value read
+            // from Settings.ini.
             loadKeyValPair(progTable, DataPath + "\\SavedSettings.ini");
             loadProgSettings();
             // With no "theme" key, ThemeDir is empty and only the file name is left after it.
@@ -223,7 +222,7 @@ namespace LetsYo
 
         /// <summary>
         /// Blank or null names and names without a dot return false. The extension runs from the
-        /// last dot, e.g. "A.Song.MP3" gives ".mp3", and that is looked up in the list.
+        /// last dot, e.g. "A.Song.MP3" gives ".mp3", and that must match a whole entry of the list.
         /// </summary>
         private static bool FileInList(string fname, string extList)
         {
@@ -234,7 +233,7 @@ namespace LetsYo
             if (lastIndex == -1)
                 return false;
             string ext = fname.Substring(lastIndex);
-            if (extList.Contains(ext))
+            if (("," + extList.Replace(" ", "") + ",").Contains("," + ext + ","))
                 return true;
             return false;
         }
@@ -298,11 +297,11 @@ namespace LetsYo
                         // The whole line is lower-cased, so values such as theme, font and colour
                         // names are lower-case too.
                         line = line.ToLower();
-                        // A non-blank line without '=' gives two null entries. Trim then throws,
-                        // and the catch below ends reading at that line; keys read before it stay.
+                        // A non-blank line without '=' gives two null entries and is skipped. A key
+                        // read again replaces the earlier value.
                         entries = seperateKeyVal(line);
-                        if (entries != null && entries.Length > 1)
-                            htable.Add(entries[0].Trim(), entries[1].Trim());
+                        if (entries != null && entries.Length > 1 && entries[0] != null)
+                            htable[entries[0].Trim()] = entries[1].Trim();
                     }
                 }
                 catch (Exception exc)
@@ -365,7 +364,8 @@ namespace LetsYo
         }
         /// <summary>
         /// One part is taken as a colour name and three or more as r,g,b with extras ignored, e.g.
-        /// "4,60,55". Two parts, a non-number or a component FromArgb rejects leave Black.
+        /// "4,60,55". Two parts leave Black; a non-number or a component FromArgb rejects shows a
+        /// warning and leaves Black.
         /// </summary>
         private static Color getColorForStr(string strColor)
         {
@@ -391,6 +391,8 @@ namespace LetsYo
                     }
                     catch (Exception )
                     {
+                        // Passed on, so the warning below names the colour.
+                        throw;
                     }
                 }
             }
@@ -545,12 +547,11 @@ namespace LetsYo
             setBoolValFor(ref infoShowShadow, themetable["infoShowShadow".ToLower()]);
         }
         /// <summary>
-        /// Starts at false, so a missing key or an unrecognised word gives false even where the
-        /// field default is true (e.g. PlaylistLooping, ShowImages).
+        /// A missing key or an unrecognised word keeps the current value, so a field default of
+        /// true (e.g. PlaylistLooping, ShowImages) stays true.
         /// </summary>
         private static void setBoolValFor(ref bool val, object obj)
         {
-            val = false;
             if (obj != null)
             {
                 string strval = obj.ToString().Trim().ToLower();
