@@ -173,6 +173,15 @@ public class BrowserPlaylistTests
 				Assert.True(p.Engine.Playing);
 				Assert.Equal(4, pl.getPlayID());
 				Assert.Equal(Path.Combine(music, second), p.Engine.getCurrentFile());
+
+				// Adding row 0 adds the listed folder itself; the listing's rows still open.
+				list.SelectedIndex = 0;
+				TestPlayer.Button(fb.disp, "Add To Playlist").PerformClick();
+				TestPlayer.Get<Thread>(TestPlayer.Get<object>(fb, "listAdder"), "th").Join();
+				Assert.Equal(9, pl.Count());
+				Select(list, "Sub\\");
+				Press(p, Keys.Return);
+				Assert.Equal(music + "/Sub/", list.Items[0]);
 			}
 			finally
 			{
@@ -214,6 +223,11 @@ public class BrowserPlaylistTests
 			Assert.Equal(new string[] { "Alpha - Ann, Bob", "c" }, Items(list));
 			Assert.Equal(Path.Combine(music, "Sub", "c.wav"), pl.getFileNameForID(1));
 			Assert.Equal(Path.Combine(music, "b.wav"), p.Engine.getCurrentFile());
+			// Removing the selected last entry selects the new last one.
+			Assert.Equal(1, list.SelectedIndex);
+			Press(p, Keys.Left, Keys.Return);
+			Assert.Equal("Alpha - Ann, Bob", list.SelectedItem);
+			Assert.Equal(1, pl.Count());
 
 			Press(p, Keys.Left, Keys.Up, Keys.Up);
 			Assert.True(TestPlayer.Button(pp.disp, "Clear").Focused);
@@ -229,6 +243,34 @@ public class BrowserPlaylistTests
 			TestPlayer.Pump(() => false, 300);
 			Assert.Equal(new string[] { "Alpha - Ann, Bob" }, Items(list));
 			Assert.True(playlistBtn.Focused);
+		}
+	}
+
+	[Fact]
+	public void PlaylistClearedAfterScrollingSelectsNewEntriesByClick()
+	{
+		string music = Music();
+		using (TestPlayer p = new TestPlayer())
+		{
+			LetsYoMedia.Playlist pl = p.Engine.getPlaylist();
+			for (int i = 0; i < 40; i++)
+				pl.Add(Path.Combine(music, "b.wav"));
+			p.KeyUp(Keys.Control | Keys.L);
+			PlayListPanel pp = TestPlayer.Get<PlayListPanel>(p.Form, "playListPanel");
+			YoList list = TestPlayer.Get<YoList>(pp, "list");
+			// Up on the first entry wraps to the last, scrolling the list down.
+			list.SelectedIndex = 0;
+			Press(p, Keys.Up);
+			Assert.Equal(39, list.SelectedIndex);
+
+			TestPlayer.Button(pp.disp, "Clear").PerformClick();
+			pl.Add(Path.Combine(music, "a.wav"));
+			pl.Add(Path.Combine(music, "b.wav"));
+			// A click on the top row selects the first new entry, and Enter plays it.
+			TestPlayer.Call(list, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+			Assert.Equal(0, list.SelectedIndex);
+			Press(p, Keys.Return);
+			Assert.Equal(Path.Combine(music, "a.wav"), p.Engine.getCurrentFile());
 		}
 	}
 }

@@ -562,7 +562,8 @@ namespace LetsYo
 					return;
 				}
 				
-				// Drive roots are never added to the playlist; only parentDir moves to the drive.
+				// Drive roots are never added to the playlist; only parentDir moves to the drive, and
+				// the info line says so.
 				if (isRoot(file))
 				{
 					DriveInfo dinfo = new DriveInfo(file);
@@ -573,6 +574,7 @@ namespace LetsYo
 					}
 					else
 						parentDir = file;
+					disp.setInfo("Cannot Add " + file + " to Playlist", InfoType.INFO);
 					return;
 				}
 				
@@ -593,9 +595,9 @@ namespace LetsYo
 				}
 				if (Directory.Exists(info.FullName) || info.Attributes == FileAttributes.Directory)
 				{
-					// parentDir stays at the folder that holds the added directory, so the listing
-					// context is unchanged.
-					parentDir = info.Parent.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+					// parentDir stays at the listed folder: the one holding the added directory, or
+					// the directory itself when row 0 adds the current folder.
+					parentDir = (list.SelectedIndex == 0 ? info : info.Parent).FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 					mainForm.setInfo("Adding " + info.Name, InfoType.INFO);
 			
 					// Directories are added on a background thread, and andPlay has no effect for
@@ -930,12 +932,16 @@ namespace LetsYo
 				string[] dirLst = Directory.GetDirectories(path);
 				if (dirLst != null)
 				{
+					// Counts the folders fillList leaves out before the match.
+					int skipped = 0;
 					for (int i = 0; i < dirLst.Length; i++)
 					{
+						if (Path.GetFileName(dirLst[i]).ToLower().Equals("system volume information"))
+							skipped++;
 						// Entries are matched with and without a trailing separator, because the
 						// remembered text can come in either form.
 						if ( (dirLst[i].ToString() + Path.DirectorySeparatorChar).Equals(selectedParent) || dirLst[i].ToString().Equals(selectedParent))
-							return i+1;
+							return i+1-skipped;
 					}
 				}
 			}

@@ -28,7 +28,7 @@ namespace LetsYo
 		private YoButton addToPlaylist = new YoButton("Add To Playlist","Add Item To Playlist");
 		private YoButton addAndPlay = new YoButton("Add And Play","Add Item To Playlist & Play");
 		private YoButton recurseBtn = new YoButton("Recurse ON","Turn Add SubDirectories ON/OFF",LetsYoConfig.ToggleOnColor);
-		private bool recurse = true;
+		private bool recurse = LetsYoConfig.Recurse;
 		private string selectedParent;
 		private bool selectParent = false;
 
@@ -57,7 +57,7 @@ namespace LetsYo
 			// set up options
 			this.back.Selection += new EventHandler(this.backHandler);
 			this.sampleBtn.Selection += new EventHandler(this.sampleHandler);
-			// The button shows the stored LetsYoConfig.Recurse value at start-up.
+			// The button shows the stored LetsYoConfig.Recurse value at start-up, as the flag does.
 			if(LetsYoConfig.Recurse)
 			{
 				recurseBtn.Text = "Recurse ON";
@@ -209,6 +209,7 @@ namespace LetsYo
 							return;
 					}
 				parentDir = fname;
+				disp.setInfo("Cannot Add "+fname+" to Playlist",0);
 			}
 			else
 			{
@@ -231,8 +232,9 @@ namespace LetsYo
 						|| itemInfo.Attributes == FileAttributes.Directory)
 				{
 					// A folder is added on the background adder, recursing per the toggle.
-					// parentDir becomes the folder's parent plus a backslash.
-					parentDir = itemInfo.Parent.FullName+"\\";
+					// parentDir stays at the listed folder plus a backslash: the added folder's
+					// parent, or the folder itself when index 0 adds the current folder.
+					parentDir = (list.SelectedIndex == 0 ? itemInfo : itemInfo.Parent).FullName+"\\";
 					disp.setInfo("Adding "+itemInfo.Name,0);
 					doAddDirToPlaylist(itemInfo.FullName,recurse);
 				}
@@ -369,11 +371,17 @@ namespace LetsYo
 				// get dirs
 				{
 					string[] dirs = Directory.GetDirectories(path);
+					// fillList leaves out "System Volume Information", so it is not counted.
+					int skipped = 0;
 					if(dirs != null)
 					 for(int i=0;i<dirs.Length;i++)
+					 {
+					  if(Path.GetFileName(dirs[i]).ToLower().Equals("system volume information"))
+						skipped++;
 					  if((dirs[i].ToString()+"\\").Equals(selectedParent) ||
 							  (dirs[i].ToString()).Equals(selectedParent))
-						return i+1;
+						return i+1-skipped;
+					 }
 				}
 
 			}catch(Exception ex)

@@ -185,6 +185,7 @@ namespace LetsYoControls
 			}
 			set {
 				_ItemSelectStartColor = value;
+				SelectBackImage = null;
 				this.Invalidate();
 			}
 		}
@@ -196,6 +197,7 @@ namespace LetsYoControls
 			}
 			set {
 				_ItemSelectEndColor = value;
+				SelectBackImage = null;
 				this.Invalidate();
 			}
 		}
@@ -207,6 +209,7 @@ namespace LetsYoControls
 			}
 			set {
 				_ItemDeSelectStartColor = value;
+				DeSelectBackImage = null;
 				this.Invalidate();
 			}
 		}
@@ -218,6 +221,7 @@ namespace LetsYoControls
 			}
 			set {
 				_ItemDeSelectEndColor = value;
+				DeSelectBackImage = null;
 				this.Invalidate();
 			}
 		}
@@ -229,6 +233,8 @@ namespace LetsYoControls
 			}
 			set {
 				_ItemGradientMode = value;
+				SelectBackImage = DeSelectBackImage = null;
+				this.Invalidate();
 			}
 		}
 		#endregion
@@ -292,6 +298,7 @@ namespace LetsYoControls
             Graphics g = Graphics.FromImage(bmp);
             g.SmoothingMode = SmoothingMode.AntiAlias;
             DrawItemBackground(g, rect, StartColor, EndColor, this.ItemGradientMode);
+            g.Dispose();
             return bmp;
         }
 
@@ -299,7 +306,8 @@ namespace LetsYoControls
         Bitmap DeSelectBackImage = null;
         //Draw the Selected Item
         private void DrawSelectedItem(Graphics g, Rectangle rect) {
-            // Built on first draw and then reused for every row in that state.
+            // Built on first draw and then reused for every row in that state, until a color or the
+            // gradient mode changes and its setter drops it.
             if (SelectBackImage == null)
                 SelectBackImage = createBackImage(this.ItemSelectStartColor, this.ItemSelectEndColor);
             // DrawImage stretches the cached bitmap to the row bounds.
@@ -355,6 +363,7 @@ namespace LetsYoControls
 				if(e.Index >= 0)
 					g.DrawString(this.Items[e.Index].ToString(), this.Font, writeBrush, (RectangleF)rect, format);
 			}
+			format.Dispose();
 		}
 
 		private void DefaultDrawItemHandler1(DrawItemEventArgs e)
@@ -1049,6 +1058,9 @@ namespace LetsYoControls
 			public void Clear()
 			{
 				Items.Clear();
+				// The window goes back to the top; the WinStart setter refuses every value while
+				// the list is empty.
+				list._WinStart = 0;
 				// Runs after the items are gone: with Count 0 the bound check lets -1 through, and
 				// SelectedIndexChanged fires only if something was selected.
 				list.SelectedIndex = -1;
@@ -1063,8 +1075,11 @@ namespace LetsYoControls
 			/// <param name="index">The Index of the Item to be Removed.</param>
 			public void RemoveAt(int index)
 			{
-				// SelectedIndex and WinStart are left as they are and no event is raised.
 				Items.RemoveAt(index);
+				// A selection past the new end moves to the last item (-1 once empty); the setter
+				// scrolls the window to it.
+				if (list.SelectedIndex >= Items.Count)
+					list.SelectedIndex = Items.Count - 1;
 				list.Invalidate();
 			}
 
