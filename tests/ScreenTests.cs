@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -79,6 +80,24 @@ public class ScreenTests
 				Assert.False(back.Controls.Contains(disp));
 				Assert.NotNull(BrowserPlaylistTests.Focused(p.Form));
 			}
+		}
+	}
+
+	[Fact]
+	public void ControlButtonsSqueezedToNoWidthOrHeightLeaveThePlayerRunning()
+	{
+		using (TestPlayer p = new TestPlayer())
+		{
+			MediaControlButtonBag bag = TestPlayer.Get<MediaControlButtonBag>(p.Form, "controlBtnPanel");
+			MediaYoButton stop = TestPlayer.Get<MediaYoButton>(bag, "stopBtn");
+			// Six buttons share the width, so 5 pixels leave each button none.
+			bag.Size = new Size(5, 40);
+			Assert.Equal(0, stop.Width);
+			bag.Size = new Size(300, 0);
+			Assert.Equal(0, stop.Height);
+			bag.Size = new Size(300, 40);
+			Assert.Equal(new Size(50, 40), stop.Size);
+			Assert.True(p.Form.Visible);
 		}
 	}
 }

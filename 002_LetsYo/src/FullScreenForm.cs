@@ -147,8 +147,9 @@ public class FullScreenForm:System.Windows.Forms.Form
 		msg = str;
 		// The label width follows the measured text, rounded up so a fractional width does not
 		// clip the last character.
-		SizeF size = this.statusLabel.CreateGraphics().MeasureString(str,
-                                                        this.statusLabel.Font);
+		SizeF size;
+		using(Graphics g = this.statusLabel.CreateGraphics())
+			size = g.MeasureString(str, this.statusLabel.Font);
 		this.statusLabel.Width = (int)Math.Ceiling(size.Width);
 		
 		this.statusLabel.Text = str;

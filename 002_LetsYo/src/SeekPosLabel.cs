@@ -106,8 +106,9 @@ public class SeekPosLabel : TimeOutYoLabel
         if (mev.Button == MouseButtons.Left)
         {
             long dur = engine.getDurationInSeconds();
-            // Maps the pixel to seconds, e.g. X 150 of Width 300 on a 240 s track -> 120.
-            long posCol = (dur * mev.X) / this.Width;
+            // Maps the pixel to seconds, e.g. X 150 of Width 300 on a 240 s track -> 120. A drag
+            // past either edge is held to the start or the end.
+            long posCol = (dur * Math.Max(0, Math.Min(mev.X, this.Width))) / this.Width;
 
             engine.seekToSecs(posCol);
         }

@@ -116,7 +116,14 @@ namespace LetsYo
             {
                 ShowMessage(MediaEngineHelper.getPlayingString(engine, mev.fileName));
                 if (Visible)
+                {
+                    // While full screen keeps the pointer away, the place saved on entering stays
+                    // the one to restore; the pointer is only moved away again.
+                    Point pos = savedCursorPos;
                     HideCursor();
+                    if (CursorHidden())
+                        savedCursorPos = pos;
+                }
             }
 
         }
@@ -214,7 +221,9 @@ namespace LetsYo
                 return;
             }
 
-            SizeF sz = statusLabel.CreateGraphics().MeasureString(str, statusLabel.Font);
+            SizeF sz;
+            using (Graphics g = statusLabel.CreateGraphics())
+                sz = g.MeasureString(str, statusLabel.Font);
             
             // Width is the measured text rounded up, e.g. 123.2 becomes 124. Height stays at
             // LetsYoConfig.MessageSize.

@@ -356,6 +356,8 @@ namespace LetsYo
             Pen arrowPen = new Pen(btnBrush, Width / 8) { EndCap = LineCap.ArrowAnchor };
             Pen bigArrowPen = new Pen(btnBrush, Width / 4) { EndCap = LineCap.ArrowAnchor };
             Pen smallArrowPen = new Pen(btnBrush, Width / 20) { EndCap = LineCap.ArrowAnchor };
+            Pen thinPen = new Pen(btnBrush, Width / 20);
+            Pen linePen = new Pen(btnBrush, lineRatio);
             Font font = new Font("Arial", lineRatio * 4, FontStyle.Bold);
 
             switch (type)
@@ -391,7 +393,7 @@ namespace LetsYo
                     break;
 
                 case ButtonType.Stop:
-                    g.FillRectangle(btnBrush, new Rectangle((Width / 4) + Width / 20, (Height / 4) + Height / 20, (Width / 2) - (Width / 10), (Height / 2) - (Width / 10)));
+                    g.FillRectangle(btnBrush, new Rectangle((Width / 4) + Width / 20, (Height / 4) + Height / 20, (Width / 2) - (Width / 10), (Height / 2) - (Height / 10)));
                     break;
 
                 case ButtonType.Forward:
@@ -421,35 +423,35 @@ namespace LetsYo
                 case ButtonType.Speaker:
                     // The whole speaker outline is moved left by Width/penRatio. NoSpeaker repeats
                     // the same points so the two symbols line up.
-                    g.DrawPolygon(new Pen(btnBrush, Width / 20), new[] { new Point((Width / 2) - (Width / 6) - Width / penRatio, Height / 4 + Height / 10), new Point(Width / 2 - Width / penRatio, Height / 4 + Height / 10), new Point((Width / 2) + Width / 5 - Width / penRatio, Height / 4), new Point((Width / 2) + Width / 5 - Width / penRatio, 3 * Height / 4), new Point((Width / 2) - Width / penRatio, 3 * Height / 4 - Height / 10), new Point((Width / 2) - (Width / 6) - Width / penRatio, 3 * Height / 4 - Height / 10) });
-                    g.DrawLine(new Pen(btnBrush, Width / 20), (Width / 2) - Width / penRatio, Height / 4 + Height / 10 + Width / 40, Width / 2 - Width / penRatio, Height - (Height / 4 + Height / 10 + Width / 40));
+                    g.DrawPolygon(thinPen, new[] { new Point((Width / 2) - (Width / 6) - Width / penRatio, Height / 4 + Height / 10), new Point(Width / 2 - Width / penRatio, Height / 4 + Height / 10), new Point((Width / 2) + Width / 5 - Width / penRatio, Height / 4), new Point((Width / 2) + Width / 5 - Width / penRatio, 3 * Height / 4), new Point((Width / 2) - Width / penRatio, 3 * Height / 4 - Height / 10), new Point((Width / 2) - (Width / 6) - Width / penRatio, 3 * Height / 4 - Height / 10) });
+                    g.DrawLine(thinPen, (Width / 2) - Width / penRatio, Height / 4 + Height / 10 + Width / 40, Width / 2 - Width / penRatio, Height - (Height / 4 + Height / 10 + Width / 40));
                     break;
 
                 case ButtonType.NoSpeaker:
-                    g.DrawPolygon(new Pen(btnBrush, Width / 20), new[] { new Point(Width / 2 - Width / 6 - Width / penRatio, Height / 4 + Height / 10), new Point(Width / 2 - Width / penRatio, Height / 4 + Height / 10), new Point(Width / 2 + Width / 5 - Width / penRatio, Height / 4), new Point(Width / 2 + Width / 5 - Width / penRatio, 3 * Height / 4), new Point(Width / 2 - Width / penRatio, 3 * Height / 4 - Height / 10), new Point(Width / 2 - Width / 6 - Width / penRatio, 3 * Height / 4 - Height / 10) });
-                    g.DrawLine(new Pen(btnBrush, Width / 20), (Width / 2) - Width / penRatio, Height / 4 + Height / 10 + Width / 40, (Width / 2) - Width / penRatio, Height - (Height / 4 + Height / 10 + Width / 40));
-                    g.DrawLine(new Pen(btnBrush, Width / 20), (int)(Width / 2 - Width / 3.5 - Width / penRatio), (3 * Height / 4) - Height / 10, (Width / 2 + Width / 3 - Width / penRatio), Height / 4 + Height / 12 + Width / 40);
+                    g.DrawPolygon(thinPen, new[] { new Point(Width / 2 - Width / 6 - Width / penRatio, Height / 4 + Height / 10), new Point(Width / 2 - Width / penRatio, Height / 4 + Height / 10), new Point(Width / 2 + Width / 5 - Width / penRatio, Height / 4), new Point(Width / 2 + Width / 5 - Width / penRatio, 3 * Height / 4), new Point(Width / 2 - Width / penRatio, 3 * Height / 4 - Height / 10), new Point(Width / 2 - Width / 6 - Width / penRatio, 3 * Height / 4 - Height / 10) });
+                    g.DrawLine(thinPen, (Width / 2) - Width / penRatio, Height / 4 + Height / 10 + Width / 40, (Width / 2) - Width / penRatio, Height - (Height / 4 + Height / 10 + Width / 40));
+                    g.DrawLine(thinPen, (int)(Width / 2 - Width / 3.5 - Width / penRatio), (3 * Height / 4) - Height / 10, (Width / 2 + Width / 3 - Width / penRatio), Height / 4 + Height / 12 + Width / 40);
                     break;
 
                 case ButtonType.Repeat:
-                    g.DrawLine(new Pen(btnBrush, lineRatio), new Point(Width / 4, Height / 3), new Point((int)(Width - Width / 2.4), Height / 3));
+                    g.DrawLine(linePen, new Point(Width / 4, Height / 3), new Point((int)(Width - Width / 2.4), Height / 3));
                     // A half arc from 270 to 90 degrees joins the upper line to the lower line on
                     // the right side.
-                    g.DrawArc(new Pen(btnBrush, lineRatio), (int)(Width - Width * 0.6), Height / 3, Width / 3, Height / 3, 270, 180);
-                    g.DrawLine(new Pen(btnBrush, lineRatio), new Point((int)(Width - Width / 2.4), Height - Height / 3), new Point((int)(Width / 3.2), Height - Height / 3));
+                    g.DrawArc(linePen, (int)(Width - Width * 0.6), Height / 3, Width / 3, Height / 3, 270, 180);
+                    g.DrawLine(linePen, new Point((int)(Width - Width / 2.4), Height - Height / 3), new Point((int)(Width / 3.2), Height - Height / 3));
                     // This short segment ends at Width/4, so the arrow cap on the lower line
                     // points left.
                     g.DrawLine(arrowPen, new Point((int)(Width / 3.2), Height - Height / 3), new Point(Width / 4, Height - Height / 3));
                     break;
 
                 case ButtonType.RepeatAll:
-                    g.DrawLine(new Pen(btnBrush, lineRatio), new Point((int)(Width / 2.4), Height / 3), new Point((int)(Width - Width / 2.4), Height / 3));
-                    g.DrawArc(new Pen(btnBrush, lineRatio), (int)(Width - Width * 0.6), Height / 3, Width / 3, Height / 3, 270, 180);
-                    g.DrawLine(new Pen(btnBrush, lineRatio), new Point((int)(Width - Width / 2.4), Height - Height / 3), new Point((int)(Width / 2.4), Height - Height / 3));
+                    g.DrawLine(linePen, new Point((int)(Width / 2.4), Height / 3), new Point((int)(Width - Width / 2.4), Height / 3));
+                    g.DrawArc(linePen, (int)(Width - Width * 0.6), Height / 3, Width / 3, Height / 3, 270, 180);
+                    g.DrawLine(linePen, new Point((int)(Width - Width / 2.4), Height - Height / 3), new Point((int)(Width / 2.4), Height - Height / 3));
                     g.DrawLine(arrowPen, new Point((int)(Width / 2.4), Height - Height / 3), new Point(Width / 3, Height - Height / 3));
                     // The left half arc, from 90 to 270 degrees, closes the loop that
                     // distinguishes RepeatAll from Repeat.
-                    g.DrawArc(new Pen(btnBrush, lineRatio), Width / 4, Height / 3, Width / 3, Height / 3, 90, 180);
+                    g.DrawArc(linePen, Width / 4, Height / 3, Width / 3, Height / 3, 90, 180);
                     break;
 
                 case ButtonType.Shuffle:
@@ -464,6 +466,12 @@ namespace LetsYo
                     g.DrawArc(arrowPen, Width / 2 / 2, Height / 6, Width - Width / 2, (int) (Height / 2.2), 170, 210);
                     break;
             }
+            arrowPen.Dispose();
+            bigArrowPen.Dispose();
+            smallArrowPen.Dispose();
+            thinPen.Dispose();
+            linePen.Dispose();
+            font.Dispose();
         }
 
         protected override void OnPaint(PaintEventArgs pev)
@@ -516,8 +524,13 @@ namespace LetsYo
             if (width == 0) width = Font.Height;
 
             foreImage = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-            Graphics g = Graphics.FromImage(foreImage);
-            drawOn(g);
+            using (Graphics g = Graphics.FromImage(foreImage))
+            {
+                // The gradient brush throws for an empty control, so nothing is drawn on the
+                // image until the control has a width and a height.
+                if (Width > 0 && Height > 0)
+                    drawOn(g);
+            }
             if (invalidate) Invalidate();
         }
 

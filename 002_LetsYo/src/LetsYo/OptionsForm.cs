@@ -59,6 +59,7 @@ namespace LetsYo{
     
       Bitmap b = new Bitmap(Width, Height);
       Graphics g = Graphics.FromImage(b);
+      g.Dispose();
       this.BackgroundImage = b;
       // The list is no tab stop, so the form's activation gives it no focus; its keys need it.
       list.Focus();

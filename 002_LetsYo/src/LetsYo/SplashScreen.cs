@@ -30,6 +30,7 @@ namespace LetsYo
 				// image show through.
 				BackColor =TransparencyKey = Color.White;
 				Bitmap tmpg = new Bitmap(im);
+				im.Dispose();
 				BackgroundImage = splashImage = tmpg;
 			}
 			finally

@@ -94,8 +94,9 @@ namespace LetsYoControls {
             // The dialog only grows to fit the text plus the label's radius on both sides and
             // never shrinks below its starting width. The width is measured with the label font as
             // it is now, so setLabelUI must run before PopUp.
-            int sw =
-                (int)(CreateGraphics().MeasureString(msg, msgLabel.Font).Width +
+            int sw;
+            using (Graphics g = CreateGraphics())
+                sw = (int)(g.MeasureString(msg, msgLabel.Font).Width +
                       2*msgLabel.Radius);
             if (sw>Width) Width = sw;
 
@@ -110,8 +111,9 @@ namespace LetsYoControls {
         public DialogResult PopUp(string msg, IWin32Window owner) {
 
             msgLabel.Text = msg;
-            int sw =
-                (int) (this.CreateGraphics().MeasureString(msg, msgLabel.Font).Width +
+            int sw;
+            using (Graphics g = this.CreateGraphics())
+                sw = (int) (g.MeasureString(msg, msgLabel.Font).Width +
                       2*msgLabel.Radius);
 
             if (sw>Width)
@@ -289,7 +291,7 @@ namespace LetsYoControls {
             d.setLabelUI(lbl);
 
             DialogResult r = d.PopUp(msg, owner);
-
+            d.Dispose();
             return r;
 
         } // ShowYesNoDialog

@@ -79,7 +79,8 @@ namespace LetsYoControls
 			Rectangle rect=getClipRect();
 			if(ScrollOnNeed)
 			{
-				if( isScrollable(str,CreateGraphics(),rect))
+				Graphics g = CreateGraphics();
+				if( isScrollable(str,g,rect))
 				{
 					shouldScroll = true;
 					// The markers show where the looping text joins itself.
@@ -88,6 +89,7 @@ namespace LetsYoControls
 					else Caption = str;
 				}
 				else Caption=str;
+				g.Dispose();
 			}
 			else Caption=str;
 			
@@ -123,7 +125,7 @@ namespace LetsYoControls
 		}
 		public bool isScrolling()
 		{
-			return this.timerControl.Enabled;
+			return shouldScroll && this.timerControl.Enabled;
 		}
 		#endregion
 
@@ -234,6 +236,7 @@ namespace LetsYoControls
 			set
 			{
 				shadowColor=value;
+				if(shadowBrush!=null) shadowBrush.Dispose();
 				shadowBrush = new SolidBrush(shadowColor);
 				this.Invalidate();
 			}
@@ -333,10 +336,12 @@ namespace LetsYoControls
 		/// </summary>
 		private void RecreateBackground()
 		{
+			if(backImage!=null) backImage.Dispose();
 			backImage = new Bitmap(this.Width,this.Height,System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 			Graphics g = Graphics.FromImage(backImage);
 			g.SmoothingMode = SmoothingMode.AntiAlias;
 			DrawLabelBackground(g);
+			g.Dispose();
 		}
 
 		protected GraphicsPath GetPath(Rectangle rc , int r)
@@ -431,7 +436,8 @@ namespace LetsYoControls
 			if(backImage==null)
 				RecreateBackground();
 			c.DrawImage(backImage,0,0,this.Width,this.Height);
-			c.Clip = new Region(getClipRect());
+			using(Region clip = new Region(getClipRect()))
+				c.Clip = clip;
 			// Only the size of Bounds matters here. X and Y are replaced with the text position.
 			Rectangle rect = this.Bounds;
 			Point p  =  getWriteLoc(c,rect);

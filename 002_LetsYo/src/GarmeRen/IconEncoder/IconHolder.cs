@@ -55,7 +55,7 @@ namespace GarmeRen.IconEncoder
 
 		public void Save(string filename)
 		{
-			using (BinaryWriter bw = new BinaryWriter(File.OpenWrite(filename)))
+			using (BinaryWriter bw = new BinaryWriter(File.Create(filename)))
 			{
 				this.Save(bw);
 			}
