@@ -42,6 +42,7 @@ public class DBUtils
 		}
 		catch(Exception exp)
 		{
+			db.CloseDatabase();
 			returnValue = -1;
 			Console.WriteLine("Get ID Excp " + exp.Message);
 		}
@@ -68,6 +69,7 @@ public class DBUtils
 		}
 		catch(Exception exp)
 		{
+			db.CloseDatabase();
 			returnValue = -1;
 			Console.WriteLine("GetIDField Excp " + exp.Message);
 			MessageBox.Show("GetIDField Excp: " + query + "\n" + exp.Message);
@@ -97,6 +99,7 @@ public class DBUtils
 		}
 		catch(Exception exp)
 		{
+			db.CloseDatabase();
 			Console.WriteLine("UPDATE TABLE Excp Get Value " + exp.Message);
 			throw exp;
 		}
@@ -111,6 +114,7 @@ public class DBUtils
 			}
 			catch(Exception ex)
 			{
+				db.CloseDatabase();
 				Console.WriteLine("UPDATE TABLE Excp Put Value " + ex.Message);
 				throw ex;
 			}
@@ -121,18 +125,31 @@ public class DBUtils
 	{
 		SQLiteBase db = new SQLiteBase();
 		db.OpenDatabase(fname);
-		db.ExecuteNonQuery(query);
-		db.CloseDatabase();
+		try
+		{
+			db.ExecuteNonQuery(query);
+		}
+		finally
+		{
+			db.CloseDatabase();
+		}
 	}
 	
 	public static ArrayList executeQuery(string fname , string query )
 	{
 		SQLiteBase db = new SQLiteBase(fname);
-		DataTable retVal = db.ExecuteQuery(query);
+		DataTable retVal;
+		try
+		{
+			retVal = db.ExecuteQuery(query);
+		}
+		finally
+		{
+			db.CloseDatabase();
+		}
 		ArrayList retVal2 = new ArrayList(retVal.Rows.Count);
 		for(int i = 0 ; i < retVal2.Capacity ; i ++)	
 			retVal2.Add( (retVal.Rows[i])[0]);		
-		db.CloseDatabase();
 		return retVal2;
 	}
 	
