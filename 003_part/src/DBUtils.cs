@@ -283,7 +283,7 @@ public class DBUtils
 		string path = file.Name;
 		string album = file.Tag.Album;
 		string year = "" + file.Tag.Year;
-		string rating = GetRating(file).ToString();
+		string rating = GetRating(file).ToString(System.Globalization.CultureInfo.InvariantCulture);
 		string lastWriteTime = "Today";
 		lastWriteTime = (new System.IO.FileInfo(path)).LastWriteTime.ToString();	
 		if(album == null || album.Trim().Length == 0) album = "Unknown Album";
