@@ -42,6 +42,7 @@ public class DBUtils
 		}
 		catch(Exception exp)
 		{
+			db.CloseDatabase();
 			returnValue = -1;
 			Console.WriteLine("Get ID Excp " + exp.Message);
 		}
@@ -68,6 +69,7 @@ public class DBUtils
 		}
 		catch(Exception exp)
 		{
+			db.CloseDatabase();
 			returnValue = -1;
 			Console.WriteLine("GetIDField Excp " + exp.Message);
 			MessageBox.Show("GetIDField Excp: " + query + "\n" + exp.Message);
@@ -97,6 +99,7 @@ public class DBUtils
 		}
 		catch(Exception exp)
 		{
+			db.CloseDatabase();
 			Console.WriteLine("UPDATE TABLE Excp Get Value " + exp.Message);
 			throw exp;
 		}
@@ -111,6 +114,7 @@ public class DBUtils
 			}
 			catch(Exception ex)
 			{
+				db.CloseDatabase();
 				Console.WriteLine("UPDATE TABLE Excp Put Value " + ex.Message);
 				throw ex;
 			}
@@ -121,18 +125,31 @@ public class DBUtils
 	{
 		SQLiteBase db = new SQLiteBase();
 		db.OpenDatabase(fname);
-		db.ExecuteNonQuery(query);
-		db.CloseDatabase();
+		try
+		{
+			db.ExecuteNonQuery(query);
+		}
+		finally
+		{
+			db.CloseDatabase();
+		}
 	}
 	
 	public static ArrayList executeQuery(string fname , string query )
 	{
 		SQLiteBase db = new SQLiteBase(fname);
-		DataTable retVal = db.ExecuteQuery(query);
+		DataTable retVal;
+		try
+		{
+			retVal = db.ExecuteQuery(query);
+		}
+		finally
+		{
+			db.CloseDatabase();
+		}
 		ArrayList retVal2 = new ArrayList(retVal.Rows.Count);
 		for(int i = 0 ; i < retVal2.Capacity ; i ++)	
 			retVal2.Add( (retVal.Rows[i])[0]);		
-		db.CloseDatabase();
 		return retVal2;
 	}
 	
@@ -249,16 +266,16 @@ public class DBUtils
 	{
 		
 		if(rating == -1.0 || rating == 0.0) rating = 0.0 ;
-		else  if ( rating >= 24 && rating <= 26 )	rating = 0.5 ;
-		else  if ( rating >= 50 && rating <= 52 )	rating = 1.0 ;
-		else  if ( rating >= 75 && rating <= 78 )	rating = 1.5 ;
-		else  if ( rating >= 100 && rating <= 104 )	rating = 2.0 ;
-		else  if ( rating >= 125 && rating <= 130 )	rating = 2.5 ;
-		else  if ( rating >= 150 && rating <= 155 )	rating = 3.0 ;
-		else  if ( rating >= 175 && rating <= 180 )	rating = 3.5 ;
-		else  if ( rating >= 200 && rating <= 206 )	rating = 4.0 ;
-		else  if ( rating >= 225 && rating <= 230 )	rating = 4.5 ;
-		else  if ( rating >= 250 )	rating = 5.0 ;
+		else  if ( rating <= 26 )	rating = 0.5 ;
+		else  if ( rating <= 52 )	rating = 1.0 ;
+		else  if ( rating <= 78 )	rating = 1.5 ;
+		else  if ( rating <= 104 )	rating = 2.0 ;
+		else  if ( rating <= 130 )	rating = 2.5 ;
+		else  if ( rating <= 155 )	rating = 3.0 ;
+		else  if ( rating <= 180 )	rating = 3.5 ;
+		else  if ( rating <= 206 )	rating = 4.0 ;
+		else  if ( rating <= 230 )	rating = 4.5 ;
+		else	rating = 5.0 ;
 		return rating;
 	}
 	public static int WriteToFile(string dbFileName , File file)
@@ -266,7 +283,7 @@ public class DBUtils
 		string path = file.Name;
 		string album = file.Tag.Album;
 		string year = "" + file.Tag.Year;
-		string rating = GetRating(file).ToString();
+		string rating = GetRating(file).ToString(System.Globalization.CultureInfo.InvariantCulture);
 		string lastWriteTime = "Today";
 		lastWriteTime = (new System.IO.FileInfo(path)).LastWriteTime.ToString();	
 		if(album == null || album.Trim().Length == 0) album = "Unknown Album";
