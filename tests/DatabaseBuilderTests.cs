@@ -56,26 +56,12 @@ public class DatabaseBuilderTests
 		Assert.Equal(4, DBUtils.executeQuery(db, "select Name from Artist").Count);
 	}
 
-	// An mp3 of silent frames (MPEG-1 Layer III, 128 kbit/s, 44.1 kHz) whose popularimeter holds the byte.
-	static void RatedMp3(string path, byte rating)
-	{
-		byte[] frame = new byte[417];
-		frame[0] = 0xFF; frame[1] = 0xFB; frame[2] = 0x90;
-		using (FileStream s = File.Create(path))
-			for (int i = 0; i < 10; i++) s.Write(frame, 0, frame.Length);
-		using (TagLib.File f = TagLib.File.Create(path))
-		{
-			TagLib.Id3v2.PopularimeterFrame.Get((TagLib.Id3v2.Tag)f.GetTag(TagLib.TagTypes.Id3v2, true), "test", true).Rating = rating;
-			f.Save();
-		}
-	}
-
 	[Fact]
 	public void BuildStoresPopularimeterRatingsAsHalfStars()
 	{
 		string music = TestMedia.NewDir();
 		foreach (byte b in new byte[] { 1, 64, 128, 196, 255 })
-			RatedMp3(Path.Combine(music, b + ".mp3"), b);
+			TestMedia.RatedMp3(Path.Combine(music, b + ".mp3"), b);
 
 		string db = InProgramFolder(delegate
 		{

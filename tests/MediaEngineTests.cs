@@ -101,6 +101,11 @@ public class MediaEngineTests
 		Assert.True(me.At(MediaEvent.Playing, good) > me.At(MediaEvent.Failed, bad));
 		Assert.Equal(-1, me.At(MediaEvent.Playing, bad));
 		me.Stop();
+
+		// A playlist of only a file that fails, looping: tried once, not again and again.
+		Engine lone = new Engine(bad);
+		Assert.False(lone.Play());
+		Assert.Single(lone.Log.FindAll(e => e.Type == MediaEvent.Failed));
 	}
 
 	[Fact]

@@ -152,18 +152,7 @@ public class PlaybackControlTests
 	[Fact]
 	public void InfoPanelShowsAnMp3sPopularimeterAsStars()
 	{
-		string mp3 = Path.Combine(TestMedia.NewDir(), "rated.mp3");
-		byte[] frame = new byte[417];   // MPEG-1 layer III, 128 kbit/s, 44.1 kHz, silent
-		frame[0] = 0xFF; frame[1] = 0xFB; frame[2] = 0x90;
-		using (FileStream s = File.Create(mp3))
-			for (int i = 0; i < 80; i++)
-				s.Write(frame, 0, frame.Length);
-		using (TagLib.File f = TagLib.File.Create(mp3))
-		{
-			TagLib.Id3v2.Tag tag = (TagLib.Id3v2.Tag)f.GetTag(TagLib.TagTypes.Id3v2, true);
-			TagLib.Id3v2.PopularimeterFrame.Get(tag, "user", true).Rating = 196;
-			f.Save();
-		}
+		string mp3 = TestMedia.RatedMp3(Path.Combine(TestMedia.NewDir(), "rated.mp3"), 196);
 		MediaEngine engine = Engine(new Panel());
 		InfoSettingPanel info = new InfoSettingPanel(engine);
 		Assert.True(engine.AddAndPlay(mp3));

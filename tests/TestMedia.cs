@@ -46,6 +46,23 @@ public static class TestMedia
 		return path;
 	}
 
+	// An mp3 of about two seconds of silent frames (MPEG-1 layer III, 128 kbit/s, 44.1 kHz)
+	// whose ID3v2 popularimeter holds the rating byte.
+	public static string RatedMp3(string path, byte rating)
+	{
+		byte[] frame = new byte[417];
+		frame[0] = 0xFF; frame[1] = 0xFB; frame[2] = 0x90;
+		using (FileStream s = File.Create(path))
+			for (int i = 0; i < 80; i++)
+				s.Write(frame, 0, frame.Length);
+		using (TagLib.File f = TagLib.File.Create(path))
+		{
+			TagLib.Id3v2.PopularimeterFrame.Get((TagLib.Id3v2.Tag)f.GetTag(TagLib.TagTypes.Id3v2, true), "test", true).Rating = rating;
+			f.Save();
+		}
+		return path;
+	}
+
 	// A one-colour picture, JPEG or PNG by its extension.
 	public static void Picture(string path, Color c)
 	{

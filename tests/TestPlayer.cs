@@ -114,7 +114,7 @@ public class TestPlayer : IDisposable
 	}
 
 	/// <summary>
-	/// Settings.ini and the theme file fill these private tables; a key already there ends a read.
+	/// Settings.ini and the theme file fill these private tables; a key read again replaces the value, so keys from an earlier load are cleared.
 	/// </summary>
 	public static void ClearConfigTables()
 	{

@@ -595,8 +595,8 @@ public class FullScreenForm:System.Windows.Forms.Form
 	{                    //0x0112 == WM_SYSCOMMAND, 'System Command'
 	  if(m.Msg == WM_SYSCOMMAND)
 	  {
-		if((m.WParam.ToInt32() == SC_SCREENSAVE) ||
-			(m.WParam.ToInt32() == SC_MONITORPOWER))
+		if(((m.WParam.ToInt32() & 0xFFF0) == SC_SCREENSAVE) ||
+			((m.WParam.ToInt32() & 0xFFF0) == SC_MONITORPOWER))
 
 	      {
 		return;

@@ -654,9 +654,11 @@ public class MediaEngine
                 notifyHandlers(this, new MediaEventArgs(MediaEvent.Failed, filename));
             }
             // With auto-advance on, a failing file moves straight on to the next one. This
-            // recurses through PlayTrackID, one level for each consecutive unplayable file.
-            if (playlist.AutoAdvance())
+            // recurses through PlayTrackID, one level for each consecutive unplayable file, and
+            // stops once every track has failed.
+            if (playlist.AutoAdvance() && ++failsInRow < playlist.Count())
                 PlayNext();
+            failsInRow = 0;
             return false;
         }
         // All of these come from the one filter graph object. The hard casts throw if an interface
@@ -742,8 +744,9 @@ public class MediaEngine
             CloseInterfaces();
             if (notifyHandlers != null)
                 notifyHandlers(this, new MediaEventArgs(MediaEvent.Failed, filename));
-            if (playlist.AutoAdvance())
+            if (playlist.AutoAdvance() && ++failsInRow < playlist.Count())
                 PlayNext();
+            failsInRow = 0;
             return false;
         }
         mediaControl = (IMediaControl)graphBuilder;
@@ -1606,6 +1609,8 @@ public class MediaEngine
     protected bool isAudioOnly = true;
     protected bool isFullScreen = false;
     protected bool isSampling = false;
+    // Failures in a row while auto-advancing; once every track has failed, advancing stops.
+    protected int failsInRow = 0;
     protected bool IsMute = false;
     protected bool hideCursorOnFullScreen = true;
     protected bool isCursorHidden = false;

@@ -266,16 +266,18 @@ public class DBUtils
 	{
 		
 		if(rating == -1.0 || rating == 0.0) rating = 0.0 ;
-		else  if ( rating <= 26 )	rating = 0.5 ;
-		else  if ( rating <= 52 )	rating = 1.0 ;
-		else  if ( rating <= 78 )	rating = 1.5 ;
-		else  if ( rating <= 104 )	rating = 2.0 ;
-		else  if ( rating <= 130 )	rating = 2.5 ;
-		else  if ( rating <= 155 )	rating = 3.0 ;
-		else  if ( rating <= 180 )	rating = 3.5 ;
-		else  if ( rating <= 206 )	rating = 4.0 ;
-		else  if ( rating <= 230 )	rating = 4.5 ;
-		else	rating = 5.0 ;
+		else  if ( rating >= 24 && rating <= 26 )	rating = 0.5 ;
+		else  if ( rating >= 50 && rating <= 52 )	rating = 1.0 ;
+		else  if ( rating >= 75 && rating <= 78 )	rating = 1.5 ;
+		else  if ( rating >= 100 && rating <= 104 )	rating = 2.0 ;
+		else  if ( rating >= 125 && rating <= 130 )	rating = 2.5 ;
+		else  if ( rating >= 150 && rating <= 155 )	rating = 3.0 ;
+		else  if ( rating >= 175 && rating <= 180 )	rating = 3.5 ;
+		else  if ( rating >= 200 && rating <= 206 )	rating = 4.0 ;
+		else  if ( rating >= 225 && rating <= 230 )	rating = 4.5 ;
+		else  if ( rating >= 250 )	rating = 5.0 ;
+		// Between the bands: the nearest half star, at least 0.5 (only 0 or -1 means unrated).
+		else	rating = Math.Max(0.5, Math.Round(rating / 25.5) / 2);
 		return rating;
 	}
 	public static int WriteToFile(string dbFileName , File file)

@@ -878,7 +878,8 @@ namespace LetsYo
 
             if (m.Msg == WM_SYSCOMMAND)
             {
-                    if (m.WParam.ToInt32() == SC_SCREENSAVE || m.WParam.ToInt32() == SC_MONITORPOWER)
+                    // The low four bits of wParam are the system's own, so they are masked off.
+                    if ((m.WParam.ToInt32() & 0xFFF0) == SC_SCREENSAVE || (m.WParam.ToInt32() & 0xFFF0) == SC_MONITORPOWER)
                     {
                         m.Result = IntPtr.Zero;
                         return;

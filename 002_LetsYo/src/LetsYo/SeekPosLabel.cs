@@ -83,8 +83,8 @@ namespace LetsYo
 				long duration = engine.getDurationInSeconds();
 				// Maps the click X to seconds. Example: X 150 of Width 300 with duration 240 gives
 				// 120. MouseMove also arrives here, so dragging with the left button held keeps
-				// seeking.
-				long dest=(duration*mev.X)/Width;
+				// seeking; a drag past either edge is held to the start or the end.
+				long dest=(duration*Math.Max(0,Math.Min(mev.X,Width)))/Width;
 				engine.seekToSecs(dest);
 			}
 			else if(mev.Button == MouseButtons.Right)

@@ -88,6 +88,8 @@ namespace LetsYoMedia
 		protected bool isAudioOnly = true;
 		protected bool isFullScreen = false;
 		protected bool isSampling = false;
+		// Failures in a row while auto-advancing; once every track has failed, advancing stops.
+		protected int failsInRow = 0;
 		protected bool IsMute = false;
 
 		public enum PlayState {Stopped, Paused, Running, Init};
@@ -708,8 +710,9 @@ namespace LetsYoMedia
 				if(!File.Exists(filename))
 				{
 					RaiseFailedToPlay(filename);
-					if(playlist.AutoAdvance())
+					if(playlist.AutoAdvance() && ++failsInRow < playlist.Count())
 						PlayNext();
+					failsInRow = 0;
 					return false ;
 				}
 				bool bRet = PlayMovieInWindow(filename);
@@ -751,8 +754,9 @@ namespace LetsYoMedia
 				Console.WriteLine("Graph Building Failed " + ex.Message);
 				CloseInterfaces();
 				RaiseFailedToPlay(filename);
-				if(playlist.AutoAdvance())
+				if(playlist.AutoAdvance() && ++failsInRow < playlist.Count())
 					PlayNext();
+				failsInRow = 0;
 				return false ;
 			}
 			mediaControl = (IMediaControl) graphBuilder;
@@ -818,8 +822,9 @@ namespace LetsYoMedia
 				Console.WriteLine("Graph Building Failed " + ex);
 				CloseInterfaces();
 				if(evt != null)evt(this, new MediaEventArgs(MediaEvent.Failed,filename));
-				if(playlist.AutoAdvance())
+				if(playlist.AutoAdvance() && ++failsInRow < playlist.Count())
 					PlayNext();
+				failsInRow = 0;
 				return false ;
 			}
 			mediaControl = (IMediaControl) graphBuilder;
