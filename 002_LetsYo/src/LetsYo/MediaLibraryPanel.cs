@@ -90,12 +90,14 @@ namespace LetsYo
             this.disp.setInfo("Select Your Media...", InfoType.SCROLL);            
         }
         /// <summary>
-        /// Stops both background workers. Call this before the panel is discarded.
+        /// Stops both background workers and leaves the playlist's events. Call this before the
+        /// panel is discarded.
         /// </summary>
         public void cleanUp()
         {
             if (valGetter != null) valGetter.Stop();
             if (listAdder != null) listAdder.Stop();
+            this.engine.getPlaylist().PlaylistChanged -= this.playlistChangeHandler;
         }
         /// <summary>
         /// Reads one category per line, trimmed. Blank lines are kept as empty entries. Returns
@@ -269,13 +271,12 @@ namespace LetsYo
         {
             if (showingEnteries)
             {
-                // The mode flips here, before the background thread has refilled the list.
-                showingEnteries = false;
-
                 object ent = list.SelectedItem;
 
                 if (ent != null)
                 {
+                    // The mode flips here, before the background thread has refilled the list.
+                    showingEnteries = false;
                     string val = ent.ToString();
                     fillListWithValuesInThread(val, this.Category);
                 }
@@ -439,18 +440,27 @@ namespace LetsYo
 
             query = "select File.Path from File where File.Rating " + opr + " " + rat;
 
-            MessageBox.Show(query);
+            System.Console.WriteLine(query);
 
             return query;
         }
+        private delegate void ListFillCallBack(System.Collections.ArrayList result);
+
         /// <summary>
         /// Row 0 is always "..". When there are files, the first file (row 1) is selected; with no
-        /// files, only ".." remains.
+        /// files, only ".." remains. Called from the ValueGetter thread, so the fill is marshalled
+        /// onto the list's UI thread. fileNameHolder is replaced, not cleared, so a running
+        /// add-all keeps the files it started with.
         /// </summary>
         private void fillListWithValues(System.Collections.ArrayList result)
         {
+            if (list.InvokeRequired)
+            {
+                list.Invoke(new ListFillCallBack(fillListWithValues), result);
+                return;
+            }
             this.list.Items.Clear();
-            this.fileNameHolder.Clear();
+            this.fileNameHolder = new System.Collections.ArrayList();
 
             list.Items.Add("..");
 
@@ -562,7 +572,8 @@ namespace LetsYo
             listAdder.Start();
         }
         /// <summary>
-        /// Runs on the ListAdder thread and acts only in file view, adding rows 1 to Count - 1. The
+        /// Runs on the ListAdder thread and acts only in file view, adding the files shown when it
+        /// starts, even if the user goes back or opens another entry meanwhile. The
         /// playlist size is compared before and after to choose the message. If the size drops, for
         /// example because the playlist was cleared midway, no message is shown.
         /// </summary>
@@ -570,13 +581,14 @@ namespace LetsYo
         {
             if (!showingEnteries)
             {
+                System.Collections.ArrayList files = fileNameHolder;
                 if (list.Items.Count > 1)
                 {
                     int ppp = engine.getPlaylist().Count();
 
-                    for (int i = 1; i < list.Items.Count; i++)
+                    for (int i = 0; i < files.Count; i++)
                     {
-                        doAddToPlaylist(i, false, false);
+                        engine.getPlaylist().Add(files[i].ToString());
                     }
 
                     int ppp1 = engine.getPlaylist().Count();

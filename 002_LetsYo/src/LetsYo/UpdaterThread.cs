@@ -198,9 +198,9 @@ namespace LetsYo
 			{
 				string line = tmpSR.ReadLine ();
 				line = line.Trim();
-				// Each line is "recurse,path", and lines starting with // are skipped. If the part
-				// before the comma is not a bool, or there is no comma, recurse stays false. With
-				// no comma the whole line is used as the path.
+				// Each line is "recurse,path", and lines starting with // are skipped, as are lines
+				// with no path. If the part before the comma is not a bool, or there is no comma,
+				// recurse stays false. With no comma the whole line is used as the path.
 				if (line.StartsWith ("//"))
 					continue;
 				int sep = line.IndexOf(',');
@@ -212,6 +212,8 @@ namespace LetsYo
 				catch (Exception)
 				{ }
 				string dirName = line.Substring (sep+1).Trim () ;
+				if (dirName.Length == 0)
+					continue;
 
 				list.Add(new DirEntry(dirName, rec));
 			}
@@ -509,8 +511,7 @@ namespace LetsYo
 			
 			try 
 			{
-				// If this write throws, lastID stays -1 and the genre and artist writes below
-				// still run with it.
+				// If this write fails, lastID stays -1 and no genre or artist links are written.
 				lastID = DBUtils.WriteToFile (LetsYoConfig.DatabaseFileName, f);
 				AppendToFile (newFileList , f.Name);
 			}
@@ -519,6 +520,8 @@ namespace LetsYo
 				string when = "Writting to DB Table File ";
 				addToError (fname, when, e.Message);
 			}
+			if (lastID == -1)
+				return;
 			
 			try
 			{

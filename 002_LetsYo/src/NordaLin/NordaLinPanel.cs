@@ -226,13 +226,13 @@ namespace NordaLin
 
 			if(showingEnteries) 
 			{
-				// The flag is cleared before the worker starts filling the list. The next
-				// selection is therefore treated as a file pick even while loading is still
-				// running.
-				showingEnteries = false;
 				object valObj = list.SelectedItem;
 				if(valObj != null )
 				{
+					// The flag is cleared before the worker starts filling the list. The next
+					// selection is therefore treated as a file pick even while loading is still
+					// running.
+					showingEnteries = false;
 					string val = valObj.ToString();
 					fillListWithValuesInThread(val, Category);
 				}
@@ -271,10 +271,18 @@ namespace NordaLin
 		}
 
 
+		private delegate void ListFillCallBack(string val, string cat);
 		private void fillListWithValues(string val, string cat)
 		{
+			// Called from the ValueGetter thread, so the list and fileNameHolder are filled on the
+			// thread that owns the list. fileNameHolder is replaced, not cleared, so a running
+			// add-all keeps the files it started with.
+			if ( list.InvokeRequired ) {
+				list.Invoke(new ListFillCallBack(fillListWithValues), new object[] { val, cat });
+				return;
+			}
 			list.Items.Clear();
-			fileNameHolder.Clear();
+			fileNameHolder = new ArrayList();
 			// Index 0 is always the ".." parent entry, so list index i maps to fileNameHolder[i -
 			// 1]. Every handler that reads a selected index relies on this offset.
 			list.Items.Add("..");
@@ -406,16 +414,18 @@ namespace NordaLin
 		{
 			if(!showingEnteries)
 			{
+				// The files shown when the run starts, even if the user goes back or opens another
+				// entry meanwhile.
+				ArrayList files = fileNameHolder;
 				if(list.Items.Count > 1) 
 				{
 					// Success is judged only by comparing the playlist counts before and after.
 					// Three files added where the count goes from 10 to 12 still reports "Added".
 					int count1 = engine.getPlaylist().Count();
-					int i = 1;
-					// The loop starts at 1 to skip the ".." row.
-					for(;i < list.Items.Count;i++)
+					int i = 0;
+					for(;i < files.Count;i++)
 					{
-						doAddToPlaylist(i, false, false);
+						engine.getPlaylist().Add(files[i].ToString());
 					}
 					int count2 = engine.getPlaylist().Count();
 
