@@ -135,43 +135,38 @@ public class PlaybackControlTests
 	{
 		string dir = TestMedia.NewDir();
 		string wav = TestMedia.TaggedWav(Path.Combine(dir, "tagged.wav"), 3, "My Title", "My Album", new[] { "Ann", "Bob" }, new[] { "Jazz" });
-		MediaEngine engine = Engine(new Panel());
-		InfoSettingPanel info = new InfoSettingPanel(engine);
-		Assert.True(engine.AddAndPlay(wav));
-
-		info.StartWork();
-		string[] shown = info.Controls.Cast<Control>().Select(c => c.Text).ToArray();
+		string[] shown = InfoPanelTexts(wav);
 		Assert.Contains("My Title", shown);
 		Assert.Contains(shown, s => s.Contains("Ann, Bob"));
 		Assert.Contains(shown, s => s.Contains("My Album"));
 		Assert.Contains(shown, s => s.Contains("Jazz"));
 		Assert.Contains(shown, s => s.EndsWith("/00:03"));
-		engine.Stop();
 	}
 
 	[Fact]
 	public void InfoPanelShowsAnMp3sPopularimeterAsStars()
 	{
 		string mp3 = TestMedia.RatedMp3(Path.Combine(TestMedia.NewDir(), "rated.mp3"), 196);
-		MediaEngine engine = Engine(new Panel());
-		InfoSettingPanel info = new InfoSettingPanel(engine);
-		Assert.True(engine.AddAndPlay(mp3));
-
-		info.StartWork();
-		Assert.Contains("Rating: 4 / 5", info.Controls.Cast<Control>().Select(c => c.Text));
-		engine.Stop();
+		Assert.Contains("Rating: 4 / 5", InfoPanelTexts(mp3));
 	}
 
 	[Fact]
 	public void InfoPanelTitleFallsBackToTheFileName()
 	{
 		string wav = TestMedia.Wav(Path.Combine(TestMedia.NewDir(), "plain.wav"), 2);
+		Assert.Contains("plain.wav", InfoPanelTexts(wav));
+	}
+
+	// The texts the full-screen info panel shows while the file plays.
+	static string[] InfoPanelTexts(string file)
+	{
 		MediaEngine engine = Engine(new Panel());
 		InfoSettingPanel info = new InfoSettingPanel(engine);
-		Assert.True(engine.AddAndPlay(wav));
+		Assert.True(engine.AddAndPlay(file));
 
 		info.StartWork();
-		Assert.Contains("plain.wav", info.Controls.Cast<Control>().Select(c => c.Text));
+		string[] shown = info.Controls.Cast<Control>().Select(c => c.Text).ToArray();
 		engine.Stop();
+		return shown;
 	}
 }
