@@ -37,7 +37,7 @@ public class DBUtils
 			db.CloseDatabase();
 			if(ret.Rows.Count == 0) return -1;
 			
-			returnValue = (int.Parse((ret.Rows[0])[0].ToString()));
+			returnValue = int.Parse(ret.Rows[0][0].ToString());
 
 		}
 		catch(Exception exp)
@@ -54,7 +54,7 @@ public class DBUtils
 		
 		cond_val = "'" + cond_val + "'";
 		string query = "select " + column + " from " + table + " where " + cond_var + " = " + cond_val;
-			if ( showQuery == true )	MessageBox.Show("GETIDFIEL: " + query);		
+		if (showQuery) MessageBox.Show("GETIDFIEL: " + query);		
 		int returnValue = -1;
 		SQLiteBase db = new SQLiteBase(fname);
 		
@@ -64,7 +64,7 @@ public class DBUtils
 			db.CloseDatabase();
 			if(ret.Rows.Count == 0) return -1;
 			
-			returnValue = (int.Parse((ret.Rows[0])[0].ToString()));
+			returnValue = int.Parse(ret.Rows[0][0].ToString());
 
 		}
 		catch(Exception exp)
@@ -138,19 +138,19 @@ public class DBUtils
 	public static ArrayList executeQuery(string fname , string query )
 	{
 		SQLiteBase db = new SQLiteBase(fname);
-		DataTable retVal;
+		DataTable table;
 		try
 		{
-			retVal = db.ExecuteQuery(query);
+			table = db.ExecuteQuery(query);
 		}
 		finally
 		{
 			db.CloseDatabase();
 		}
-		ArrayList retVal2 = new ArrayList(retVal.Rows.Count);
-		for(int i = 0 ; i < retVal2.Capacity ; i ++)	
-			retVal2.Add( (retVal.Rows[i])[0]);		
-		return retVal2;
+		ArrayList retVal = new ArrayList(table.Rows.Count);
+		for(int i = 0 ; i < retVal.Capacity ; i ++)	
+			retVal.Add(table.Rows[i][0]);		
+		return retVal;
 	}
 	
 	
@@ -161,13 +161,13 @@ public class DBUtils
 	
 	public static string[] GetGenres(File file)
 	{
-		string[] str = file.Tag.Genres;
+		string[] genres = file.Tag.Genres;
 		ArrayList finalValue = new ArrayList();
-		if ( str != null && str.Length != 0 )
-			for (int i = 0 ; i < str.Length ; i++)
+		if ( genres != null && genres.Length != 0 )
+			for (int i = 0 ; i < genres.Length ; i++)
 			{
-				if(str[i].Trim().Length != 0 )
-					finalValue.Add(str[i]);				
+				if(genres[i].Trim().Length != 0 )
+					finalValue.Add(genres[i]);				
 			}
 		
 		finalValue = RemoveDuplicates(finalValue);
@@ -194,13 +194,13 @@ public class DBUtils
 	
 	public static string[] GetArtists(File file)
 	{
-		string[] str = file.Tag.Performers;
+		string[] performers = file.Tag.Performers;
 		ArrayList finalValue = new ArrayList();
-		if ( str != null && str.Length != 0 )
-			for (int i = 0 ; i < str.Length ; i++)
+		if ( performers != null && performers.Length != 0 )
+			for (int i = 0 ; i < performers.Length ; i++)
 			{
-				if(str[i].Trim().Length != 0 )				
-					finalValue.Add(str[i]);
+				if(performers[i].Trim().Length != 0 )				
+					finalValue.Add(performers[i]);
 			}
 		
 		finalValue = RemoveDuplicates(finalValue);
@@ -228,8 +228,7 @@ public class DBUtils
 	{
 		string tableName = catName + "_Category";
 
-		string lvidCategory = vidCategory;
-		updateTable(dbFileName, tableName ,lvidCategory);
+		updateTable(dbFileName, tableName ,vidCategory);
 
 		int categoryID = GetIDField(dbFileName, tableName, tableName + ".Category_ID" , "Name" , normalize(vidCategory));
 
@@ -238,28 +237,27 @@ public class DBUtils
 		return true;
 	}
 	
-	public static double GetRating(File tag)
+	public static double GetRating(File file)
 	{
 		double rating =-1.0;
 		
 		try
 		{
-			if(tag.MimeType == "taglib/mp3")
+			if(file.MimeType == "taglib/mp3")
 			{
-				TagLib.Id3v2.Tag curTag = tag.GetTag(TagTypes.Id3v2) as TagLib.Id3v2.Tag;
+				TagLib.Id3v2.Tag curTag = file.GetTag(TagTypes.Id3v2) as TagLib.Id3v2.Tag;
 				if(curTag != null) 
 					foreach(TagLib.Id3v2.Frame frame in curTag)
 					{
-						TagLib.Id3v2.PopularimeterFrame poppyframe = frame as TagLib.Id3v2.PopularimeterFrame; 		
-						if(poppyframe != null) rating = poppyframe.Rating;
+						TagLib.Id3v2.PopularimeterFrame popularimeter = frame as TagLib.Id3v2.PopularimeterFrame; 		
+						if(popularimeter != null) rating = popularimeter.Rating;
 					}
 			}				
 		}
 		catch(Exception)
 		{
 		}
-		rating = GetReducedRating(rating );	
-		return rating;
+		return GetReducedRating(rating);
 	}
 	
 	private static double GetReducedRating(double rating)
@@ -286,8 +284,7 @@ public class DBUtils
 		string album = file.Tag.Album;
 		string year = "" + file.Tag.Year;
 		string rating = GetRating(file).ToString(System.Globalization.CultureInfo.InvariantCulture);
-		string lastWriteTime = "Today";
-		lastWriteTime = (new System.IO.FileInfo(path)).LastWriteTime.ToString();	
+		string lastWriteTime = new System.IO.FileInfo(path).LastWriteTime.ToString();	
 		if(album == null || album.Trim().Length == 0) album = "Unknown Album";
 		album = "'" + normalize(album) + "'";
 		rating = "'" + normalize(rating) + "'";
@@ -298,14 +295,10 @@ public class DBUtils
 		string insertFileQuery = "insert into File(Path, Album, Rating, Year, LastWriteTime) Values('" + path + "'," + album + "," + rating + "," + year + "," + lastWriteTime + ")";			
 		executeNonQuery(dbFileName , insertFileQuery);
 		
-		string table = "File";
-		string column = "File_ID";
-		string cond_var = "path";
-		string cond_val = path;
 		int fileID = -1;
 		try
 		{
-			fileID = GetIDField(dbFileName , table , column  , cond_var , cond_val );			
+			fileID = GetIDField(dbFileName , "File" , "File_ID" , "path" , path );			
 		}
 		catch(Exception)
 		{
@@ -316,24 +309,24 @@ public class DBUtils
 		return fileID;
 	}
 	
-	public static void WriteToArtist(string dbFileName , string[] str, string fname , int fileID)
+	public static void WriteToArtist(string dbFileName , string[] artists, string fname , int fileID)
 	{
-		if(str == null) 
+		if(artists == null) 
 		{
-			str = new string[1];
-			str[0] = "Unknown Artist";
+			artists = new string[1];
+			artists[0] = "Unknown Artist";
 		}
 		
-		for(int strIndex = 0 ; strIndex < str.Length ; strIndex++)
+		for(int index = 0 ; index < artists.Length ; index++)
 		{
-			string[] sparr = seprateEachItem(str[strIndex]);
-			if(sparr != null)
+			string[] parts = separateEachItem(artists[index]);
+			if(parts != null)
 			{
-				if (sparr.Length == 1)
-					WriteToArtist(dbFileName , str[strIndex] , fname , fileID );
+				if (parts.Length == 1)
+					WriteToArtist(dbFileName , artists[index] , fname , fileID );
 				else
-					for ( int i = 0 ; i < sparr.Length ; i ++ )
-						WriteToArtist(dbFileName , sparr[i] , fname , fileID );
+					for ( int i = 0 ; i < parts.Length ; i ++ )
+						WriteToArtist(dbFileName , parts[i] , fname , fileID );
 			}
 		}
 	}
@@ -346,34 +339,30 @@ public class DBUtils
 		
 		updateTable(dbFileName, "Artist" , artistName);
 		
-		string table = "Artist";
-		string column = "Artist_ID";
-		string cond_var = "Name";
-		string cond_val = normalize(artistName);
-		int artid = GetIDField(dbFileName , table , column  , cond_var , cond_val );		
+		int artistID = GetIDField(dbFileName , "Artist" , "Artist_ID" , "Name" , normalize(artistName) );
 				
-		string file_artistTable = "insert into File_Artist values(" + fileID + ", " + artid +")";
-		executeNonQuery(dbFileName, file_artistTable);
+		string fileArtistQuery = "insert into File_Artist values(" + fileID + ", " + artistID +")";
+		executeNonQuery(dbFileName, fileArtistQuery);
 	}	
 	
-	public static void WriteToGenre(string dbFileName , string[] str, string fname , int fileID)
+	public static void WriteToGenre(string dbFileName , string[] genres, string fname , int fileID)
 	{
-		if(str == null) 
+		if(genres == null) 
 		{
-			str = new string[1];
-			str[0] = "Unknown Genre";
+			genres = new string[1];
+			genres[0] = "Unknown Genre";
 		}
 		
-		for(int strIndex = 0 ; strIndex < str.Length ; strIndex++)
+		for(int index = 0 ; index < genres.Length ; index++)
 		{
-			string[] sparr = seprateEachItem(str[strIndex]);
-			if(sparr != null)
+			string[] parts = separateEachItem(genres[index]);
+			if(parts != null)
 			{
-				if (sparr.Length == 1)
-					WriteToGenre(dbFileName , str[strIndex] , fname , fileID );
+				if (parts.Length == 1)
+					WriteToGenre(dbFileName , genres[index] , fname , fileID );
 				else
-					for ( int i = 0 ; i < sparr.Length ; i ++ )
-						WriteToGenre(dbFileName , sparr[i] , fname , fileID );
+					for ( int i = 0 ; i < parts.Length ; i ++ )
+						WriteToGenre(dbFileName , parts[i] , fname , fileID );
 			}
 		}
 	}	
@@ -384,29 +373,25 @@ public class DBUtils
 		
 		updateTable(dbFileName, "Genre" , genreName);
 		
-		string table = "Genre";
-		string column = "Genre_ID";
-		string cond_var = "Name";
-		string cond_val = normalize(genreName);
-		int artid = GetIDField(dbFileName , table , column  , cond_var , cond_val );
+		int genreID = GetIDField(dbFileName , "Genre" , "Genre_ID" , "Name" , normalize(genreName) );
 		
-		string file_genreTable = "insert into File_Genre values(" + fileID + ", " + artid +")";
-		executeNonQuery(dbFileName, file_genreTable);
+		string fileGenreQuery = "insert into File_Genre values(" + fileID + ", " + genreID +")";
+		executeNonQuery(dbFileName, fileGenreQuery);
 	}	
 	
-	private static string[] seprateEachItem(string artistString)
+	private static string[] separateEachItem(string items)
 	{
 		int prevIndex = 0;
 		int curIndex = 0;
 		ArrayList retVal = new ArrayList();
 		
-		for ( int i = 0 ; i < artistString.Length ;  i++ , curIndex++)
-			if(isSeperator(artistString[i]))
+		for ( int i = 0 ; i < items.Length ;  i++ , curIndex++)
+			if(isSeparator(items[i]))
 			{
-				retVal.Add(artistString.Substring(prevIndex, curIndex - prevIndex));
+				retVal.Add(items.Substring(prevIndex, curIndex - prevIndex));
 				prevIndex = curIndex + 1;
 			}
-		retVal.Add(artistString.Substring(prevIndex, curIndex - prevIndex));
+		retVal.Add(items.Substring(prevIndex, curIndex - prevIndex));
 		
 			if (retVal.Count > 0) 
 			{
@@ -417,7 +402,7 @@ public class DBUtils
 		return null;
 	}
 	
-	private static bool isSeperator(char ch)
+	private static bool isSeparator(char ch)
 	{
 		if ( ch == ',' || ch == '/' || ch == ';' )
 		return true;
