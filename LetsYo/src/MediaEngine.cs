@@ -26,7 +26,7 @@ public class MediaEngine
         filter = FileFilter.DefaultFileFilter();
         // The hidden panel's handle is the target for graph notifications, and its WndProc
         // forwards them to this engine.
-        MessageReciever = new MyPanel(this);
+        MessageReceiver = new MyPanel(this);
         DisplayArea = new Panel();
         // The engine listens to its own events through mediaHandler. playlist stays null until
         // setPlaylist, and the playback and playlist methods dereference it.
@@ -676,7 +676,7 @@ public class MediaEngine
 
         // Graph events are posted to the hidden panel as WMGraphNotify. This is registered before
         // Run so that the Complete event reaches HandleGraphEvent.
-        hr = mediaEventEx.SetNotifyWindow(MessageReciever.Handle, WMGraphNotify, IntPtr.Zero);
+        hr = mediaEventEx.SetNotifyWindow(MessageReceiver.Handle, WMGraphNotify, IntPtr.Zero);
         DsError.ThrowExceptionForHR(hr);
 
         // CheckVisibility, just above, sets isAudioOnly.
@@ -760,7 +760,7 @@ public class MediaEngine
         CheckVisibility();
 
 
-        hr = mediaEventEx.SetNotifyWindow(MessageReciever.Handle, WMGraphNotify, IntPtr.Zero);
+        hr = mediaEventEx.SetNotifyWindow(MessageReceiver.Handle, WMGraphNotify, IntPtr.Zero);
         DsError.ThrowExceptionForHR(hr);
 
         if (!isAudioOnly)
@@ -1551,7 +1551,7 @@ public class MediaEngine
     #region consts
 
     /// <summary>
-    /// WM_USER (0x0400) + 13 is the private message the graph posts to MessageReciever.
+    /// WM_USER (0x0400) + 13 is the private message the graph posts to MessageReceiver.
     /// </summary>
     protected const int WMGraphNotify = 0x0400 + 13;		// message from graph
 
@@ -1634,7 +1634,7 @@ public class MediaEngine
 
     protected Control fullScreenControl;
 
-    protected Control MessageReciever;
+    protected Control MessageReceiver;
 
     #endregion display
 

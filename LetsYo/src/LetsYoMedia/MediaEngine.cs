@@ -53,7 +53,7 @@ namespace LetsYoMedia
 		protected int VolumeUnit = 200;
 		protected Control DisplayArea;
 		protected Control fullScreenControl;
-		protected Control MessageReciever;
+		protected Control MessageReceiver;
 		/// <summary>
 		/// DirectShow times are in 100-nanosecond units, 10,000,000 per second. 10000000 * 7 is a
 		/// 7-second step.
@@ -139,7 +139,7 @@ namespace LetsYoMedia
 		{
 			filter = FileFilter.DefaultFileFilter();
 			// This panel is never shown. Its handle only receives the graph's notify messages.
-			MessageReciever = new MsgRecPanel(this);
+			MessageReceiver = new MsgRecPanel(this);
 			DisplayArea = new Panel();
 			// The engine subscribes its own handler, so evt is non-null from construction on.
 			evt += new MediaEventHandler(mediaHandler);
@@ -774,7 +774,7 @@ namespace LetsYoMedia
 			CheckVisibility();
 
 			// Have the graph signal event via window callbacks for performance
-			hr = mediaEventEx.SetNotifyWindow(MessageReciever.Handle, WMGraphNotify, IntPtr.Zero);
+			hr = mediaEventEx.SetNotifyWindow(MessageReceiver.Handle, WMGraphNotify, IntPtr.Zero);
 			DsError.ThrowExceptionForHR(hr);
 			if(!isAudioOnly)
 			{
@@ -840,7 +840,7 @@ namespace LetsYoMedia
 			CheckVisibility();
 
 			// Have the graph signal event via window callbacks for performance
-			hr = mediaEventEx.SetNotifyWindow(MessageReciever.Handle, WMGraphNotify, IntPtr.Zero);
+			hr = mediaEventEx.SetNotifyWindow(MessageReceiver.Handle, WMGraphNotify, IntPtr.Zero);
 			DsError.ThrowExceptionForHR(hr); // for the event handler to work
 
 			if(!isAudioOnly)
