@@ -47,7 +47,7 @@ public class MediaEngineTests
 
 		Assert.True(me.Play());
 		Assert.True(me.At(MediaEvent.Playing, a) >= 0);
-		Assert.True(me.Playing && me.ContaninsAudioOnly());
+		Assert.True(me.Playing && me.ContainsAudioOnly());
 		Assert.Equal(3, me.getDurationInSeconds());
 		Assert.True(TestPlayer.Pump(() => me.getCurrentPosition() > 0));
 
@@ -77,7 +77,7 @@ public class MediaEngineTests
 		Engine me = new Engine(a, b);
 
 		Assert.True(me.Play());
-		Assert.False(me.ContaninsAudioOnly());
+		Assert.False(me.ContainsAudioOnly());
 		object first = TestPlayer.Get<object>(me, "graphBuilder");
 		Assert.True(TestPlayer.Pump(() => me.At(MediaEvent.Playing, b) >= 0));
 		object second = TestPlayer.Get<object>(me, "graphBuilder");

@@ -70,7 +70,7 @@ public class PlaybackControlTests
 		Visualiser vis = new Visualiser(engine);
 
 		Assert.True(engine.AddAndPlay(wav));
-		Assert.True(engine.ContaninsAudioOnly());
+		Assert.True(engine.ContainsAudioOnly());
 		Assert.Equal(Color.Red.ToArgb(), Pixel(display).ToArgb());
 
 		engine.Stop();

@@ -53,7 +53,7 @@ public class FullScreenForm:System.Windows.Forms.Form
 			{
 				// reAddStatusLabel only acts when the label is already a child, so the check here
 				// just mirrors it.
-				if(!this.engine.ContaninsAudioOnly())
+				if(!this.engine.ContainsAudioOnly())
 					if(this.Controls.Contains(statusLabel))
 						reAddStatusLabel();
                 // Brings the form forward and activates it, so key events reach this form right
@@ -163,7 +163,7 @@ public class FullScreenForm:System.Windows.Forms.Form
 		this.th = new Thread(this.thstart);
 		try
 		{
-            if(!engine.ContaninsAudioOnly())
+            if(!engine.ContainsAudioOnly())
 				this.reAddStatusLabel();
 			this.statusLabel.Show();
 			this.statusLabel.BringToFront();

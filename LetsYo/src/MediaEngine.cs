@@ -1408,7 +1408,7 @@ public class MediaEngine
     #endregion EventRaisers
 
     #region Misc Accessors
-    public bool ContaninsAudioOnly()
+    public bool ContainsAudioOnly()
     {
         return isAudioOnly;
     }

@@ -99,7 +99,7 @@ namespace LetsYo
             {
                 // Re-adding is done only for video and only when the label is already among the
                 // form's controls.
-                if(!engine.ContaninsAudioOnly())
+                if(!engine.ContainsAudioOnly())
                     if (Controls.Contains(statusLabel))
                         reAddStatusLabel();
                 // Bringing the form forward and activating it gives it keyboard focus, so the key
@@ -141,7 +141,7 @@ namespace LetsYo
             }
             else if (mev.Type == MediaEvent.FullScreen)
             {
-                if (!engine.ContaninsAudioOnly())
+                if (!engine.ContainsAudioOnly())
                     if (Controls.Contains(statusLabel))
                         reAddStatusLabel();
                 BringToFront();
@@ -242,7 +242,7 @@ namespace LetsYo
 
             try
             {
-                if (!engine.ContaninsAudioOnly() && !statusLabel.Visible)
+                if (!engine.ContainsAudioOnly() && !statusLabel.Visible)
                     reAddStatusLabel();
 
                 statusLabel.Show();

@@ -43,7 +43,7 @@ namespace LetsYo
 				imageTimer.Enabled = false;
 				images.Clear();
 				imageIndex = 0;
-				if (LetsYoConfig.ShowImages && engine.ContaninsAudioOnly())
+				if (LetsYoConfig.ShowImages && engine.ContainsAudioOnly())
 					findImages(mev.fileName);
 				if (images.Count == 0)
 				{

@@ -1443,7 +1443,7 @@ namespace LetsYoMedia
 		{
 			return filter;
 		}
-		public bool ContaninsAudioOnly()
+		public bool ContainsAudioOnly()
 		{
 			return isAudioOnly;
 		}
