@@ -512,11 +512,11 @@ namespace LetsYoMedia
 		{
 			if(mediaSeeking == null) return ;			
 			int hr = 0;
-			long pLength, pDuration;			
-			hr = mediaSeeking.GetCurrentPosition(out pLength);
+			long pCurrent, pDuration;			
+			hr = mediaSeeking.GetCurrentPosition(out pCurrent);
 			if(hr   < 0 ) return;
 			hr = mediaSeeking.GetDuration(out pDuration);
-			long NewLocation = pLength + seekUnit;
+			long NewLocation = pCurrent + seekUnit;
 			// Clamped to the duration. Example: at 60 s with a 7 s unit and a 65 s clip, it seeks
 			// to 65 s. NoPositioning leaves the stop position unchanged.
 			if( NewLocation > pDuration)
@@ -546,11 +546,11 @@ namespace LetsYoMedia
 		{
 			if(mediaSeeking == null) return;
 			int hr;
-			long pLength, pDuration;			
-			hr = mediaSeeking.GetCurrentPosition(out pLength);
+			long pCurrent, pDuration;			
+			hr = mediaSeeking.GetCurrentPosition(out pCurrent);
 			if(hr   < 0 )return ;
 			hr = mediaSeeking.GetDuration(out pDuration);
-			long NewLocation = pLength - seekUnit;
+			long NewLocation = pCurrent - seekUnit;
 			// Clamped at the start. Example: at 3 s with a 7 s unit, it seeks to 0.
 			if( NewLocation < 0)
 				mediaSeeking.SetPositions(new DsLong(0),AMSeekingSeekingFlags.AbsolutePositioning,null,AMSeekingSeekingFlags.NoPositioning);
