@@ -570,9 +570,9 @@ namespace LetsYoMedia
 				// Duration and position must be read before CloseClip releases mediaSeeking.
 				// Afterwards both would read -1, which is 0 in seconds. Stopped is raised before
 				// CloseClip's Closing.
-				int ln = (int)this.getDurationInSeconds();
-				int pt = (int)this.getCurrentPositionInSecs();
-				if(evt != null)evt(this, new MediaEventArgs(MediaEvent.Stopped,currentFileName,ln,pt));
+				int duration = (int)this.getDurationInSeconds();
+				int position = (int)this.getCurrentPositionInSecs();
+				if(evt != null)evt(this, new MediaEventArgs(MediaEvent.Stopped,currentFileName,duration,position));
 				if(isFullScreen)goWindow();
 			}
 			CloseClip();
@@ -1460,9 +1460,9 @@ namespace LetsYoMedia
 		public long getCurrentPosition()
 		{
 			if( mediaSeeking == null )return -1;
-			long res;
-			mediaSeeking.GetCurrentPosition(out res);
-			return res;
+			long position;
+			mediaSeeking.GetCurrentPosition(out position);
+			return position;
 		}
 
 		/// <summary>
@@ -1482,9 +1482,9 @@ namespace LetsYoMedia
 		public long getDuration()
 		{
 			if(mediaSeeking == null) return -1;
-			long res;
-			mediaSeeking.GetDuration(out res);
-			return res;
+			long duration;
+			mediaSeeking.GetDuration(out duration);
+			return duration;
 		}
 		public long getDurationInSeconds()
 		{
@@ -1493,20 +1493,20 @@ namespace LetsYoMedia
 		}
 		public bool canSeekForward()
 		{
-			OABool res;
+			OABool canSeek;
 			// Without a loaded graph nothing can be sought. Anything but OABool.False counts as
 			// seekable.
 			if(mediaPosition == null) return false;
-			mediaPosition.CanSeekForward(out res);
-			if(res.Equals(OABool.False))return false;
+			mediaPosition.CanSeekForward(out canSeek);
+			if(canSeek.Equals(OABool.False))return false;
 			return true;
 		}
 		public bool canSeekBackward()
 		{
-			OABool res;
+			OABool canSeek;
 			if(mediaPosition == null) return false;
-			mediaPosition.CanSeekBackward(out res);
-			if(res.Equals(OABool.False))return false;
+			mediaPosition.CanSeekBackward(out canSeek);
+			if(canSeek.Equals(OABool.False))return false;
 			return true;
 		}
 		/// <summary>
