@@ -418,7 +418,7 @@ namespace LetsYoMedia
 			if(Mute)ToggleMute();
 			int newVolume = currentVolume + VolumeUnit;
 			// Clamped at VolumeFull. Example: -100 + 200 = 100 becomes 0.
-			if(newVolume > 0)currentVolume = 0;
+			if(newVolume > VolumeFull)currentVolume = VolumeFull;
 			else currentVolume = newVolume ;
 			RaiseVolumeChanged(currentFileName);
 			if(graphBuilder == null || basicAudio == null)return;
