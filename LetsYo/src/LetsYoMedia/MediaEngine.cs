@@ -1003,10 +1003,8 @@ namespace LetsYoMedia
 		protected Rectangle getVideoBounds(Control ctrl)
 		{
 			int hr;
-			int VideoHeight = ctrl.Height;
-			int VideoWidth = ctrl.Width;
-			int CtrlHeight = ctrl.Height;
-			int CtrlWidth = ctrl.Width;
+			int VideoHeight;
+			int VideoWidth;
 			if(videoWindow == null || isAudioOnly)
 				return new Rectangle(0,0,ctrl.Width,ctrl.Height);
 			hr = videoWindow.get_Height(out VideoHeight);
@@ -1255,7 +1253,6 @@ namespace LetsYoMedia
 					case EventCode.Complete : // Or a stop request
 					{
 						// Media complete event (for loop)
-						DsLong pos = new DsLong(0);
 						Console.WriteLine("ME BEGIN Sending Complete " + currentFileName);
 						// The sender for Completed is the file name string, not the engine, so
 						// handlers must not cast it to MediaEngine.
@@ -1365,7 +1362,7 @@ namespace LetsYoMedia
 			string[] allFiles = System.IO.Directory.GetFiles(currentDir.FullName);
 			for(int I = 0 ; I < allFiles.Length ; I ++)
 			{
-				string aFile = (string)allFiles[I];
+				string aFile = allFiles[I];
 				if( filter.isAudioFile(aFile) ||
 					filter.isVideoFile(aFile))
 					getPlaylist().Add(aFile);
