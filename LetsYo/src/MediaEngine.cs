@@ -1502,9 +1502,9 @@ public class MediaEngine
 
 
 
-    public static string extractOnlyFileName(string fN)
+    public static string extractOnlyFileName(string fileName)
     {
-        return fN;
+        return fileName;
     }
 
     #endregion Statics

@@ -1523,21 +1523,20 @@ namespace LetsYoMedia
 			// Example: 3725 s gives 5 seconds.
 			return (int)( seconds%3600)%60;
 		}
-		public static string extractOnlyFileName(string fN)
+		public static string extractOnlyFileName(string fileName)
 		{
 			try
 			{
 				// Null and empty input are returned as given.
-				if(fN == null ||fN == string.Empty || fN.Length == 0)return fN;
+				if(fileName == null ||fileName == string.Empty || fileName.Length == 0)return fileName;
 				// The system's separator counts. Without one, LastIndexOf gives -1 and the whole
 				// string is returned. Example: /music/a.mp3 (C:\Music\a.mp3 on Windows) gives a.mp3.
-				int slash = fN.LastIndexOf(Path.DirectorySeparatorChar);
-				string extractedFile = fN.Substring(slash + 1, fN.Length - slash-1);
-				return extractedFile;
+				int slash = fileName.LastIndexOf(Path.DirectorySeparatorChar);
+				return fileName.Substring(slash + 1, fileName.Length - slash-1);
 			}
 			catch(Exception)
 			{
-				return fN;
+				return fileName;
 			}
 		}
 	}
