@@ -601,7 +601,7 @@ namespace LetsYoMedia
 		/// </summary>
 		public void PlayNext()
 		{
-			int trackID = -1;
+			int trackID;
 			// The playlist must be set before playing. When it is empty, full screen is left and
 			// advancing stops.
 			if(playlist.Empty())
@@ -624,7 +624,7 @@ namespace LetsYoMedia
 		/// <see cref="PlayNext"/>
 		public void PlayPrev()
 		{
-			int trackID = -1;
+			int trackID;
 			if(playlist.Empty()) return;
 			trackID = playlist.GetPrev();
 			if(trackID >= 0)
@@ -1079,7 +1079,7 @@ namespace LetsYoMedia
 		protected bool GetFrameStepInterface()
 		{
 			int hr=0;
-			IVideoFrameStep frameStepTest = null;
+			IVideoFrameStep frameStepTest;
 			
 			// Get the frame step interface, if supported
 			frameStepTest = (IVideoFrameStep) graphBuilder;
@@ -1327,7 +1327,7 @@ namespace LetsYoMedia
 		/// <see cref="AddDirToPlaylist(string)"/>
 		public bool AddDirToPlaylist(string dirName, bool recurse)
 		{
-			bool bRet = false;
+			bool bRet;
 			if(!System.IO.Directory.Exists(dirName))
 				return false;
 			// Own files are added first, then subdirectories depth-first. The result is that of
