@@ -31,7 +31,7 @@ namespace LetsYo
 		bool AutoAdvance();
 		bool AutoAdvance(bool val);
 		void ToggleAutoAdvance();
-		bool ContainsID(int t);
+		bool ContainsID(int trackID);
 		int Add(string fileName);
 		bool Delete(int index);
 		int GetPrev();

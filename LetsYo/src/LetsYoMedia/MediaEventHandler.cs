@@ -29,7 +29,7 @@ namespace LetsYoMedia
 		bool AutoAdvance();
 		bool AutoAdvance(bool val);
 		void ToggleAutoAdvance();
-		bool ContainsID(int t);
+		bool ContainsID(int trackID);
 
 		int Add(String fileName);
 		bool Delete(int index);
