@@ -915,7 +915,7 @@ namespace LetsYoMedia
 
 			#endregion
 			#region WinampRefresh
-			int waRefresh = 0;
+			int waRefresh;
 			pDCFilt.get_WinampVisInterval(out waRefresh);
 			Console.WriteLine("Before Interval " + waRefresh);
 
@@ -940,7 +940,7 @@ namespace LetsYoMedia
 		{
 			int hr = 0;
 			IBaseFilter filterFound = null;
-			IEnumFilters enumFilters = null;
+			IEnumFilters enumFilters;
 			if (graphBuilder == null)
 				throw new ArgumentNullException("graphBuilder");
 			hr = graphBuilder.EnumFilters(out enumFilters);
