@@ -13,12 +13,12 @@ namespace LetsYoMedia
         {
             ADDED = 0,
             REMOVED = 1,
-            CEARED = 2
+            CLEARED = 2
         }
         EventType val;
         public static PlaylistEvent Added = new PlaylistEvent(EventType.ADDED);
         public static PlaylistEvent Removed = new PlaylistEvent(EventType.REMOVED);
-        public static PlaylistEvent Cleared = new PlaylistEvent(EventType.CEARED);
+        public static PlaylistEvent Cleared = new PlaylistEvent(EventType.CLEARED);
         /// <summary>
         /// Private so that no instances exist beyond Added, Removed and Cleared.
         /// </summary>
@@ -35,7 +35,7 @@ namespace LetsYoMedia
                 return "Item Added to Playlist";
             else if (val == EventType.REMOVED)
                 return "Removed from Playlist";
-            else if (val == EventType.CEARED)
+            else if (val == EventType.CLEARED)
                 return "Cleared Playlist";
             else
                 return base.ToString();
@@ -53,10 +53,10 @@ namespace LetsYoMedia
         /// <summary>
         /// The index and file name are stored as given and not checked against any playlist.
         /// </summary>
-        public PlaylistEventArgs(PlaylistEvent type, int valueIndex, string fname)
+        public PlaylistEventArgs(PlaylistEvent type, int index, string fname)
         {
             Type = type;
-            Index = valueIndex;
+            Index = index;
             this.fname = fname;
         }
         public string getFileName()
