@@ -27,7 +27,7 @@ namespace LetsYo
 		/// Caches the finished "now playing" text per file path. Entries are never removed, so a
 		/// file's text and duration are fixed after its first lookup.
 		/// </summary>
-		static Hashtable fileList = new Hashtable();
+		static Hashtable playingStringCache = new Hashtable();
 		
 		public static double GetRating(string strFile)
 		{
@@ -198,8 +198,8 @@ namespace LetsYo
 		{
 			// A cached entry is returned before the engine is asked for a duration, so it keeps
 			// the duration seen on the first call.
-			if(fileList.Contains(fname)) //return old string
-				return fileList[fname].ToString();
+			if(playingStringCache.Contains(fname)) //return old string
+				return playingStringCache[fname].ToString();
 
 
 			string ret = "";
@@ -225,7 +225,7 @@ namespace LetsYo
 
 			// Hashtable.Add would throw on a duplicate key, but the Contains check above rules
 			// that out in single-threaded use.
-			fileList.Add(fname,ret);
+			playingStringCache.Add(fname,ret);
 			return ret;
 		}
 
@@ -264,7 +264,7 @@ namespace LetsYo
 				{
 						// Splits each artist on its own, so separators inside one artist name
 						// also become " & ", e.g. "A/B" -> "A & B".
-						sanat += seprateEachArtist(bands[i]);
+						sanat += separateEachArtist(bands[i]);
 					
 						if(i != bands.Length-1)
 							sanat += " & ";
@@ -291,7 +291,7 @@ namespace LetsYo
 		}
 
 
-		private static string  seprateEachArtist(string artistString)
+		private static string  separateEachArtist(string artistString)
 		{
 			char[] seper= {',','/',';','&'};
 			string[] band = artistString.Split( seper );

@@ -20,7 +20,7 @@ namespace LetsYoMedia
         /// Cache of now-playing text keyed by file name. Entries are never removed, so a file's
         /// text, including its length, is fixed after the first request.
         /// </summary>
-        static Hashtable fileList = new Hashtable();
+        static Hashtable playingStringCache = new Hashtable();
 
         /// <summary>
         /// Reads the star rating from an mp3's ID3v2 popularimeter frame and returns it on the 0 to
@@ -284,8 +284,8 @@ namespace LetsYoMedia
         /// </summary>
         public static string getPlayingString(MediaEngine engine, string fname)
         {
-            if (fileList.Contains(fname))
-                return ((string)fileList[fname]);
+            if (playingStringCache.Contains(fname))
+                return ((string)playingStringCache[fname]);
 
 
             string displayString = "";
@@ -307,7 +307,7 @@ namespace LetsYoMedia
             
            
             // Add is safe here because of the Contains check at the top.
-            fileList.Add(fname, displayString);
+            playingStringCache.Add(fname, displayString);
 
             return displayString;
         }
@@ -347,7 +347,7 @@ namespace LetsYoMedia
                     string lstArtists = "";
                     for (int i = 0; i < artists.Length; i++)
                     {
-                        lstArtists += seprateEachArtist(artists[i]);
+                        lstArtists += separateEachArtist(artists[i]);
                         if (i != artists.Length - 1)
                             lstArtists += " & ";
                     }
@@ -378,7 +378,7 @@ namespace LetsYoMedia
         /// <summary>
         /// Replaces every ',', '/', ';' or '&amp;' with " &amp; ", so "X/Y" becomes "X &amp; Y".
         /// </summary>
-        private static string seprateEachArtist(string artistString)
+        private static string separateEachArtist(string artistString)
         {
             char[] breaker = { ',', '/', ';', '&' };
             string[] result = artistString.Split(breaker);
