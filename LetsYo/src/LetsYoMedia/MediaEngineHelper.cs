@@ -34,13 +34,13 @@ namespace LetsYoMedia
                 TagLib.File file = TagLib.File.Create(strFile);
                 if (file.MimeType == "taglib/mp3")
                 {
-                    TagLib.Id3v2.Tag val = file.GetTag(TagTypes.Id3v2) as TagLib.Id3v2.Tag;
+                    TagLib.Id3v2.Tag tag = file.GetTag(TagTypes.Id3v2) as TagLib.Id3v2.Tag;
 
 
-                    if (val != null)
+                    if (tag != null)
                     {
                         // If several popularimeter frames exist, the last one read wins.
-                        foreach (Frame frame in val)
+                        foreach (Frame frame in tag)
                         {
                             PopularimeterFrame prating = frame as PopularimeterFrame;
                             if (prating != null)
@@ -70,11 +70,11 @@ namespace LetsYoMedia
 
                 if (file.MimeType == "taglib/mp3")
                 {
-                    TagLib.Id3v2.Tag val = file.GetTag(TagTypes.Id3v2) as TagLib.Id3v2.Tag;
+                    TagLib.Id3v2.Tag tag = file.GetTag(TagTypes.Id3v2) as TagLib.Id3v2.Tag;
 
-                    if (val != null)
+                    if (tag != null)
                     {
-                        foreach (Frame frame in val)
+                        foreach (Frame frame in tag)
                         {
                             PopularimeterFrame prating = frame as PopularimeterFrame;
                             if (prating != null)
@@ -200,12 +200,12 @@ namespace LetsYoMedia
         /// </summary>
         public static string[] getArtists(string fname)
         {
-            string[] artist = null;
+            string[] artists = null;
             try
             {
 
                 TagLib.File file = TagLib.File.Create(fname);
-                artist = file.Tag.Performers;
+                artists = file.Tag.Performers;
 
 
             }
@@ -218,9 +218,9 @@ namespace LetsYoMedia
             {
                 Console.WriteLine("Error Accessing Artists ");
             }
-            if (artist == null || artist.Length == 0)
+            if (artists == null || artists.Length == 0)
                 return null;
-            return artist;
+            return artists;
 
         }
         public static string[] getGenres(string fname)
@@ -288,8 +288,7 @@ namespace LetsYoMedia
                 return ((string)playingStringCache[fname]);
 
 
-            string displayString = "";
-            displayString = extractTags(fname);
+            string displayString = extractTags(fname);
             // With no usable tags, the display text falls back to the file name after the system's
             // last separator.
             if (displayString == null || displayString.Trim().Length == 0)
@@ -299,9 +298,9 @@ namespace LetsYoMedia
             if (displayString != null)
             {
                 long durInSecs = engine.getDurationInSeconds();
-                int hr = (int)MediaEngine.extractHours(durInSecs);
-                int min = (int)MediaEngine.extractMinutes(durInSecs);
-                int sec = (int)MediaEngine.extractSeconds(durInSecs);
+                int hr = MediaEngine.extractHours(durInSecs);
+                int min = MediaEngine.extractMinutes(durInSecs);
+                int sec = MediaEngine.extractSeconds(durInSecs);
                 displayString = displayString + " (" + giveTimeString(hr, min, sec) + ")";
             }
             
@@ -317,13 +316,13 @@ namespace LetsYoMedia
         /// </summary>
         protected static string reduceEntryName(string fname, bool ShowExt)
         {
-            string entry = "";
-            int s = fname.LastIndexOf(Path.DirectorySeparatorChar);
-            int e = fname.LastIndexOf('.');
+            string entry;
+            int separator = fname.LastIndexOf(Path.DirectorySeparatorChar);
+            int dot = fname.LastIndexOf('.');
             if (ShowExt)
-                entry = fname.Substring(s + 1, e - s - 1);
+                entry = fname.Substring(separator + 1, dot - separator - 1);
             else
-                entry = fname.Substring(s + 1, fname.Length - s - 1);
+                entry = fname.Substring(separator + 1, fname.Length - separator - 1);
             return entry;
         }
         /// <summary>
@@ -397,28 +396,27 @@ namespace LetsYoMedia
         /// </summary>
         public static string giveCrntDur(MediaEngine engine)
         {
-            long CPosTotSec = engine.getCurrentPositionInSecs();
-            long TotLenSecs = engine.getDurationInSeconds();
-            string CurrPos = giveTimeString(MediaEngine.extractHours(CPosTotSec), MediaEngine.extractMinutes(CPosTotSec), MediaEngine.extractSeconds(CPosTotSec));
-            string Total = giveTimeString(MediaEngine.extractHours(TotLenSecs), MediaEngine.extractMinutes(TotLenSecs), MediaEngine.extractSeconds(TotLenSecs));
-            string Duration = CurrPos + "/" + Total;
-            return Duration;
+            long positionSecs = engine.getCurrentPositionInSecs();
+            long durationSecs = engine.getDurationInSeconds();
+            string position = giveTimeString(MediaEngine.extractHours(positionSecs), MediaEngine.extractMinutes(positionSecs), MediaEngine.extractSeconds(positionSecs));
+            string duration = giveTimeString(MediaEngine.extractHours(durationSecs), MediaEngine.extractMinutes(durationSecs), MediaEngine.extractSeconds(durationSecs));
+            return position + "/" + duration;
         }
 
         public static string ConvertToDoubleDigit(int num)
         {
-            string str = "";
+            string digits;
             if (num == 0)
             {
-                str = "00";
+                digits = "00";
             }
             else if (num < 10)
             {
-                str = "0" + num;
+                digits = "0" + num;
             }
             else
-                str = "" + num;
-            return str;
+                digits = "" + num;
+            return digits;
         }
 
         /// <summary>
@@ -427,10 +425,10 @@ namespace LetsYoMedia
         /// </summary>
         public static string giveTimeString(int hr, int min, int sec)
         {
-            string strTime = "";
-            string strHrT = "";
-            string strMinT = "";
-            string strSecT = "";
+            string strTime;
+            string strHrT;
+            string strMinT;
+            string strSecT;
 
             strHrT = ConvertToDoubleDigit(hr);
             strMinT = ConvertToDoubleDigit(min);
