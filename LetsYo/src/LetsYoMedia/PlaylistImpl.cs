@@ -200,8 +200,7 @@ namespace LetsYoMedia{
 					// A new Random is created on every call, and the pick may repeat the current
 					// track.
 					Random rand = new Random();	
-					int indx = rand.Next(0, Count());
-					retID = indx;
+					retID = rand.Next(0, Count());
 				}
 				else{
 					// At the last track this wraps to 0 only when looping. Otherwise retID stays
@@ -247,16 +246,16 @@ namespace LetsYoMedia{
 			//Delete from NPList
 			try{
 		 		if(NextPrevList.Count > 0){
-			  	PlaylistNode[] tmp = new PlaylistNode[NextPrevList.Count];
-			  	NextPrevList.CopyTo(tmp,0);
+			  	PlaylistNode[] nodes = new PlaylistNode[NextPrevList.Count];
+			  	NextPrevList.CopyTo(nodes,0);
 			  	NextPrevList.Clear();
-			  	for(int i=0; i < tmp.Length; ++i){
-			  		if(tmp[i].getID() == deleteID)
+			  	for(int i=0; i < nodes.Length; ++i){
+			  		if(nodes[i].getID() == deleteID)
 			  			continue;
-			  		else if(tmp[i].getID() > deleteID)
-			  			NextPrevList.AddLast(new PlaylistNode(tmp[i].getID()-1));
+			  		else if(nodes[i].getID() > deleteID)
+			  			NextPrevList.AddLast(new PlaylistNode(nodes[i].getID()-1));
 			  		else
-			  			NextPrevList.AddLast(tmp[i]);
+			  			NextPrevList.AddLast(nodes[i]);
 			  	}
 	  		}
 	  	}catch(Exception e){
