@@ -106,7 +106,7 @@ namespace LetsYo
 			
 			long remainingTime = totalTime - crntTime;
 
-			CrntTime.Text = "-" +  ToDoubleDigit (MediaEngine.extractHours(remainingTime)) + LetsYoConfig.TimeSeperator + ToDoubleDigit (MediaEngine.extractMinutes(remainingTime )) + LetsYoConfig.TimeSeperator + ToDoubleDigit(MediaEngine.extractSeconds(remainingTime));
+			CrntTime.Text = "-" +  ToDoubleDigit (MediaEngine.extractHours(remainingTime)) + LetsYoConfig.TimeSeparator + ToDoubleDigit (MediaEngine.extractMinutes(remainingTime )) + LetsYoConfig.TimeSeparator + ToDoubleDigit(MediaEngine.extractSeconds(remainingTime));
 		}
 
 		private void doMediaEvents (object sender , MediaEventArgs mev)
@@ -241,7 +241,7 @@ namespace LetsYo
 			min.Text ="" + ToDoubleDigit(minute) ;
 			sec.Text ="" + ToDoubleDigit (second);
 
-			TotalTime.Text = ToDoubleDigit(th) + LetsYoConfig.TimeSeperator + ToDoubleDigit (tm) + LetsYoConfig.TimeSeperator + ToDoubleDigit (ts);
+			TotalTime.Text = ToDoubleDigit(th) + LetsYoConfig.TimeSeparator + ToDoubleDigit (tm) + LetsYoConfig.TimeSeparator + ToDoubleDigit (ts);
 			
 			deselectLabel(hr);
 			deselectLabel (min);

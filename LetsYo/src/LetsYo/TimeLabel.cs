@@ -99,7 +99,7 @@ namespace LetsYo
 				m = "0" + mins;
 			if (hours <10)
 				h = "0" + hours;
-			Text = h + LetsYoConfig.TimeSeperator + m;
+			Text = h + LetsYoConfig.TimeSeparator + m;
 			if(LetsYoConfig.ShowRemainingTime)
 				Text = "-" + Text;
 		}

@@ -91,7 +91,7 @@ namespace LetsYo
 			}
 			th = new Thread (new ThreadStart(thMethod));
 			state = ThreadState.Running;
-			th.Priority = LetsYoConfig.DBUpatePriority ;
+			th.Priority = LetsYoConfig.DBUpdatePriority ;
 			th.Start ();
 		}
 

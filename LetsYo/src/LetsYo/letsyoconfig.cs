@@ -27,7 +27,7 @@ namespace LetsYo
         public static string SplashFileName = "Splash.png";
 
         public static string timeFontName = "Verdana";
-        public static string TimeSeperator = ":";
+        public static string TimeSeparator = ":";
         public static string mainInfoFontName = "Verdana";
 
         public static string DatabasePath = ".\\Database\\";
@@ -85,7 +85,7 @@ namespace LetsYo
         public static string PlaylistPanelImageName { get { return ThemeDir + @"\PlaylistPanelImage.jpg"; } }
         public static string FileBrowserPanelImage { get { return ThemeDir + @"\FileBrowserPanelImage.jpg"; } }
         public static string MediaLibraryPanelImage { get { return ThemeDir + @"\MediaLibraryPanelImage.jpg"; } }
-        public static System.Threading.ThreadPriority DBUpatePriority = System.Threading.ThreadPriority.Lowest;
+        public static System.Threading.ThreadPriority DBUpdatePriority = System.Threading.ThreadPriority.Lowest;
         public static bool UpdateDatabase = false;
         public static bool ShowAllFiles = false;
 
@@ -299,7 +299,7 @@ namespace LetsYo
                         line = line.ToLower();
                         // A non-blank line without '=' gives two null entries and is skipped. A key
                         // read again replaces the earlier value.
-                        entries = seperateKeyVal(line);
+                        entries = separateKeyVal(line);
                         if (entries != null && entries.Length > 1 && entries[0] != null)
                             htable[entries[0].Trim()] = entries[1].Trim();
                     }
@@ -327,7 +327,7 @@ namespace LetsYo
         /// Splits at the first '=' only, e.g. "volume = 80" gives ["volume","80"] and "a=b=c" gives
         /// ["a","b=c"]. Blank input returns null. No '=' returns an array of two nulls.
         /// </summary>
-        public static string[] seperateKeyVal(string entry)
+        public static string[] separateKeyVal(string entry)
         {
             if (entry == null || entry.Trim().Length == 0)
                 return null;
