@@ -358,8 +358,7 @@ namespace LetsYo
                 string str = obj.ToString();
                 if (str.Trim().Length == 0)
                     return;
-                Color newclr = getColorForStr(str);
-                clr = newclr;
+                clr = getColorForStr(str);
             }
         }
         /// <summary>
@@ -523,8 +522,7 @@ namespace LetsYo
                 string str = obj.ToString();
                 if (str.Trim().Length == 0)
                     return;
-                Font newfnt = getFontFor(str);
-                font = newfnt;
+                font = getFontFor(str);
             }
         }
         /// <summary>
@@ -578,8 +576,7 @@ namespace LetsYo
             {
                 try
                 {
-                    int i = int.Parse(obj.ToString());
-                    num = i;
+                    num = int.Parse(obj.ToString());
                 }
                 catch (Exception)
                 {
@@ -589,9 +586,8 @@ namespace LetsYo
         }
         private static void loadProgSettings()
         {
-            object val = null;
+            object val;
 
-            val = progTable["Theme".ToLower()];
             setNumber(ref StartUpIndex, progTable["StartUpIndex".ToLower()]);
             setNumber(ref SeekBarType, progTable["SeekBarType".ToLower()]);
             setNumber(ref SeekTime, progTable["SeekTime".ToLower()]);
