@@ -371,20 +371,20 @@ namespace LetsYo
             Color clr = Color.Black;
             try
             {
-                string[] clrs = strColor.Split(new char[] { ',' });
-                if (clrs != null)
+                string[] parts = strColor.Split(new char[] { ',' });
+                if (parts != null)
                 {
                     try
                     {
-                        if (clrs.Length == 1)
+                        if (parts.Length == 1)
                         {
-                            clr = Color.FromName(clrs[0].Trim());
+                            clr = Color.FromName(parts[0].Trim());
                         }
-                        if (clrs.Length >= 3)
+                        if (parts.Length >= 3)
                         {
-                            int r = int.Parse(clrs[0]);
-                            int g = int.Parse(clrs[1]);
-                            int b = int.Parse(clrs[2]);
+                            int r = int.Parse(parts[0]);
+                            int g = int.Parse(parts[1]);
+                            int b = int.Parse(parts[2]);
                             clr = Color.FromArgb(r, g, b);
                         }
                     }
@@ -472,7 +472,7 @@ namespace LetsYo
             }
         }
         //fontname,fontsize,fontstyle
-        private static Font getFontFor(string fontName)
+        private static Font getFontFor(string fontSpec)
         {
             // Format is name,size[,styles], e.g. "verdana, 20, bold italic". Style words are
             // matched by substring and combined. The size must be a whole number. One part or any
@@ -480,30 +480,30 @@ namespace LetsYo
             Font fnt = new Font("Arial",20.0F);
             try
             {
-                string[] fnts = fontName.Split(new char[] { ',' });
-                if (fnts != null)
+                string[] parts = fontSpec.Split(new char[] { ',' });
+                if (parts != null)
                 {
-                    if (fnts.Length == 2)
+                    if (parts.Length == 2)
                     {
-                        string fname = fnts[0].Trim();
-                        int fsize = int.Parse(fnts[1].Trim());
-                        fnt = new Font(fname, fsize);
+                        string fontName = parts[0].Trim();
+                        int fsize = int.Parse(parts[1].Trim());
+                        fnt = new Font(fontName, fsize);
                     }
-                    if (fnts.Length > 2)
+                    if (parts.Length > 2)
                     {
-                        string fname = fnts[0].Trim();
-                        int fsize = int.Parse(fnts[1].Trim());
+                        string fontName = parts[0].Trim();
+                        int fsize = int.Parse(parts[1].Trim());
                         FontStyle fstyle = FontStyle.Regular;
-                        if (fnts[2].Trim().ToLower().Contains("bold"))
+                        if (parts[2].Trim().ToLower().Contains("bold"))
                             fstyle |= FontStyle.Bold;
-                        if (fnts[2].Trim().ToLower().Contains("italic"))
+                        if (parts[2].Trim().ToLower().Contains("italic"))
                             fstyle |= FontStyle.Italic;
-                        if (fnts[2].Trim().ToLower().Contains("underline"))
+                        if (parts[2].Trim().ToLower().Contains("underline"))
                             fstyle |= FontStyle.Underline;
-                        if (fnts[2].Trim().ToLower().Contains("strikeout"))
+                        if (parts[2].Trim().ToLower().Contains("strikeout"))
                             fstyle |= FontStyle.Strikeout;
 
-                        fnt = new Font(fname, fsize, fstyle);
+                        fnt = new Font(fontName, fsize, fstyle);
                     }                    
                 }
             }
