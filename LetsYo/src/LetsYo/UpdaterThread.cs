@@ -148,10 +148,10 @@ namespace LetsYo
 			movieFileList.Clear();
 			videoFileList.Clear();
 			
-			loadEnteriesFromFile();
+			loadEntriesFromFile();
 		}
 		
-		private void loadEnteriesFromFile()
+		private void loadEntriesFromFile()
 		{
 			ArrayList audioTmpList = new ArrayList();
 			ArrayList vidTmpList = new ArrayList();
@@ -355,7 +355,7 @@ namespace LetsYo
 				DBUtils.executeNonQuery (LetsYoConfig.DatabaseFileName , "delete from Movie_Category where Movie_Category.Category_ID NOT IN (select Movie.Category_ID from Movie)");
 			}			
 
-			RemoveNonExitingResumeFiles();
+			RemoveNonExistingResumeFiles();
             // A stopped run ends without the completion message. A finished run marks itself
             // Stopped.
             if (state == ThreadState.Stopped)
@@ -364,7 +364,7 @@ namespace LetsYo
 			mainForm.setInfo ("Database Update Complete", InfoType.INFO);
 		}
 		
-		private void RemoveNonExitingResumeFiles ()
+		private void RemoveNonExistingResumeFiles ()
 		{
 			ArrayList resumeList = DBUtils.executeQuery (LetsYoConfig.DatabaseFileName , "select fname from ResumeFile");
 			int index = 0;
