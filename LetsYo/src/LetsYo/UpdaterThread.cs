@@ -46,7 +46,7 @@ namespace LetsYo
 			public string GetVidCategory () { return vidCategory; }
 		}
 		
-		private Thread th;
+		private Thread thread;
 		private MainForm mainForm;
 		
 		private ArrayList audioDirList = new ArrayList();
@@ -56,9 +56,9 @@ namespace LetsYo
 		private ArrayList videoFileList = new ArrayList();
 		private ArrayList movieFileList = new ArrayList();
 		
-		string newFileList = @".\Logs\New Files.log"; 
-		string remNonExistingFile = @".\Logs\RemNonExisting.log";
-		string UpdateFile = @".\Logs\Update.log";
+		string newFilesLog = @".\Logs\New Files.log"; 
+		string removedFilesLog = @".\Logs\RemNonExisting.log";
+		string updatedFilesLog = @".\Logs\Update.log";
 		
 		private ThreadState state = ThreadState.Unstarted;
 		
@@ -74,9 +74,9 @@ namespace LetsYo
 		/// </summary>
 		public bool IsAlive { get 
 							{ 
-								if (th == null)
+								if (thread == null)
 									return false;
-								return th.IsAlive; 
+								return thread.IsAlive; 
 							}
 		}
 
@@ -84,15 +84,15 @@ namespace LetsYo
 		{
 			// A second Start while running is ignored. Starting again after the thread ends
 			// creates a new thread with state set back to Running.
-			if (th != null && th.IsAlive)
+			if (thread != null && thread.IsAlive)
 			{
 				Console.WriteLine("Attemp to Start already running Updater Thread");
 				return;
 			}
-			th = new Thread (new ThreadStart(thMethod));
+			thread = new Thread (new ThreadStart(runUpdate));
 			state = ThreadState.Running;
-			th.Priority = LetsYoConfig.DBUpdatePriority ;
-			th.Start ();
+			thread.Priority = LetsYoConfig.DBUpdatePriority ;
+			thread.Start ();
 		}
 
 		public void Pause ()
@@ -112,10 +112,10 @@ namespace LetsYo
 		
 		public void Join()
 		{
-			if (th == null)
+			if (thread == null)
 				return;
 			// Waits at most one second, and the thread may still be running afterwards.
-			th.Join (1000);
+			thread.Join (1000);
 		}
 
 		/// <summary>
@@ -124,19 +124,19 @@ namespace LetsYo
 		/// </summary>
 		private void resetFiles()
 		{
-			if (!File.Exists (newFileList))
-				File.AppendAllText(newFileList, "New Files Added List\n");
-			if (!File.Exists (remNonExistingFile))
-				File.AppendAllText(remNonExistingFile, "Removed Non Existing Files\n");
-			if (!File.Exists (UpdateFile))
-				File.AppendAllText(UpdateFile, "Updated Files\n");
+			if (!File.Exists (newFilesLog))
+				File.AppendAllText(newFilesLog, "New Files Added List\n");
+			if (!File.Exists (removedFilesLog))
+				File.AppendAllText(removedFilesLog, "Removed Non Existing Files\n");
+			if (!File.Exists (updatedFilesLog))
+				File.AppendAllText(updatedFilesLog, "Updated Files\n");
 
-			if (File.Exists (newFileList))
-				File.AppendAllText(newFileList, "\n\n************\n" + DateTime.Now.ToString () + "\n************\n");
-			if (File.Exists (remNonExistingFile))
-				File.AppendAllText(remNonExistingFile, "\n\n************\n" + DateTime.Now.ToString () + "\n************\n");
-			if (File.Exists (UpdateFile))
-				File.AppendAllText(UpdateFile, "\n\n************\n" + DateTime.Now.ToString () + "\n************\n");
+			if (File.Exists (newFilesLog))
+				File.AppendAllText(newFilesLog, "\n\n************\n" + DateTime.Now.ToString () + "\n************\n");
+			if (File.Exists (removedFilesLog))
+				File.AppendAllText(removedFilesLog, "\n\n************\n" + DateTime.Now.ToString () + "\n************\n");
+			if (File.Exists (updatedFilesLog))
+				File.AppendAllText(updatedFilesLog, "\n\n************\n" + DateTime.Now.ToString () + "\n************\n");
 		}
 
 		private void loadLists()
@@ -225,7 +225,7 @@ namespace LetsYo
 		/// gone, add new audio and video files to File, recheck every File row, prune orphan
 		/// categories, then prune resume rows.
 		/// </summary>
-		private void thMethod()
+		private void runUpdate()
 		{
 			int index = 0;
 			mainForm.setInfo ("Starting Media Library Update...", InfoType.INFO);
@@ -338,7 +338,7 @@ namespace LetsYo
 				{
 					if (showDebugMsgs)
 						MessageBox.Show ("Removing Non Existent File from DB " + audioList[index].ToString());
-					AppendToFile (remNonExistingFile , audioList[index].ToString());
+					AppendToFile (removedFilesLog , audioList[index].ToString());
 					removeFromDatabase (audioList[index].ToString());
 				}
 				++index;
@@ -396,7 +396,7 @@ namespace LetsYo
 			DateTime dbi = DateTime.Parse(lastWriteTime[0].ToString());
 			if (!Equal(info , dbi))
 			{
-				AppendToFile (UpdateFile , "Update " + fileName);
+				AppendToFile (updatedFilesLog , "Update " + fileName);
 				// The file is reinserted only if its old row was found and removed. This keeps the
 				// File_Artist and File_Genre links from being duplicated.
 				if (removeFromDatabase(fileName))
@@ -513,7 +513,7 @@ namespace LetsYo
 			{
 				// If this write fails, lastID stays -1 and no genre or artist links are written.
 				lastID = DBUtils.WriteToFile (LetsYoConfig.DatabaseFileName, f);
-				AppendToFile (newFileList , f.Name);
+				AppendToFile (newFilesLog , f.Name);
 			}
 			catch (Exception e)
 			{
@@ -564,7 +564,7 @@ namespace LetsYo
 				{
 					if (showDebugMsgs)
 						MessageBox.Show ("Removing Non Existent File from DB " + vidName);
-					AppendToFile (remNonExistingFile , vidName);
+					AppendToFile (removedFilesLog , vidName);
 					vidName = DBUtils.normalize (vidName);
 					string query ; 
 					if (video)
