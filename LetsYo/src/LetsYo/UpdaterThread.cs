@@ -176,27 +176,24 @@ namespace LetsYo
 
 			for (int i=0; i<audioTmpList.Count; ++i)
 			{
-				DirEntry d = (DirEntry) audioTmpList[i];
-				audioDirList.Add(d);
+				audioDirList.Add(audioTmpList[i]);
 			}
 			for (int i= 0; i < vidTmpList.Count; ++i)
 			{				
-				DirEntry d = (DirEntry) vidTmpList[i];
-				vidDirList.Add(d);
+				vidDirList.Add(vidTmpList[i]);
 			}
 			for (int i=0; i < movieTmpList.Count ; ++i)
 			{
-				DirEntry d = (DirEntry)movieTmpList[i];
-				movieDirList.Add(d);
+				movieDirList.Add(movieTmpList[i]);
 			}			
 		}
 
 		private void loadIntoList (ArrayList list, string fileName)
 		{
-			StreamReader tmpSR = File.OpenText (fileName);
-			while (!tmpSR.EndOfStream)
+			StreamReader reader = File.OpenText (fileName);
+			while (!reader.EndOfStream)
 			{
-				string line = tmpSR.ReadLine ();
+				string line = reader.ReadLine ();
 				line = line.Trim();
 				// Each line is "recurse,path", and lines starting with // are skipped, as are lines
 				// with no path. If the part before the comma is not a bool, or there is no comma,
@@ -204,10 +201,10 @@ namespace LetsYo
 				if (line.StartsWith ("//"))
 					continue;
 				int sep = line.IndexOf(',');
-				bool rec = false;
+				bool recurse = false;
 				try 
 				{ 
-					rec = bool.Parse (line.Substring (0 , sep)); 
+					recurse = bool.Parse (line.Substring (0 , sep)); 
 				}
 				catch (Exception)
 				{ }
@@ -215,9 +212,9 @@ namespace LetsYo
 				if (dirName.Length == 0)
 					continue;
 
-				list.Add(new DirEntry(dirName, rec));
+				list.Add(new DirEntry(dirName, recurse));
 			}
-			tmpSR.Close();
+			reader.Close();
 		}
 
 		/// <summary>
@@ -360,7 +357,7 @@ namespace LetsYo
             // Stopped.
             if (state == ThreadState.Stopped)
 				return;
-			state = System.Threading.ThreadState.Stopped;
+			state = ThreadState.Stopped;
 			mainForm.setInfo ("Database Update Complete", InfoType.INFO);
 		}
 		
@@ -386,15 +383,15 @@ namespace LetsYo
 		private  void checkAndUpdate(string fileName)
 		{
 			FileInfo fileInfo = new FileInfo(fileName);
-			DateTime info = fileInfo.LastWriteTime;
+			DateTime fileTime = fileInfo.LastWriteTime;
 			string query = "select File.LastWriteTime from File where path = '" 
 				+ DBUtils.normalize(fileName) + "'";
 			
 			ArrayList lastWriteTime = DBUtils.executeQuery (LetsYoConfig.DatabaseFileName , query);
 			
 			// Only called for paths read from File, so a row is expected.
-			DateTime dbi = DateTime.Parse(lastWriteTime[0].ToString());
-			if (!Equal(info , dbi))
+			DateTime dbTime = DateTime.Parse(lastWriteTime[0].ToString());
+			if (!Equal(fileTime , dbTime))
 			{
 				AppendToFile (updatedFilesLog , "Update " + fileName);
 				// The file is reinserted only if its old row was found and removed. This keeps the
@@ -498,14 +495,12 @@ namespace LetsYo
 			}
 			catch (UnsupportedFormatException ue)
 			{
-				string when = "TablibSharp does not Support File Format ";
-				addToError (fname, when, ue.Message);
+				addToError (fname, "TablibSharp does not Support File Format ", ue.Message);
 				return;
 			}
 			catch (Exception e)
 			{
-				string when = "Caught Creating Taglib.File ";
-				addToError (fname, when, e.Message);
+				addToError (fname, "Caught Creating Taglib.File ", e.Message);
 				return;
 			}
 			
@@ -517,8 +512,7 @@ namespace LetsYo
 			}
 			catch (Exception e)
 			{
-				string when = "Writting to DB Table File ";
-				addToError (fname, when, e.Message);
+				addToError (fname, "Writting to DB Table File ", e.Message);
 			}
 			if (lastID == -1)
 				return;
@@ -529,8 +523,7 @@ namespace LetsYo
 			}
 			catch (Exception e)
 			{
-				string when = "Getting Genres ";
-				addToError (fname, when, e.Message);
+				addToError (fname, "Getting Genres ", e.Message);
 			}
 
 			try 
@@ -539,8 +532,7 @@ namespace LetsYo
 			}
 			catch (Exception e)
 			{
-				string when = "Getting Artists ";
-				addToError (fname, when , e.Message );
+				addToError (fname, "Getting Artists " , e.Message );
 			}
 		}
 		
@@ -617,7 +609,7 @@ namespace LetsYo
 				if (dirNames != null && dirNames.Length > 0)
 				{
 					for (int j= 0; j< dirNames.Length; ++j)
-						ret = CollectAllVideoFilesIn (list , dirNames[j].ToString() , recurse , catName, vidCategory);
+						ret = CollectAllVideoFilesIn (list , dirNames[j] , recurse , catName, vidCategory);
 				}
 			}
 			return ret;
@@ -633,9 +625,9 @@ namespace LetsYo
 			else
 				query = "select Movie.Path from Movie where path = '"  + DBUtils.normalize(path) + "'";
 			
-			ArrayList clist = DBUtils.executeQuery (fullDBPath , query); 
+			ArrayList existingFileList = DBUtils.executeQuery (fullDBPath , query); 
 			
-			if (clist.Count == 0)	//File not in DB!
+			if (existingFileList.Count == 0)	//File not in DB!
 			{
 				if (showDebugMsgs)
 					MessageBox.Show ("CheckFileInDB: Adding File to DB " + path);
