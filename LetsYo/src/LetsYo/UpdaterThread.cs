@@ -46,7 +46,7 @@ namespace LetsYo
 			public string GetVidCategory () { return vidCategory; }
 		}
 		
-		private Thread th;
+		private Thread thread;
 		private MainForm mainForm;
 		
 		private ArrayList audioDirList = new ArrayList();
@@ -56,9 +56,9 @@ namespace LetsYo
 		private ArrayList videoFileList = new ArrayList();
 		private ArrayList movieFileList = new ArrayList();
 		
-		string newFileList = @".\Logs\New Files.log"; 
-		string remNonExistingFile = @".\Logs\RemNonExisting.log";
-		string UpdateFile = @".\Logs\Update.log";
+		string newFilesLog = @".\Logs\New Files.log"; 
+		string removedFilesLog = @".\Logs\RemNonExisting.log";
+		string updatedFilesLog = @".\Logs\Update.log";
 		
 		private ThreadState state = ThreadState.Unstarted;
 		
@@ -74,9 +74,9 @@ namespace LetsYo
 		/// </summary>
 		public bool IsAlive { get 
 							{ 
-								if (th == null)
+								if (thread == null)
 									return false;
-								return th.IsAlive; 
+								return thread.IsAlive; 
 							}
 		}
 
@@ -84,15 +84,15 @@ namespace LetsYo
 		{
 			// A second Start while running is ignored. Starting again after the thread ends
 			// creates a new thread with state set back to Running.
-			if (th != null && th.IsAlive)
+			if (thread != null && thread.IsAlive)
 			{
 				Console.WriteLine("Attemp to Start already running Updater Thread");
 				return;
 			}
-			th = new Thread (new ThreadStart(thMethod));
+			thread = new Thread (new ThreadStart(runUpdate));
 			state = ThreadState.Running;
-			th.Priority = LetsYoConfig.DBUpatePriority ;
-			th.Start ();
+			thread.Priority = LetsYoConfig.DBUpdatePriority ;
+			thread.Start ();
 		}
 
 		public void Pause ()
@@ -112,10 +112,10 @@ namespace LetsYo
 		
 		public void Join()
 		{
-			if (th == null)
+			if (thread == null)
 				return;
 			// Waits at most one second, and the thread may still be running afterwards.
-			th.Join (1000);
+			thread.Join (1000);
 		}
 
 		/// <summary>
@@ -124,19 +124,19 @@ namespace LetsYo
 		/// </summary>
 		private void resetFiles()
 		{
-			if (!File.Exists (newFileList))
-				File.AppendAllText(newFileList, "New Files Added List\n");
-			if (!File.Exists (remNonExistingFile))
-				File.AppendAllText(remNonExistingFile, "Removed Non Existing Files\n");
-			if (!File.Exists (UpdateFile))
-				File.AppendAllText(UpdateFile, "Updated Files\n");
+			if (!File.Exists (newFilesLog))
+				File.AppendAllText(newFilesLog, "New Files Added List\n");
+			if (!File.Exists (removedFilesLog))
+				File.AppendAllText(removedFilesLog, "Removed Non Existing Files\n");
+			if (!File.Exists (updatedFilesLog))
+				File.AppendAllText(updatedFilesLog, "Updated Files\n");
 
-			if (File.Exists (newFileList))
-				File.AppendAllText(newFileList, "\n\n************\n" + DateTime.Now.ToString () + "\n************\n");
-			if (File.Exists (remNonExistingFile))
-				File.AppendAllText(remNonExistingFile, "\n\n************\n" + DateTime.Now.ToString () + "\n************\n");
-			if (File.Exists (UpdateFile))
-				File.AppendAllText(UpdateFile, "\n\n************\n" + DateTime.Now.ToString () + "\n************\n");
+			if (File.Exists (newFilesLog))
+				File.AppendAllText(newFilesLog, "\n\n************\n" + DateTime.Now.ToString () + "\n************\n");
+			if (File.Exists (removedFilesLog))
+				File.AppendAllText(removedFilesLog, "\n\n************\n" + DateTime.Now.ToString () + "\n************\n");
+			if (File.Exists (updatedFilesLog))
+				File.AppendAllText(updatedFilesLog, "\n\n************\n" + DateTime.Now.ToString () + "\n************\n");
 		}
 
 		private void loadLists()
@@ -148,10 +148,10 @@ namespace LetsYo
 			movieFileList.Clear();
 			videoFileList.Clear();
 			
-			loadEnteriesFromFile();
+			loadEntriesFromFile();
 		}
 		
-		private void loadEnteriesFromFile()
+		private void loadEntriesFromFile()
 		{
 			ArrayList audioTmpList = new ArrayList();
 			ArrayList vidTmpList = new ArrayList();
@@ -176,27 +176,24 @@ namespace LetsYo
 
 			for (int i=0; i<audioTmpList.Count; ++i)
 			{
-				DirEntry d = (DirEntry) audioTmpList[i];
-				audioDirList.Add(d);
+				audioDirList.Add(audioTmpList[i]);
 			}
 			for (int i= 0; i < vidTmpList.Count; ++i)
 			{				
-				DirEntry d = (DirEntry) vidTmpList[i];
-				vidDirList.Add(d);
+				vidDirList.Add(vidTmpList[i]);
 			}
 			for (int i=0; i < movieTmpList.Count ; ++i)
 			{
-				DirEntry d = (DirEntry)movieTmpList[i];
-				movieDirList.Add(d);
+				movieDirList.Add(movieTmpList[i]);
 			}			
 		}
 
 		private void loadIntoList (ArrayList list, string fileName)
 		{
-			StreamReader tmpSR = File.OpenText (fileName);
-			while (!tmpSR.EndOfStream)
+			StreamReader reader = File.OpenText (fileName);
+			while (!reader.EndOfStream)
 			{
-				string line = tmpSR.ReadLine ();
+				string line = reader.ReadLine ();
 				line = line.Trim();
 				// Each line is "recurse,path", and lines starting with // are skipped, as are lines
 				// with no path. If the part before the comma is not a bool, or there is no comma,
@@ -204,10 +201,10 @@ namespace LetsYo
 				if (line.StartsWith ("//"))
 					continue;
 				int sep = line.IndexOf(',');
-				bool rec = false;
+				bool recurse = false;
 				try 
 				{ 
-					rec = bool.Parse (line.Substring (0 , sep)); 
+					recurse = bool.Parse (line.Substring (0 , sep)); 
 				}
 				catch (Exception)
 				{ }
@@ -215,9 +212,9 @@ namespace LetsYo
 				if (dirName.Length == 0)
 					continue;
 
-				list.Add(new DirEntry(dirName, rec));
+				list.Add(new DirEntry(dirName, recurse));
 			}
-			tmpSR.Close();
+			reader.Close();
 		}
 
 		/// <summary>
@@ -225,7 +222,7 @@ namespace LetsYo
 		/// gone, add new audio and video files to File, recheck every File row, prune orphan
 		/// categories, then prune resume rows.
 		/// </summary>
-		private void thMethod()
+		private void runUpdate()
 		{
 			int index = 0;
 			mainForm.setInfo ("Starting Media Library Update...", InfoType.INFO);
@@ -338,7 +335,7 @@ namespace LetsYo
 				{
 					if (showDebugMsgs)
 						MessageBox.Show ("Removing Non Existent File from DB " + audioList[index].ToString());
-					AppendToFile (remNonExistingFile , audioList[index].ToString());
+					AppendToFile (removedFilesLog , audioList[index].ToString());
 					removeFromDatabase (audioList[index].ToString());
 				}
 				++index;
@@ -355,16 +352,16 @@ namespace LetsYo
 				DBUtils.executeNonQuery (LetsYoConfig.DatabaseFileName , "delete from Movie_Category where Movie_Category.Category_ID NOT IN (select Movie.Category_ID from Movie)");
 			}			
 
-			RemoveNonExitingResumeFiles();
+			RemoveNonExistingResumeFiles();
             // A stopped run ends without the completion message. A finished run marks itself
             // Stopped.
             if (state == ThreadState.Stopped)
 				return;
-			state = System.Threading.ThreadState.Stopped;
+			state = ThreadState.Stopped;
 			mainForm.setInfo ("Database Update Complete", InfoType.INFO);
 		}
 		
-		private void RemoveNonExitingResumeFiles ()
+		private void RemoveNonExistingResumeFiles ()
 		{
 			ArrayList resumeList = DBUtils.executeQuery (LetsYoConfig.DatabaseFileName , "select fname from ResumeFile");
 			int index = 0;
@@ -386,17 +383,17 @@ namespace LetsYo
 		private  void checkAndUpdate(string fileName)
 		{
 			FileInfo fileInfo = new FileInfo(fileName);
-			DateTime info = fileInfo.LastWriteTime;
+			DateTime fileTime = fileInfo.LastWriteTime;
 			string query = "select File.LastWriteTime from File where path = '" 
 				+ DBUtils.normalize(fileName) + "'";
 			
 			ArrayList lastWriteTime = DBUtils.executeQuery (LetsYoConfig.DatabaseFileName , query);
 			
 			// Only called for paths read from File, so a row is expected.
-			DateTime dbi = DateTime.Parse(lastWriteTime[0].ToString());
-			if (!Equal(info , dbi))
+			DateTime dbTime = DateTime.Parse(lastWriteTime[0].ToString());
+			if (!Equal(fileTime , dbTime))
 			{
-				AppendToFile (UpdateFile , "Update " + fileName);
+				AppendToFile (updatedFilesLog , "Update " + fileName);
 				// The file is reinserted only if its old row was found and removed. This keeps the
 				// File_Artist and File_Genre links from being duplicated.
 				if (removeFromDatabase(fileName))
@@ -498,14 +495,12 @@ namespace LetsYo
 			}
 			catch (UnsupportedFormatException ue)
 			{
-				string when = "TablibSharp does not Support File Format ";
-				addToError (fname, when, ue.Message);
+				addToError (fname, "TablibSharp does not Support File Format ", ue.Message);
 				return;
 			}
 			catch (Exception e)
 			{
-				string when = "Caught Creating Taglib.File ";
-				addToError (fname, when, e.Message);
+				addToError (fname, "Caught Creating Taglib.File ", e.Message);
 				return;
 			}
 			
@@ -513,12 +508,11 @@ namespace LetsYo
 			{
 				// If this write fails, lastID stays -1 and no genre or artist links are written.
 				lastID = DBUtils.WriteToFile (LetsYoConfig.DatabaseFileName, f);
-				AppendToFile (newFileList , f.Name);
+				AppendToFile (newFilesLog , f.Name);
 			}
 			catch (Exception e)
 			{
-				string when = "Writting to DB Table File ";
-				addToError (fname, when, e.Message);
+				addToError (fname, "Writting to DB Table File ", e.Message);
 			}
 			if (lastID == -1)
 				return;
@@ -529,8 +523,7 @@ namespace LetsYo
 			}
 			catch (Exception e)
 			{
-				string when = "Getting Genres ";
-				addToError (fname, when, e.Message);
+				addToError (fname, "Getting Genres ", e.Message);
 			}
 
 			try 
@@ -539,8 +532,7 @@ namespace LetsYo
 			}
 			catch (Exception e)
 			{
-				string when = "Getting Artists ";
-				addToError (fname, when , e.Message );
+				addToError (fname, "Getting Artists " , e.Message );
 			}
 		}
 		
@@ -564,7 +556,7 @@ namespace LetsYo
 				{
 					if (showDebugMsgs)
 						MessageBox.Show ("Removing Non Existent File from DB " + vidName);
-					AppendToFile (remNonExistingFile , vidName);
+					AppendToFile (removedFilesLog , vidName);
 					vidName = DBUtils.normalize (vidName);
 					string query ; 
 					if (video)
@@ -617,7 +609,7 @@ namespace LetsYo
 				if (dirNames != null && dirNames.Length > 0)
 				{
 					for (int j= 0; j< dirNames.Length; ++j)
-						ret = CollectAllVideoFilesIn (list , dirNames[j].ToString() , recurse , catName, vidCategory);
+						ret = CollectAllVideoFilesIn (list , dirNames[j] , recurse , catName, vidCategory);
 				}
 			}
 			return ret;
@@ -633,9 +625,9 @@ namespace LetsYo
 			else
 				query = "select Movie.Path from Movie where path = '"  + DBUtils.normalize(path) + "'";
 			
-			ArrayList clist = DBUtils.executeQuery (fullDBPath , query); 
+			ArrayList existingFileList = DBUtils.executeQuery (fullDBPath , query); 
 			
-			if (clist.Count == 0)	//File not in DB!
+			if (existingFileList.Count == 0)	//File not in DB!
 			{
 				if (showDebugMsgs)
 					MessageBox.Show ("CheckFileInDB: Adding File to DB " + path);

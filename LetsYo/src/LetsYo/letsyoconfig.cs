@@ -27,7 +27,7 @@ namespace LetsYo
         public static string SplashFileName = "Splash.png";
 
         public static string timeFontName = "Verdana";
-        public static string TimeSeperator = ":";
+        public static string TimeSeparator = ":";
         public static string mainInfoFontName = "Verdana";
 
         public static string DatabasePath = ".\\Database\\";
@@ -85,7 +85,7 @@ namespace LetsYo
         public static string PlaylistPanelImageName { get { return ThemeDir + @"\PlaylistPanelImage.jpg"; } }
         public static string FileBrowserPanelImage { get { return ThemeDir + @"\FileBrowserPanelImage.jpg"; } }
         public static string MediaLibraryPanelImage { get { return ThemeDir + @"\MediaLibraryPanelImage.jpg"; } }
-        public static System.Threading.ThreadPriority DBUpatePriority = System.Threading.ThreadPriority.Lowest;
+        public static System.Threading.ThreadPriority DBUpdatePriority = System.Threading.ThreadPriority.Lowest;
         public static bool UpdateDatabase = false;
         public static bool ShowAllFiles = false;
 
@@ -299,7 +299,7 @@ namespace LetsYo
                         line = line.ToLower();
                         // A non-blank line without '=' gives two null entries and is skipped. A key
                         // read again replaces the earlier value.
-                        entries = seperateKeyVal(line);
+                        entries = separateKeyVal(line);
                         if (entries != null && entries.Length > 1 && entries[0] != null)
                             htable[entries[0].Trim()] = entries[1].Trim();
                     }
@@ -327,7 +327,7 @@ namespace LetsYo
         /// Splits at the first '=' only, e.g. "volume = 80" gives ["volume","80"] and "a=b=c" gives
         /// ["a","b=c"]. Blank input returns null. No '=' returns an array of two nulls.
         /// </summary>
-        public static string[] seperateKeyVal(string entry)
+        public static string[] separateKeyVal(string entry)
         {
             if (entry == null || entry.Trim().Length == 0)
                 return null;
@@ -358,8 +358,7 @@ namespace LetsYo
                 string str = obj.ToString();
                 if (str.Trim().Length == 0)
                     return;
-                Color newclr = getColorForStr(str);
-                clr = newclr;
+                clr = getColorForStr(str);
             }
         }
         /// <summary>
@@ -372,20 +371,20 @@ namespace LetsYo
             Color clr = Color.Black;
             try
             {
-                string[] clrs = strColor.Split(new char[] { ',' });
-                if (clrs != null)
+                string[] parts = strColor.Split(new char[] { ',' });
+                if (parts != null)
                 {
                     try
                     {
-                        if (clrs.Length == 1)
+                        if (parts.Length == 1)
                         {
-                            clr = Color.FromName(clrs[0].Trim());
+                            clr = Color.FromName(parts[0].Trim());
                         }
-                        if (clrs.Length >= 3)
+                        if (parts.Length >= 3)
                         {
-                            int r = int.Parse(clrs[0]);
-                            int g = int.Parse(clrs[1]);
-                            int b = int.Parse(clrs[2]);
+                            int r = int.Parse(parts[0]);
+                            int g = int.Parse(parts[1]);
+                            int b = int.Parse(parts[2]);
                             clr = Color.FromArgb(r, g, b);
                         }
                     }
@@ -473,7 +472,7 @@ namespace LetsYo
             }
         }
         //fontname,fontsize,fontstyle
-        private static Font getFontFor(string fontName)
+        private static Font getFontFor(string fontSpec)
         {
             // Format is name,size[,styles], e.g. "verdana, 20, bold italic". Style words are
             // matched by substring and combined. The size must be a whole number. One part or any
@@ -481,30 +480,30 @@ namespace LetsYo
             Font fnt = new Font("Arial",20.0F);
             try
             {
-                string[] fnts = fontName.Split(new char[] { ',' });
-                if (fnts != null)
+                string[] parts = fontSpec.Split(new char[] { ',' });
+                if (parts != null)
                 {
-                    if (fnts.Length == 2)
+                    if (parts.Length == 2)
                     {
-                        string fname = fnts[0].Trim();
-                        int fsize = int.Parse(fnts[1].Trim());
-                        fnt = new Font(fname, fsize);
+                        string fontName = parts[0].Trim();
+                        int fsize = int.Parse(parts[1].Trim());
+                        fnt = new Font(fontName, fsize);
                     }
-                    if (fnts.Length > 2)
+                    if (parts.Length > 2)
                     {
-                        string fname = fnts[0].Trim();
-                        int fsize = int.Parse(fnts[1].Trim());
+                        string fontName = parts[0].Trim();
+                        int fsize = int.Parse(parts[1].Trim());
                         FontStyle fstyle = FontStyle.Regular;
-                        if (fnts[2].Trim().ToLower().Contains("bold"))
+                        if (parts[2].Trim().ToLower().Contains("bold"))
                             fstyle |= FontStyle.Bold;
-                        if (fnts[2].Trim().ToLower().Contains("italic"))
+                        if (parts[2].Trim().ToLower().Contains("italic"))
                             fstyle |= FontStyle.Italic;
-                        if (fnts[2].Trim().ToLower().Contains("underline"))
+                        if (parts[2].Trim().ToLower().Contains("underline"))
                             fstyle |= FontStyle.Underline;
-                        if (fnts[2].Trim().ToLower().Contains("strikeout"))
+                        if (parts[2].Trim().ToLower().Contains("strikeout"))
                             fstyle |= FontStyle.Strikeout;
 
-                        fnt = new Font(fname, fsize, fstyle);
+                        fnt = new Font(fontName, fsize, fstyle);
                     }                    
                 }
             }
@@ -523,8 +522,7 @@ namespace LetsYo
                 string str = obj.ToString();
                 if (str.Trim().Length == 0)
                     return;
-                Font newfnt = getFontFor(str);
-                font = newfnt;
+                font = getFontFor(str);
             }
         }
         /// <summary>
@@ -578,8 +576,7 @@ namespace LetsYo
             {
                 try
                 {
-                    int i = int.Parse(obj.ToString());
-                    num = i;
+                    num = int.Parse(obj.ToString());
                 }
                 catch (Exception)
                 {
@@ -589,9 +586,8 @@ namespace LetsYo
         }
         private static void loadProgSettings()
         {
-            object val = null;
+            object val;
 
-            val = progTable["Theme".ToLower()];
             setNumber(ref StartUpIndex, progTable["StartUpIndex".ToLower()]);
             setNumber(ref SeekBarType, progTable["SeekBarType".ToLower()]);
             setNumber(ref SeekTime, progTable["SeekTime".ToLower()]);
