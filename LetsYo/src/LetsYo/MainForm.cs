@@ -49,8 +49,8 @@ namespace LetsYo {
 		private	UpdaterThread			dbUpdateThread;
 		private SeekSettingControl		seekSettingPanel;
 		private	InfoSettingPanel		infoSettingPanel;
-		Color clr1 = Color.DarkCyan;
-		Color clr2 = Color.LemonChiffon;
+		Color iconCenterColor = Color.DarkCyan;
+		Color iconEdgeColor = Color.LemonChiffon;
 		private Thread thPlaylistLoad;
 		private bool stopPlaylistLoader = false;
 
@@ -258,11 +258,11 @@ namespace LetsYo {
 			Region reg = new Region(gPath);
 
 			System.Drawing.Drawing2D.PathGradientBrush pgBrush = new System.Drawing.Drawing2D.PathGradientBrush(gPath);
-			pgBrush.CenterColor = clr1;
-			pgBrush.SurroundColors = new Color[] { clr2 }; 
+			pgBrush.CenterColor = iconCenterColor;
+			pgBrush.SurroundColors = new Color[] { iconEdgeColor }; 
 
 			System.Drawing.Drawing2D.LinearGradientBrush lgBrush = 
-				new System.Drawing.Drawing2D.LinearGradientBrush(newRec, clr1, clr2, System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
+				new System.Drawing.Drawing2D.LinearGradientBrush(newRec, iconCenterColor, iconEdgeColor, System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
 
 			g.FillPath(pgBrush, gPath);
 			Font tFont = new Font("Verdana", 10, FontStyle.Bold);
