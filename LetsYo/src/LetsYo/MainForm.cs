@@ -819,8 +819,8 @@ namespace LetsYo {
 		{
 			if (duration > LetsYoConfig.SaveForResumeDuration) {
 				string query = "select location from resumefile where fname='" + DBUtils.normalize(fname) + "'";
-				ArrayList ar = DBUtils.executeQuery(LetsYoConfig.DatabaseFileName,query);
-				if (ar.Count != 0) {
+				ArrayList rows = DBUtils.executeQuery(LetsYoConfig.DatabaseFileName,query);
+				if (rows.Count != 0) {
 					query = "delete from resumefile where fname='" + DBUtils.normalize(fname) + "'";
 					DBUtils.executeNonQuery(LetsYoConfig.DatabaseFileName,query);
 				}
@@ -831,8 +831,8 @@ namespace LetsYo {
 
 		private void RemoveFileFromResume(String fname)
 		{
-			string	quer = "delete from resumefile where fname='" + DBUtils.normalize(fname) + "'";
-			DBUtils.executeNonQuery(LetsYoConfig.DatabaseFileName, quer);
+			string	query = "delete from resumefile where fname='" + DBUtils.normalize(fname) + "'";
+			DBUtils.executeNonQuery(LetsYoConfig.DatabaseFileName, query);
 		}
 
 		private void mainFormMediaHandler(Object s, MediaEventArgs mev)
@@ -986,9 +986,9 @@ namespace LetsYo {
 		public int GetResumeLocation(string fname)
 		{
 			string	query = "select location from resumefile where fname='" + DBUtils.normalize(fname) + "'";
-			ArrayList ar = DBUtils.executeQuery(LetsYoConfig.DatabaseFileName, query);
-			if (ar.Count != 0)
-				return int.Parse(ar[0].ToString());
+			ArrayList rows = DBUtils.executeQuery(LetsYoConfig.DatabaseFileName, query);
+			if (rows.Count != 0)
+				return int.Parse(rows[0].ToString());
 			return 0;
 		}
 
