@@ -431,7 +431,7 @@ namespace LetsYo {
 		protected void InitialiseEngine(MediaEngine engine)
 		{
 			engine.SetFileFilter(FileFilter.DefaultFileFilter());
-			engine.setVolume((float)LetsYoConfig.Volume);
+			engine.setVolume(LetsYoConfig.Volume);
 
 			engine.SeekUnit		= LetsYoConfig.SeekTime;
 			engine.getPlaylist().Shuffling(LetsYoConfig.PlaylistShuffle);
