@@ -414,18 +414,18 @@ namespace LetsYo {
 		/// </summary>
 		protected void saveSettings(MediaEngine engine)
 		{
-			string fSettingFileName = LetsYoConfig.DataPath+@"\"+"SavedSettings.ini";
-			if (File.Exists(fSettingFileName)) {
-				File.Delete(fSettingFileName);
+			string savedSettingsFileName = LetsYoConfig.DataPath+@"\"+"SavedSettings.ini";
+			if (File.Exists(savedSettingsFileName)) {
+				File.Delete(savedSettingsFileName);
 
-				File.AppendAllText(fSettingFileName, "//This File Stores The Saved Values which will be loaded the next time LetsYo is Launched\n\n");
-				File.AppendAllText(fSettingFileName, "Volume = "+ MediaEngineHelper.RoundOffVolume(engine));
+				File.AppendAllText(savedSettingsFileName, "//This File Stores The Saved Values which will be loaded the next time LetsYo is Launched\n\n");
+				File.AppendAllText(savedSettingsFileName, "Volume = "+ MediaEngineHelper.RoundOffVolume(engine));
 
-				File.AppendAllText(fSettingFileName, "\n\n//Turn Playlist Shuffle On/Off\nPlaylistShuffle = " + engine.getPlaylist().Shuffling());
-				File.AppendAllText(fSettingFileName, "\n\n//Search Subdirectories While Adding a Dir to Playlist\nrecurse = " + LetsYoConfig.Recurse);
+				File.AppendAllText(savedSettingsFileName, "\n\n//Turn Playlist Shuffle On/Off\nPlaylistShuffle = " + engine.getPlaylist().Shuffling());
+				File.AppendAllText(savedSettingsFileName, "\n\n//Search Subdirectories While Adding a Dir to Playlist\nrecurse = " + LetsYoConfig.Recurse);
 			}
 			else
-				MessageBox.Show(fSettingFileName+" does not Exist");
+				MessageBox.Show(savedSettingsFileName+" does not Exist");
 		}
 
 		protected void InitialiseEngine(MediaEngine engine)
@@ -445,17 +445,17 @@ namespace LetsYo {
 		/// </summary>
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void savePlaylist() {
-			string loPlaylistFileName = LetsYoConfig.PlaylistFileName;
+			string playlistFileName = LetsYoConfig.PlaylistFileName;
 
 			// The old file is deleted first, so an empty playlist leaves no file at all. Otherwise
 			// the file holds one path per line, and only paths that still exist are written.
-			if (File.Exists(loPlaylistFileName))
-				File.Delete(loPlaylistFileName);
+			if (File.Exists(playlistFileName))
+				File.Delete(playlistFileName);
 
 			IEnumerator playlistIterator = engine.getPlaylist().GetEnumerator();
 			if (playlistIterator == null || engine.getPlaylist().Count() == 0) {
-				if (File.Exists(loPlaylistFileName))
-					File.Delete(loPlaylistFileName);
+				if (File.Exists(playlistFileName))
+					File.Delete(playlistFileName);
 			}
 			else
 			{
@@ -466,7 +466,7 @@ namespace LetsYo {
 					{
 						string SongName = playlistIterator.Current.ToString();
 						if (File.Exists(SongName))
-							File.AppendAllText(loPlaylistFileName, SongName + "\n");
+							File.AppendAllText(playlistFileName, SongName + "\n");
 						cnt++;
 					}
 				}
@@ -481,11 +481,11 @@ namespace LetsYo {
 				
 		private void playlistloaderold()
 			{
-			string loPlaylistFileName = LetsYoConfig.PlaylistFileName;
-			if (File.Exists(loPlaylistFileName)) {
+			string playlistFileName = LetsYoConfig.PlaylistFileName;
+			if (File.Exists(playlistFileName)) {
 				StreamReader sr = null;
 				try {
-					sr = File.OpenText(loPlaylistFileName);
+					sr = File.OpenText(playlistFileName);
 				}
 				catch (Exception) {
 					return;
@@ -519,11 +519,11 @@ namespace LetsYo {
 		protected void playlistloader () {
 			ArrayList plist = new ArrayList();
 
-			string loPlaylistFileName = LetsYoConfig.PlaylistFileName;
-			if (File.Exists(loPlaylistFileName)) {
+			string playlistFileName = LetsYoConfig.PlaylistFileName;
+			if (File.Exists(playlistFileName)) {
 				StreamReader sr = null;
 				try {
-					sr = File.OpenText(loPlaylistFileName);
+					sr = File.OpenText(playlistFileName);
 				}
 				catch (Exception) {
 					return;
@@ -559,14 +559,14 @@ namespace LetsYo {
 		{
 			ArrayList plist = new ArrayList();
 
-			string loPlaylistFileName = LetsYoConfig.PlaylistFileName;
+			string playlistFileName = LetsYoConfig.PlaylistFileName;
 
-			if (File.Exists(loPlaylistFileName))
+			if (File.Exists(playlistFileName))
 			{
 				StreamReader sr = null;
 				try
 				{
-					sr = File.OpenText(loPlaylistFileName);
+					sr = File.OpenText(playlistFileName);
 				}
 				catch (Exception)
 				{
