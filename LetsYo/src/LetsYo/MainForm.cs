@@ -785,15 +785,13 @@ namespace LetsYo {
 			DisplayAreaContainer.Size	= new Size(DisplayArea.Width, DisplayArea.Height * 13 / 10);
 			volControl.Size = new Size(DisplayArea.Width, 10);
 			volControl.Location = new Point(0, DisplayAreaContainer.Height - volControl.Height);
-			Point depNew = new Point(10, this.Height * 6 / 10);
-			if (!depNew.Equals(DisplayAreaContainer.Location))
-				DisplayAreaContainer.Location	= depNew;
+			Point containerNewLocation = new Point(10, this.Height * 6 / 10);
+			if (!containerNewLocation.Equals(DisplayAreaContainer.Location))
+				DisplayAreaContainer.Location	= containerNewLocation;
 
-			int w = DisplayAreaContainer.Width / 6;
 			int h = DisplayAreaContainer.Height / 6;
 
-			int y = DisplayArea.Height;
-			controlBtnPanel.Location	= new Point(0, y);
+			controlBtnPanel.Location	= new Point(0, DisplayArea.Height);
 			controlBtnPanel.Size			= new Size(DisplayAreaContainer.Width, h);
 		}
 
