@@ -30,9 +30,9 @@ namespace LetsYo
 			this.height = height;
 			this.xLoc = x;
 			this.yLoc = y;
-			// kbLoc is the horizontal gap. The first button is inset 10 px, then the gap becomes 0
+			// xGap is the horizontal gap. The first button is inset 10 px, then the gap becomes 0
 			// so the rest touch. Example: width 200 gives 50 px squares at x 10, 60, 110, 160.
-			int kbLoc = 10;
+			int xGap = 10;
 			// This local hides the yLoc field, so the buttons sit at y 10 whatever y was passed.
 			int yLoc=10;
 			ForeColor = LetsYoConfig.MessageForeColor;
@@ -63,20 +63,20 @@ namespace LetsYo
 
 			//FullScreen
 			fsBtn.Selection+=new EventHandler(fsHandler);
-			fsBtn.Location = new Point(kbLoc,yLoc);
+			fsBtn.Location = new Point(xGap,yLoc);
 			tt.SetToolTip(fsBtn,"FullScreen");
-			kbLoc = 0;
+			xGap = 0;
 			//ShowPlayList
 			plBtn.Selection+=new EventHandler(plHandler);
-			plBtn.Location =  new Point(fsBtn.Width+fsBtn.Location.X+kbLoc,yLoc);
+			plBtn.Location =  new Point(fsBtn.Width+fsBtn.Location.X+xGap,yLoc);
 			tt.SetToolTip(plBtn,"Open Playlist");
 			//OpenFilePanel
 			ofBtn.Selection += new EventHandler(ofHandler);
-			ofBtn.Location = new Point(plBtn.Width+plBtn.Location.X+kbLoc,yLoc);
+			ofBtn.Location = new Point(plBtn.Width+plBtn.Location.X+xGap,yLoc);
 			tt.SetToolTip(ofBtn,"Open File Browser");
 			//Open MediaLibraryPanel
 			yoBtn.Selection += new EventHandler(yoHandler);
-			yoBtn.Location = new Point(ofBtn.Width+ofBtn.Location.X+kbLoc,yLoc);
+			yoBtn.Location = new Point(ofBtn.Width+ofBtn.Location.X+xGap,yLoc);
 			tt.SetToolTip(yoBtn,"Open Media Library");
 
 
