@@ -29,9 +29,9 @@ namespace LetsYo
 				// White is both the back colour and the transparency key, so white pixels in the
 				// image show through.
 				BackColor =TransparencyKey = Color.White;
-				Bitmap tmpg = new Bitmap(im);
+				Bitmap bitmap = new Bitmap(im);
 				im.Dispose();
-				BackgroundImage = splashImage = tmpg;
+				BackgroundImage = splashImage = bitmap;
 			}
 			finally
 			{
