@@ -23,8 +23,8 @@ public class FullScreenForm:System.Windows.Forms.Form
 	protected MediaEngine engine;
 	protected LetsYo.MainForm mainForm;
 	private LetsYoControls.YoLabel statusLabel = new LetsYoControls.YoLabel();
-	private System.Threading.ThreadStart thstart;
-	private System.Threading.Thread th;
+	private System.Threading.ThreadStart messageThreadStart;
+	private System.Threading.Thread messageThread;
 	private LetsYo.InfoSettingPanel infoSettingPanel;
 	private LetsYo.SeekSettingControl seekSettingPanel;
 	private bool SettingMode = false;
@@ -156,18 +156,18 @@ public class FullScreenForm:System.Windows.Forms.Form
 		
 		// A still-running hide timer is aborted, so a new message gets the full MessageTimeout
 		// instead of being hidden early by the previous timer.
-		if(th != null)
-			if(th.IsAlive) th.Abort();
+		if(messageThread != null)
+			if(messageThread.IsAlive) messageThread.Abort();
 
-		this.thstart = new ThreadStart(this.threadMethod);
-		this.th = new Thread(this.thstart);
+		this.messageThreadStart = new ThreadStart(this.threadMethod);
+		this.messageThread = new Thread(this.messageThreadStart);
 		try
 		{
             if(!engine.ContaninsAudioOnly())
 				this.reAddStatusLabel();
 			this.statusLabel.Show();
 			this.statusLabel.BringToFront();
-			th.Start();
+			messageThread.Start();
 
 		}catch(System.Exception e) { Console.WriteLine("Excp Starting Thread "+e);}
 	}

@@ -233,12 +233,12 @@ namespace LetsYo
 
             // The earlier message's timer is aborted so it cannot hide this newer message before
             // its own timeout. The abort exception is swallowed in threadMethod.
-            if (th != null)
-                if (th.IsAlive)
-                    th.Abort();
+            if (messageThread != null)
+                if (messageThread.IsAlive)
+                    messageThread.Abort();
 
-            thstart = new ThreadStart(threadMethod);
-            th = new Thread(thstart);
+            messageThreadStart = new ThreadStart(threadMethod);
+            messageThread = new Thread(messageThreadStart);
 
             try
             {
@@ -249,7 +249,7 @@ namespace LetsYo
                 statusLabel.BringToFront();
                 // If the thread fails to start, the failure is only logged and the label stays
                 // shown.
-                th.Start();
+                messageThread.Start();
             }
             catch (Exception e)
             {
@@ -285,8 +285,8 @@ namespace LetsYo
                statusLabel.Hide();
            }
         }
-        private Thread th;
-        private ThreadStart thstart;
+        private Thread messageThread;
+        private ThreadStart messageThreadStart;
 
         public bool inSettingMode()
         {
