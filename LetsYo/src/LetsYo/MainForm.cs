@@ -49,8 +49,8 @@ namespace LetsYo {
 		private	UpdaterThread			dbUpdateThread;
 		private SeekSettingControl		seekSettingPanel;
 		private	InfoSettingPanel		infoSettingPanel;
-		Color clr1 = Color.DarkCyan;
-		Color clr2 = Color.LemonChiffon;
+		Color iconCenterColor = Color.DarkCyan;
+		Color iconEdgeColor = Color.LemonChiffon;
 		private Thread thPlaylistLoad;
 		private bool stopPlaylistLoader = false;
 
@@ -258,11 +258,11 @@ namespace LetsYo {
 			Region reg = new Region(gPath);
 
 			System.Drawing.Drawing2D.PathGradientBrush pgBrush = new System.Drawing.Drawing2D.PathGradientBrush(gPath);
-			pgBrush.CenterColor = clr1;
-			pgBrush.SurroundColors = new Color[] { clr2 }; 
+			pgBrush.CenterColor = iconCenterColor;
+			pgBrush.SurroundColors = new Color[] { iconEdgeColor }; 
 
 			System.Drawing.Drawing2D.LinearGradientBrush lgBrush = 
-				new System.Drawing.Drawing2D.LinearGradientBrush(newRec, clr1, clr2, System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
+				new System.Drawing.Drawing2D.LinearGradientBrush(newRec, iconCenterColor, iconEdgeColor, System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
 
 			g.FillPath(pgBrush, gPath);
 			Font tFont = new Font("Verdana", 10, FontStyle.Bold);
@@ -414,24 +414,24 @@ namespace LetsYo {
 		/// </summary>
 		protected void saveSettings(MediaEngine engine)
 		{
-			string fSettingFileName = LetsYoConfig.DataPath+@"\"+"SavedSettings.ini";
-			if (File.Exists(fSettingFileName)) {
-				File.Delete(fSettingFileName);
+			string savedSettingsFileName = LetsYoConfig.DataPath+@"\"+"SavedSettings.ini";
+			if (File.Exists(savedSettingsFileName)) {
+				File.Delete(savedSettingsFileName);
 
-				File.AppendAllText(fSettingFileName, "//This File Stores The Saved Values which will be loaded the next time LetsYo is Launched\n\n");
-				File.AppendAllText(fSettingFileName, "Volume = "+ MediaEngineHelper.RoundOffVolume(engine));
+				File.AppendAllText(savedSettingsFileName, "//This File Stores The Saved Values which will be loaded the next time LetsYo is Launched\n\n");
+				File.AppendAllText(savedSettingsFileName, "Volume = "+ MediaEngineHelper.RoundOffVolume(engine));
 
-				File.AppendAllText(fSettingFileName, "\n\n//Turn Playlist Shuffle On/Off\nPlaylistShuffle = " + engine.getPlaylist().Shuffling());
-				File.AppendAllText(fSettingFileName, "\n\n//Search Subdirectories While Adding a Dir to Playlist\nrecurse = " + LetsYoConfig.Recurse);
+				File.AppendAllText(savedSettingsFileName, "\n\n//Turn Playlist Shuffle On/Off\nPlaylistShuffle = " + engine.getPlaylist().Shuffling());
+				File.AppendAllText(savedSettingsFileName, "\n\n//Search Subdirectories While Adding a Dir to Playlist\nrecurse = " + LetsYoConfig.Recurse);
 			}
 			else
-				MessageBox.Show(fSettingFileName+" does not Exist");
+				MessageBox.Show(savedSettingsFileName+" does not Exist");
 		}
 
 		protected void InitialiseEngine(MediaEngine engine)
 		{
 			engine.SetFileFilter(FileFilter.DefaultFileFilter());
-			engine.setVolume((float)LetsYoConfig.Volume);
+			engine.setVolume(LetsYoConfig.Volume);
 
 			engine.SeekUnit		= LetsYoConfig.SeekTime;
 			engine.getPlaylist().Shuffling(LetsYoConfig.PlaylistShuffle);
@@ -445,17 +445,17 @@ namespace LetsYo {
 		/// </summary>
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void savePlaylist() {
-			string loPlaylistFileName = LetsYoConfig.PlaylistFileName;
+			string playlistFileName = LetsYoConfig.PlaylistFileName;
 
 			// The old file is deleted first, so an empty playlist leaves no file at all. Otherwise
 			// the file holds one path per line, and only paths that still exist are written.
-			if (File.Exists(loPlaylistFileName))
-				File.Delete(loPlaylistFileName);
+			if (File.Exists(playlistFileName))
+				File.Delete(playlistFileName);
 
 			IEnumerator playlistIterator = engine.getPlaylist().GetEnumerator();
 			if (playlistIterator == null || engine.getPlaylist().Count() == 0) {
-				if (File.Exists(loPlaylistFileName))
-					File.Delete(loPlaylistFileName);
+				if (File.Exists(playlistFileName))
+					File.Delete(playlistFileName);
 			}
 			else
 			{
@@ -466,7 +466,7 @@ namespace LetsYo {
 					{
 						string SongName = playlistIterator.Current.ToString();
 						if (File.Exists(SongName))
-							File.AppendAllText(loPlaylistFileName, SongName + "\n");
+							File.AppendAllText(playlistFileName, SongName + "\n");
 						cnt++;
 					}
 				}
@@ -481,11 +481,11 @@ namespace LetsYo {
 				
 		private void playlistloaderold()
 			{
-			string loPlaylistFileName = LetsYoConfig.PlaylistFileName;
-			if (File.Exists(loPlaylistFileName)) {
+			string playlistFileName = LetsYoConfig.PlaylistFileName;
+			if (File.Exists(playlistFileName)) {
 				StreamReader sr = null;
 				try {
-					sr = File.OpenText(loPlaylistFileName);
+					sr = File.OpenText(playlistFileName);
 				}
 				catch (Exception) {
 					return;
@@ -519,11 +519,11 @@ namespace LetsYo {
 		protected void playlistloader () {
 			ArrayList plist = new ArrayList();
 
-			string loPlaylistFileName = LetsYoConfig.PlaylistFileName;
-			if (File.Exists(loPlaylistFileName)) {
+			string playlistFileName = LetsYoConfig.PlaylistFileName;
+			if (File.Exists(playlistFileName)) {
 				StreamReader sr = null;
 				try {
-					sr = File.OpenText(loPlaylistFileName);
+					sr = File.OpenText(playlistFileName);
 				}
 				catch (Exception) {
 					return;
@@ -559,14 +559,14 @@ namespace LetsYo {
 		{
 			ArrayList plist = new ArrayList();
 
-			string loPlaylistFileName = LetsYoConfig.PlaylistFileName;
+			string playlistFileName = LetsYoConfig.PlaylistFileName;
 
-			if (File.Exists(loPlaylistFileName))
+			if (File.Exists(playlistFileName))
 			{
 				StreamReader sr = null;
 				try
 				{
-					sr = File.OpenText(loPlaylistFileName);
+					sr = File.OpenText(playlistFileName);
 				}
 				catch (Exception)
 				{
@@ -785,15 +785,13 @@ namespace LetsYo {
 			DisplayAreaContainer.Size	= new Size(DisplayArea.Width, DisplayArea.Height * 13 / 10);
 			volControl.Size = new Size(DisplayArea.Width, 10);
 			volControl.Location = new Point(0, DisplayAreaContainer.Height - volControl.Height);
-			Point depNew = new Point(10, this.Height * 6 / 10);
-			if (!depNew.Equals(DisplayAreaContainer.Location))
-				DisplayAreaContainer.Location	= depNew;
+			Point containerNewLocation = new Point(10, this.Height * 6 / 10);
+			if (!containerNewLocation.Equals(DisplayAreaContainer.Location))
+				DisplayAreaContainer.Location	= containerNewLocation;
 
-			int w = DisplayAreaContainer.Width / 6;
 			int h = DisplayAreaContainer.Height / 6;
 
-			int y = DisplayArea.Height;
-			controlBtnPanel.Location	= new Point(0, y);
+			controlBtnPanel.Location	= new Point(0, DisplayArea.Height);
 			controlBtnPanel.Size			= new Size(DisplayAreaContainer.Width, h);
 		}
 
@@ -819,8 +817,8 @@ namespace LetsYo {
 		{
 			if (duration > LetsYoConfig.SaveForResumeDuration) {
 				string query = "select location from resumefile where fname='" + DBUtils.normalize(fname) + "'";
-				ArrayList ar = DBUtils.executeQuery(LetsYoConfig.DatabaseFileName,query);
-				if (ar.Count != 0) {
+				ArrayList rows = DBUtils.executeQuery(LetsYoConfig.DatabaseFileName,query);
+				if (rows.Count != 0) {
 					query = "delete from resumefile where fname='" + DBUtils.normalize(fname) + "'";
 					DBUtils.executeNonQuery(LetsYoConfig.DatabaseFileName,query);
 				}
@@ -831,8 +829,8 @@ namespace LetsYo {
 
 		private void RemoveFileFromResume(String fname)
 		{
-			string	quer = "delete from resumefile where fname='" + DBUtils.normalize(fname) + "'";
-			DBUtils.executeNonQuery(LetsYoConfig.DatabaseFileName, quer);
+			string	query = "delete from resumefile where fname='" + DBUtils.normalize(fname) + "'";
+			DBUtils.executeNonQuery(LetsYoConfig.DatabaseFileName, query);
 		}
 
 		private void mainFormMediaHandler(Object s, MediaEventArgs mev)
@@ -986,9 +984,9 @@ namespace LetsYo {
 		public int GetResumeLocation(string fname)
 		{
 			string	query = "select location from resumefile where fname='" + DBUtils.normalize(fname) + "'";
-			ArrayList ar = DBUtils.executeQuery(LetsYoConfig.DatabaseFileName, query);
-			if (ar.Count != 0)
-				return int.Parse(ar[0].ToString());
+			ArrayList rows = DBUtils.executeQuery(LetsYoConfig.DatabaseFileName, query);
+			if (rows.Count != 0)
+				return int.Parse(rows[0].ToString());
 			return 0;
 		}
 
