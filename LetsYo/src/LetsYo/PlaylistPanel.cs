@@ -61,11 +61,10 @@ namespace LetsYo{
     }
     protected void playlistChangeHandler(PlaylistEventArgs plev){
       if(plev.Type == PlaylistEvent.Added){
-        int i = list.Items.Count;
         // Appended at the end, matching the index Add gives the new track.
         list.Items.Add(getEntryName(plev.getFileName()));
         try{
-	  			int trackId = engine.getPlaylist().getPlayID();
+	  			engine.getPlaylist().getPlayID();
 	  		}catch(Exception){
 	  		}
       }
@@ -84,7 +83,7 @@ namespace LetsYo{
       }
     }
 
-    protected void handleMediaEvents(object s, MediaEventArgs mev){
+    protected void handleMediaEvents(object sender, MediaEventArgs mev){
       if(mev.Type == MediaEvent.Playing){
 	  	try{
 	  			int trackId = engine.getPlaylist().getPlayID();
@@ -164,16 +163,15 @@ namespace LetsYo{
     //get filename only
     protected string getEntryName(string fname){
       //if name is null, then make 1 from url
-      string name = "";
-      name = extractTags(fname);
+      string name = extractTags(fname);
       // Falls back to the file name without folder or extension: "C:\Music\song.mp3" gives "song".
       // With no dot, or a dot before the last separator, Substring throws and the tag result is
       // kept.
       if(name == null || name.Trim().Length == 0){
-	int pos1 = fname.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
-	int pos2 = fname.LastIndexOf('.');
+	int sepIndex = fname.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
+	int dotIndex = fname.LastIndexOf('.');
 	try{
-	  name = fname.Substring(pos1+1, pos2 - pos1 -1);
+	  name = fname.Substring(sepIndex+1, dotIndex - sepIndex -1);
 	}catch(Exception e){
 	  Console.WriteLine(e);
 	}
@@ -187,9 +185,9 @@ namespace LetsYo{
 		/// </summary>
 		protected string extractTags(string fname){
 			string name = null;
-			string s = MediaEngineHelper.getTitle(fname);
-			if(s != null)
-				name += s ;
+			string title = MediaEngineHelper.getTitle(fname);
+			if(title != null)
+				name += title ;
 			string[] artists = MediaEngineHelper.getArtists(fname);
 			if(artists != null && artists.Length != 0){
 				string art = "";
