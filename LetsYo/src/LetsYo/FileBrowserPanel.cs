@@ -282,20 +282,19 @@ namespace LetsYo
 		protected void recurseHandler(object sender, EventArgs ev)
 		{
 
-			bool rec;
 			// The field and the stored LetsYoConfig.Recurse value flip together, and the button
 			// label and colour follow.
 			if (recurse)
 			{
-				recurse = rec = false;
-				LetsYoConfig.Recurse = rec;
+				recurse = false;
+				LetsYoConfig.Recurse = recurse;
 				recurseBtn.Text = "Recurse OFF";
 				recurseBtn.ShineColor = LetsYoConfig.ToggleOffColor;
 			}
 			else
 			{
-				recurse = rec = true;
-				LetsYoConfig.Recurse = rec;
+				recurse = true;
+				LetsYoConfig.Recurse = recurse;
 				recurseBtn.Text = "Recurse ON";
 				recurseBtn.ShineColor = LetsYoConfig.ToggleOnColor;
 			}
@@ -359,10 +358,10 @@ namespace LetsYo
 				if (file.Equals("My Computer"))
 				{
 					list.Items.Clear();
-					string[] logicalDrives2 = Directory.GetLogicalDrives();
-					for (int i = 0; i < logicalDrives2.Length; i++)
-						list.Items.Add(logicalDrives2[i]);
-					if (logicalDrives2.Length > 0)
+					string[] logicalDrives = Directory.GetLogicalDrives();
+					for (int i = 0; i < logicalDrives.Length; i++)
+						list.Items.Add(logicalDrives[i]);
+					if (logicalDrives.Length > 0)
 						list.SelectedIndex = 0;
 					return;
 
@@ -455,10 +454,10 @@ namespace LetsYo
 				if (file.Equals("My Computer"))
 				{
 					list.Items.Clear();
-					string[] logicalDrives2 = Directory.GetLogicalDrives();
-					for (int i = 0; i < logicalDrives2.Length; i++)
-						list.Items.Add(logicalDrives2[i]);
-					if (logicalDrives2.Length > 0)
+					string[] logicalDrives = Directory.GetLogicalDrives();
+					for (int i = 0; i < logicalDrives.Length; i++)
+						list.Items.Add(logicalDrives[i]);
+					if (logicalDrives.Length > 0)
 						list.SelectedIndex = 0;
 					return;
 
@@ -669,7 +668,7 @@ namespace LetsYo
 		{
 			if (listAdder != null)
 				listAdder.Stop();
-			listAdder = new ListAdder(engine, dirName, recurse);;
+			listAdder = new ListAdder(engine, dirName, recurse);
 			listAdder.Start();
 		}
 
@@ -686,7 +685,7 @@ namespace LetsYo
 			// first.
 			if (listAdder != null)
 				listAdder.Stop();
-			listAdder = new ListAdder(engine, dirName, recurse); ;
+			listAdder = new ListAdder(engine, dirName, recurse);
 			listAdder.Start();
 		}
 		
