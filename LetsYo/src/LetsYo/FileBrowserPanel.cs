@@ -1013,19 +1013,19 @@ namespace LetsYo
 		{
 			private LetsYoMedia.MediaEngine engine;
 			private string dir;
-			private bool rec;
+			private bool recurse;
 
 			Thread th;
-			public ListAdder(MediaEngine engine, string dir, bool r)
+			public ListAdder(MediaEngine engine, string dir, bool recurse)
 			{
 				this.engine = engine;
 				this.dir = dir;
-				this.rec = r;
+				this.recurse = recurse;
 				th = new Thread(thMethod);
 			}
 			private void thMethod()
 			{
-				bool ret = engine.AddDirToPlaylist(dir, rec);
+				engine.AddDirToPlaylist(dir, recurse);
 			}
 			public void Start()
 			{
@@ -1040,7 +1040,7 @@ namespace LetsYo
 				if(th != null)
 					if (th.IsAlive)
 					    th.Abort();
-				rec = false;
+				recurse = false;
 				dir = "";
 			}
 		}

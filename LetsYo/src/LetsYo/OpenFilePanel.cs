@@ -504,20 +504,20 @@ namespace LetsYo
 	{
 		private MediaEngine engine;
 		private string dir;
-		private bool rec;
+		private bool recurse;
 		private Thread th;
 
-		public ListAdder(MediaEngine engine,string dir,bool r)
+		public ListAdder(MediaEngine engine,string dir,bool recurse)
 		{
 			this.engine = engine;
 			this.dir = dir;
-			this.rec =r;
+			this.recurse =recurse;
 			th = new Thread(new ThreadStart(thMethod));
 		}
 
 		private void thMethod()
 		{
-			bool ret = this.engine.AddDirToPlaylist(dir,rec);
+			this.engine.AddDirToPlaylist(dir,recurse);
 		}
 
 		public void Start() { th.Start(); }
