@@ -607,7 +607,7 @@ namespace LetsYo
 				else
 				{
 
-					int playID = -1;
+					int playID;
 					disp.setInfo("Adding " + info.Name, InfoType.INFO);
 
 					if (andPlay)
@@ -701,10 +701,9 @@ namespace LetsYo
 		protected void attemptPlayback(DirectoryInfo itemInfo)
 		{
 			string filename = itemInfo.FullName;
-			int resumePosition = 0;
 			//check if recent library has this file
-			resumePosition = mainForm.GetResumeLocation(filename);
-			bool playres = false;
+			int resumePosition = mainForm.GetResumeLocation(filename);
+			bool playres;
 			// Zero means no saved position, so the resume dialog is shown only for files with a
 			// nonzero resume location.
 			if (resumePosition != 0)
@@ -763,10 +762,10 @@ namespace LetsYo
 		{
 			try
 			{
-				DirectoryInfo subdir = new DirectoryInfo(path);
+				DirectoryInfo dir = new DirectoryInfo(path);
 				// Directories are read before the list is cleared, so a folder that cannot be read
 				// leaves the current listing in place and returns false.
-				string[] subdirList = Directory.GetDirectories(subdir.FullName);
+				string[] subdirList = Directory.GetDirectories(dir.FullName);
 				
 				list.Items.Clear();
 				
@@ -786,7 +785,7 @@ namespace LetsYo
 					list.Items.Add(fileDesc + "\\");
 				}
 
-				string[] fileList = Directory.GetFiles(subdir.FullName);
+				string[] fileList = Directory.GetFiles(dir.FullName);
 				
 				for (int i = 0; i < fileList.Length; i++)
 				{
@@ -794,12 +793,12 @@ namespace LetsYo
 
 					// ShowAllFiles lists every file; otherwise only supported audio and video
 					// files appear.
-					if ((LetsYoConfig.ShowAllFiles))
+					if (LetsYoConfig.ShowAllFiles)
 					{
 						addFileToList(name, list);
 					}
-					else if ((LetsYoConfig.isSupportedAudioFile(name) ||
-						 LetsYoConfig.isSupportedVideoFile(name)))
+					else if (LetsYoConfig.isSupportedAudioFile(name) ||
+						 LetsYoConfig.isSupportedVideoFile(name))
 					{
 						addFileToList(name, list);
 					}
@@ -839,8 +838,8 @@ namespace LetsYo
 		{
 			try
 			{
-				DirectoryInfo subdir = new DirectoryInfo(path);
-				string[] subdirList = Directory.GetDirectories(subdir.FullName);
+				DirectoryInfo dir = new DirectoryInfo(path);
+				string[] subdirList = Directory.GetDirectories(dir.FullName);
 				
 				list.Items.Clear();
 				
@@ -855,14 +854,14 @@ namespace LetsYo
 					list.Items.Add(fileDesc + "\\");
 				}
 
-				string[] fileList = Directory.GetFiles(subdir.FullName);
+				string[] fileList = Directory.GetFiles(dir.FullName);
 				
 				for (int i = 0; i < fileList.Length; i++)
 				{
 					string name = fileList[i];
 
-					if ((LetsYoConfig.isSupportedAudioFile(name) ||
-						 LetsYoConfig.isSupportedVideoFile(name)))
+					if (LetsYoConfig.isSupportedAudioFile(name) ||
+						 LetsYoConfig.isSupportedVideoFile(name))
 					{
 						int index = name.LastIndexOf('\\');
 						string fileDesc = name.Substring(index + 1);
