@@ -13,7 +13,7 @@ using LetsYoControls;
 namespace LetsYo
 {
     /// <summary>
-    /// Library browser with two list modes, tracked by showingEnteries: the entries of one
+    /// Library browser with two list modes, tracked by showingEntries: the entries of one
     /// category, or the files of one entry headed by a ".." row at index 0.
     /// </summary>
     public class MediaLibraryPanel
@@ -47,7 +47,7 @@ namespace LetsYo
         /// True while the list shows category entries. False while it shows ".." followed by one
         /// row per path in fileNameHolder.
         /// </summary>
-        protected bool showingEnteries = true;
+        protected bool showingEntries = true;
 
         /// <summary>
         /// Full paths of the files being shown. List row n (n &gt;= 1) displays fileNameHolder[n -
@@ -162,7 +162,7 @@ namespace LetsYo
         /// File, and Rating returns a fixed list without touching the database. The other
         /// categories select Name from their mapped table.
         /// </summary>
-        private System.Collections.ArrayList getEnteriesForCategory(string category)
+        private System.Collections.ArrayList getEntriesForCategory(string category)
         {
             System.Collections.ArrayList al = new System.Collections.ArrayList();
 
@@ -215,7 +215,7 @@ namespace LetsYo
             list.Items.Clear();
             if (valGetter != null) valGetter.Stop();
 
-            System.Collections.ArrayList result = getEnteriesForCategory(category);
+            System.Collections.ArrayList result = getEntriesForCategory(category);
 
             if (result.Count > 0)
             {
@@ -255,11 +255,11 @@ namespace LetsYo
         /// </summary>
         protected void doListParent()
         {
-            if (!showingEnteries)
+            if (!showingEntries)
             {
                 list.Items.Clear();
                 fillListWith(this.Category, this.Value);
-                showingEnteries = true;
+                showingEntries = true;
             }
         }
         /// <summary>
@@ -269,14 +269,14 @@ namespace LetsYo
         /// </summary>
         protected void doListItemSelected()
         {
-            if (showingEnteries)
+            if (showingEntries)
             {
                 object ent = list.SelectedItem;
 
                 if (ent != null)
                 {
                     // The mode flips here, before the background thread has refilled the list.
-                    showingEnteries = false;
+                    showingEntries = false;
                     string val = ent.ToString();
                     fillListWithValuesInThread(val, this.Category);
                 }
@@ -287,7 +287,7 @@ namespace LetsYo
                 {
                     doListParent();
 
-                    showingEnteries = true;
+                    showingEntries = true;
                 }
                 else
                 {
@@ -517,7 +517,7 @@ namespace LetsYo
         {
             this.Category = category;
 
-            if (!showingEnteries) showingEnteries = true;
+            if (!showingEntries) showingEntries = true;
             this.fillListWith(Category);
 
             list.Focus();
@@ -579,7 +579,7 @@ namespace LetsYo
         /// </summary>
         private void tmAddAllToPlaylist()
         {
-            if (!showingEnteries)
+            if (!showingEntries)
             {
                 System.Collections.ArrayList files = fileNameHolder;
                 if (list.Items.Count > 1)
@@ -621,7 +621,7 @@ namespace LetsYo
         }
         private void AddAndPlayHandler(object sender, EventArgs ev)
         {
-            if (!showingEnteries)
+            if (!showingEntries)
             {
                 if (list.SelectedIndex > 0)
                 {
@@ -681,7 +681,7 @@ namespace LetsYo
         private void checkAndAddToPlaylist()
         {
             int idx = -1;
-            if (!showingEnteries)
+            if (!showingEntries)
             {
                 if (list.SelectedIndex > 0)
                 {

@@ -26,7 +26,7 @@ namespace NordaLin
 		private YoButton addToPlaylist = new YoButton("Add To Playlist","Add Selected Item to Playlist");
 		private YoButton addAndPlay = new YoButton("Add And Play","Add Selected Item & Play");
 
-		protected bool showingEnteries = true;
+		protected bool showingEntries = true;
 		protected ArrayList fileNameHolder = new ArrayList();
 
 
@@ -224,7 +224,7 @@ namespace NordaLin
 		{
 			Console.WriteLine(list.SelectedItem);
 
-			if(showingEnteries) 
+			if(showingEntries) 
 			{
 				object valObj = list.SelectedItem;
 				if(valObj != null )
@@ -232,7 +232,7 @@ namespace NordaLin
 					// The flag is cleared before the worker starts filling the list. The next
 					// selection is therefore treated as a file pick even while loading is still
 					// running.
-					showingEnteries = false;
+					showingEntries = false;
 					string val = valObj.ToString();
 					fillListWithValuesInThread(val, Category);
 				}
@@ -242,7 +242,7 @@ namespace NordaLin
 				if(list.SelectedIndex==0)
 				{
 					doListParent();
-					showingEnteries = true;
+					showingEntries = true;
 				}
 				else {
 					int sel = list.SelectedIndex;
@@ -350,8 +350,8 @@ namespace NordaLin
 		{
 			Category = category;
 			// A category change always returns to entry view.
-			if(!showingEnteries)
-				showingEnteries = true;
+			if(!showingEntries)
+				showingEntries = true;
 			fillListWith(Category);
 			list.Focus();
 		}
@@ -412,7 +412,7 @@ namespace NordaLin
 
 		private void tmAddAllToPlaylist()
 		{
-			if(!showingEnteries)
+			if(!showingEntries)
 			{
 				// The files shown when the run starts, even if the user goes back or opens another
 				// entry meanwhile.
@@ -466,7 +466,7 @@ namespace NordaLin
 
 		private void AddToPlaylistHandler(object snder, System.EventArgs ev)
 		{
-			if(!showingEnteries)
+			if(!showingEntries)
 			{
 				if(list.SelectedIndex > 0 ) 
 				{
@@ -482,7 +482,7 @@ namespace NordaLin
 
 		private void AddAndPlayHandler(object sender, EventArgs ev)
 		{
-			if(!showingEnteries)
+			if(!showingEntries)
 			{
 				if(list.SelectedIndex > 0 ) 
 				{
@@ -533,7 +533,7 @@ namespace NordaLin
 					}
 					else if(NordaLinKeysConfig.isInsertKey(kev)) 
 					{
-						if(!showingEnteries)
+						if(!showingEntries)
 						{
 							if(list.SelectedIndex > 0 ) 
 							{
@@ -551,7 +551,7 @@ namespace NordaLin
 
 		private void checkAndAddToPlaylist()
 		{
-			if(!showingEnteries)
+			if(!showingEntries)
 			{
 				if(list.SelectedIndex > 0 ) 
 				{
@@ -590,10 +590,10 @@ namespace NordaLin
 		/// </summary>
 		protected void doListParent()
 		{
-			if(!showingEnteries) {
+			if(!showingEntries) {
 				list.Items.Clear();
 				fillListWith(Category, Value);
-				showingEnteries = true;
+				showingEntries = true;
 			}
 		}
 
