@@ -560,7 +560,7 @@ namespace LetsYo
         {
             mainForm.showMainPanel(this);
         }
-        private void doAddAll(Object Sender, EventArgs ev)
+        private void doAddAll(Object sender, EventArgs ev)
         {
             doAddAllInThread();
         }
@@ -577,7 +577,7 @@ namespace LetsYo
         /// playlist size is compared before and after to choose the message. If the size drops, for
         /// example because the playlist was cleared midway, no message is shown.
         /// </summary>
-        private void tmAddAllToPlaylist()
+        private void addAllToPlaylist()
         {
             if (!showingEntries)
             {
@@ -614,7 +614,7 @@ namespace LetsYo
 
             list.Focus();
         }
-        private void AddToPlaylistHandler(object snder, EventArgs ev)
+        private void AddToPlaylistHandler(object sender, EventArgs ev)
         {
             checkAndAddToPlaylist();      
             list.Focus();
@@ -775,16 +775,16 @@ namespace LetsYo
         private class ListAdder
         {
             private System.Threading.Thread th;
-            private MediaLibraryPanel lp;
+            private MediaLibraryPanel panel;
 
-            public ListAdder(MediaLibraryPanel lp)
+            public ListAdder(MediaLibraryPanel panel)
             {
-                this.lp = lp;
+                this.panel = panel;
                 th = new System.Threading.Thread(new System.Threading.ThreadStart(thMethod));
             }
             private void thMethod()
             {
-                lp.tmAddAllToPlaylist();
+                panel.addAllToPlaylist();
             }
             public void Start()
             {

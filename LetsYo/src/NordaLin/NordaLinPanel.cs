@@ -398,7 +398,7 @@ namespace NordaLin
 			mf.showMainPanel();
 		}
 
-		private void doAddAll(Object Sender, EventArgs ev)
+		private void doAddAll(Object sender, EventArgs ev)
 		{
 			doAddAllInThread();
 		}
@@ -410,7 +410,7 @@ namespace NordaLin
 			listAdder.Start();
 		}
 
-		private void tmAddAllToPlaylist()
+		private void addAllToPlaylist()
 		{
 			if(!showingEntries)
 			{
@@ -464,7 +464,7 @@ namespace NordaLin
 
 		
 
-		private void AddToPlaylistHandler(object snder, System.EventArgs ev)
+		private void AddToPlaylistHandler(object sender, System.EventArgs ev)
 		{
 			if(!showingEntries)
 			{
@@ -715,18 +715,18 @@ namespace NordaLin
 		/// </summary>
 		private class ListAdder
 		{
-			private NordaLinPanel lp;
+			private NordaLinPanel panel;
 			private Thread th;
 			
-			public ListAdder(NordaLinPanel lp) 
+			public ListAdder(NordaLinPanel panel) 
 			{
-				this.lp = lp;
+				this.panel = panel;
 				th = new Thread(new ThreadStart(thMethod));
 			}
 			
 			private void thMethod()
 			{
-				lp.tmAddAllToPlaylist();
+				panel.addAllToPlaylist();
 			}
 
 			public void Start()
