@@ -219,15 +219,15 @@ namespace LetsYo
 
             if (result.Count > 0)
             {
-                System.Collections.IEnumerator rtor = result.GetEnumerator();
+                System.Collections.IEnumerator it = result.GetEnumerator();
 
                 int idx = 0;
                 bool match = false;
 
-                while (rtor.MoveNext())
+                while (it.MoveNext())
                 {
-                    this.list.Items.Add(rtor.Current);
-                    if (selectedValue != null && selectedValue.Trim().Length > 0 && rtor.Current.ToString().Equals(selectedValue))
+                    this.list.Items.Add(it.Current);
+                    if (selectedValue != null && selectedValue.Trim().Length > 0 && it.Current.ToString().Equals(selectedValue))
                     {
                         list.SelectedIndex = idx;
                         match = true;
@@ -312,8 +312,7 @@ namespace LetsYo
         /// </summary>
         protected void attemptPlayback(string fileName)
         {
-            int resumeLoc = 0;
-            resumeLoc = mainForm.GetResumeLocation(fileName);
+            int resumeLoc = mainForm.GetResumeLocation(fileName);
 
             bool doPlay = false;
 
@@ -584,17 +583,17 @@ namespace LetsYo
                 System.Collections.ArrayList files = fileNameHolder;
                 if (list.Items.Count > 1)
                 {
-                    int ppp = engine.getPlaylist().Count();
+                    int countBefore = engine.getPlaylist().Count();
 
                     for (int i = 0; i < files.Count; i++)
                     {
                         engine.getPlaylist().Add(files[i].ToString());
                     }
 
-                    int ppp1 = engine.getPlaylist().Count();
+                    int countAfter = engine.getPlaylist().Count();
 
-                    if      (ppp1  > ppp) mainForm.setInfo("Added "      + Category, InfoType.INFO);
-                    else if (ppp1 == ppp) mainForm.setInfo("Cannot Add " + Category, InfoType.INFO);
+                    if      (countAfter  > countBefore) mainForm.setInfo("Added "      + Category, InfoType.INFO);
+                    else if (countAfter == countBefore) mainForm.setInfo("Cannot Add " + Category, InfoType.INFO);
                 }
             }
             FocusList();
@@ -694,7 +693,6 @@ namespace LetsYo
             }
             else if (list.SelectedItem != null)
             {
-                string cat = Category;
                 string val = list.SelectedItem.ToString();
                 System.Collections.ArrayList fileNames = getValues(val, Category);
                 mainForm.setInfo("Adding " + Category + " " + val, InfoType.INFO);
@@ -716,17 +714,15 @@ namespace LetsYo
         /// </summary>
         protected string getEntryName(string fname)
         {
-            string r = "";
+            string name = extractTags(fname);
 
-            r = extractTags(fname);
-
-            if (r == null || r.Trim().Length == 0)
+            if (name == null || name.Trim().Length == 0)
             {
-                int nameStart = fname.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
-                int suffix = fname.LastIndexOf('.');
+                int sepIndex = fname.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
+                int dotIndex = fname.LastIndexOf('.');
                 try
                 {
-                    r = fname.Substring(nameStart + 1, suffix - nameStart - 1);
+                    name = fname.Substring(sepIndex + 1, dotIndex - sepIndex - 1);
                 }
                 catch (Exception ex)
                 {
@@ -734,7 +730,7 @@ namespace LetsYo
                 }
             }
 
-            return r;
+            return name;
         }
         /// <summary>
         /// Builds "Title - Artist1, Artist2". The artists alone are used when there is no title,
@@ -742,10 +738,10 @@ namespace LetsYo
         /// </summary>
         protected string extractTags(string fname)
         {
-            string r = null;
+            string name = null;
 
             string title = LetsYoMedia.MediaEngineHelper.getTitle(fname);
-            if (title != null) r += title;
+            if (title != null) name += title;
 
             string[] artists = LetsYoMedia.MediaEngineHelper.getArtists(fname);
 
@@ -758,11 +754,11 @@ namespace LetsYo
                     art += artists[i];
                     if (i != artists.Length - 1) art += ", ";
                 }
-                if (r == null || r.Trim().Length == 0) r += art;
-                else if (art != null && art.Trim().Length != 0) r += " - " + art;
+                if (name == null || name.Trim().Length == 0) name += art;
+                else if (art != null && art.Trim().Length != 0) name += " - " + art;
             }
 
-            return r;
+            return name;
         }
         public void doWork()
         {

@@ -599,8 +599,7 @@ namespace NordaLin
 
 		protected string getEntryName( string fname)
 		{
-			string name="";
-			name = extractTags(fname);
+			string name = extractTags(fname);
 			// If tags give no name, the text between the last backslash and the last dot is used.
 			// For example, "C:\Music\song.mp3" gives "song".
 			if(name == null || name.Trim().Length==0)
