@@ -106,32 +106,32 @@ namespace LetsYo
         /// </summary>
         protected string[] getCategories()
         {
-            string f = LetsYoConfig.CategoriesFileName;
+            string catFile = LetsYoConfig.CategoriesFileName;
 
-            if (System.IO.File.Exists(f))
+            if (System.IO.File.Exists(catFile))
             {
                 System.IO.StreamReader sr = null;
                 try
                 {
-                    sr = System.IO.File.OpenText(f);
+                    sr = System.IO.File.OpenText(catFile);
                 }
                 catch (System.Exception)
                 {
-                    return (null);
+                    return null;
                 }
                 if (sr == null) return null;
 
-                System.Collections.ArrayList al = new System.Collections.ArrayList();
+                System.Collections.ArrayList lines = new System.Collections.ArrayList();
 
-                string s = "";
+                string line;
 
                 try
                 {
                     while (!sr.EndOfStream)
                     {
-                        s = sr.ReadLine();
-                        if (s != null) s = s.Trim();
-                        al.Add(s);
+                        line = sr.ReadLine();
+                        if (line != null) line = line.Trim();
+                        lines.Add(line);
                     }
                 }
                 catch (System.Exception ex)
@@ -148,11 +148,11 @@ namespace LetsYo
                     System.Console.WriteLine("getCategories:Caught Closing " + ex);                
                 }
 
-                string[] ss = new string[al.Count];
+                string[] result = new string[lines.Count];
 
-                for (int i = 0; i < ss.Length; i++) ss[i] = al[i].ToString();
+                for (int i = 0; i < result.Length; i++) result[i] = lines[i].ToString();
 
-                return ss;
+                return result;
             }
 
             return null;
