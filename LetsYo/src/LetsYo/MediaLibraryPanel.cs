@@ -412,7 +412,7 @@ namespace LetsYo
             double rat = 0.0;
             string opr = "=";
 
-            string query = "";
+            string query;
 
             if (val.Contains("4.5"))
                 rat = 4.5;
@@ -679,7 +679,7 @@ namespace LetsYo
         /// </summary>
         private void checkAndAddToPlaylist()
         {
-            int idx = -1;
+            int idx;
             if (!showingEntries)
             {
                 if (list.SelectedIndex > 0)
