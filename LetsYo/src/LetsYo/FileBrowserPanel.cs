@@ -938,7 +938,7 @@ namespace LetsYo
 							skipped++;
 						// Entries are matched with and without a trailing separator, because the
 						// remembered text can come in either form.
-						if ( (dirLst[i].ToString() + Path.DirectorySeparatorChar).Equals(selectedParent) || dirLst[i].ToString().Equals(selectedParent))
+						if ( (dirLst[i] + Path.DirectorySeparatorChar).Equals(selectedParent) || dirLst[i].Equals(selectedParent))
 							return i+1-skipped;
 					}
 				}
