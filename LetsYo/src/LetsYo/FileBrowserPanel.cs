@@ -282,20 +282,19 @@ namespace LetsYo
 		protected void recurseHandler(object sender, EventArgs ev)
 		{
 
-			bool rec;
 			// The field and the stored LetsYoConfig.Recurse value flip together, and the button
 			// label and colour follow.
 			if (recurse)
 			{
-				recurse = rec = false;
-				LetsYoConfig.Recurse = rec;
+				recurse = false;
+				LetsYoConfig.Recurse = recurse;
 				recurseBtn.Text = "Recurse OFF";
 				recurseBtn.ShineColor = LetsYoConfig.ToggleOffColor;
 			}
 			else
 			{
-				recurse = rec = true;
-				LetsYoConfig.Recurse = rec;
+				recurse = true;
+				LetsYoConfig.Recurse = recurse;
 				recurseBtn.Text = "Recurse ON";
 				recurseBtn.ShineColor = LetsYoConfig.ToggleOnColor;
 			}
@@ -359,10 +358,10 @@ namespace LetsYo
 				if (file.Equals("My Computer"))
 				{
 					list.Items.Clear();
-					string[] logicalDrives2 = Directory.GetLogicalDrives();
-					for (int i = 0; i < logicalDrives2.Length; i++)
-						list.Items.Add(logicalDrives2[i]);
-					if (logicalDrives2.Length > 0)
+					string[] logicalDrives = Directory.GetLogicalDrives();
+					for (int i = 0; i < logicalDrives.Length; i++)
+						list.Items.Add(logicalDrives[i]);
+					if (logicalDrives.Length > 0)
 						list.SelectedIndex = 0;
 					return;
 
@@ -455,10 +454,10 @@ namespace LetsYo
 				if (file.Equals("My Computer"))
 				{
 					list.Items.Clear();
-					string[] logicalDrives2 = Directory.GetLogicalDrives();
-					for (int i = 0; i < logicalDrives2.Length; i++)
-						list.Items.Add(logicalDrives2[i]);
-					if (logicalDrives2.Length > 0)
+					string[] logicalDrives = Directory.GetLogicalDrives();
+					for (int i = 0; i < logicalDrives.Length; i++)
+						list.Items.Add(logicalDrives[i]);
+					if (logicalDrives.Length > 0)
 						list.SelectedIndex = 0;
 					return;
 
@@ -608,7 +607,7 @@ namespace LetsYo
 				else
 				{
 
-					int playID = -1;
+					int playID;
 					disp.setInfo("Adding " + info.Name, InfoType.INFO);
 
 					if (andPlay)
@@ -669,7 +668,7 @@ namespace LetsYo
 		{
 			if (listAdder != null)
 				listAdder.Stop();
-			listAdder = new ListAdder(engine, dirName, recurse);;
+			listAdder = new ListAdder(engine, dirName, recurse);
 			listAdder.Start();
 		}
 
@@ -686,7 +685,7 @@ namespace LetsYo
 			// first.
 			if (listAdder != null)
 				listAdder.Stop();
-			listAdder = new ListAdder(engine, dirName, recurse); ;
+			listAdder = new ListAdder(engine, dirName, recurse);
 			listAdder.Start();
 		}
 		
@@ -702,10 +701,9 @@ namespace LetsYo
 		protected void attemptPlayback(DirectoryInfo itemInfo)
 		{
 			string filename = itemInfo.FullName;
-			int resumePosition = 0;
 			//check if recent library has this file
-			resumePosition = mainForm.GetResumeLocation(filename);
-			bool playres = false;
+			int resumePosition = mainForm.GetResumeLocation(filename);
+			bool playres;
 			// Zero means no saved position, so the resume dialog is shown only for files with a
 			// nonzero resume location.
 			if (resumePosition != 0)
@@ -764,10 +762,10 @@ namespace LetsYo
 		{
 			try
 			{
-				DirectoryInfo subdir = new DirectoryInfo(path);
+				DirectoryInfo dir = new DirectoryInfo(path);
 				// Directories are read before the list is cleared, so a folder that cannot be read
 				// leaves the current listing in place and returns false.
-				string[] subdirList = Directory.GetDirectories(subdir.FullName);
+				string[] subdirList = Directory.GetDirectories(dir.FullName);
 				
 				list.Items.Clear();
 				
@@ -787,7 +785,7 @@ namespace LetsYo
 					list.Items.Add(fileDesc + "\\");
 				}
 
-				string[] fileList = Directory.GetFiles(subdir.FullName);
+				string[] fileList = Directory.GetFiles(dir.FullName);
 				
 				for (int i = 0; i < fileList.Length; i++)
 				{
@@ -795,12 +793,12 @@ namespace LetsYo
 
 					// ShowAllFiles lists every file; otherwise only supported audio and video
 					// files appear.
-					if ((LetsYoConfig.ShowAllFiles))
+					if (LetsYoConfig.ShowAllFiles)
 					{
 						addFileToList(name, list);
 					}
-					else if ((LetsYoConfig.isSupportedAudioFile(name) ||
-						 LetsYoConfig.isSupportedVideoFile(name)))
+					else if (LetsYoConfig.isSupportedAudioFile(name) ||
+						 LetsYoConfig.isSupportedVideoFile(name))
 					{
 						addFileToList(name, list);
 					}
@@ -840,8 +838,8 @@ namespace LetsYo
 		{
 			try
 			{
-				DirectoryInfo subdir = new DirectoryInfo(path);
-				string[] subdirList = Directory.GetDirectories(subdir.FullName);
+				DirectoryInfo dir = new DirectoryInfo(path);
+				string[] subdirList = Directory.GetDirectories(dir.FullName);
 				
 				list.Items.Clear();
 				
@@ -856,14 +854,14 @@ namespace LetsYo
 					list.Items.Add(fileDesc + "\\");
 				}
 
-				string[] fileList = Directory.GetFiles(subdir.FullName);
+				string[] fileList = Directory.GetFiles(dir.FullName);
 				
 				for (int i = 0; i < fileList.Length; i++)
 				{
 					string name = fileList[i];
 
-					if ((LetsYoConfig.isSupportedAudioFile(name) ||
-						 LetsYoConfig.isSupportedVideoFile(name)))
+					if (LetsYoConfig.isSupportedAudioFile(name) ||
+						 LetsYoConfig.isSupportedVideoFile(name))
 					{
 						int index = name.LastIndexOf('\\');
 						string fileDesc = name.Substring(index + 1);
@@ -940,7 +938,7 @@ namespace LetsYo
 							skipped++;
 						// Entries are matched with and without a trailing separator, because the
 						// remembered text can come in either form.
-						if ( (dirLst[i].ToString() + Path.DirectorySeparatorChar).Equals(selectedParent) || dirLst[i].ToString().Equals(selectedParent))
+						if ( (dirLst[i] + Path.DirectorySeparatorChar).Equals(selectedParent) || dirLst[i].Equals(selectedParent))
 							return i+1-skipped;
 					}
 				}
@@ -1014,19 +1012,19 @@ namespace LetsYo
 		{
 			private LetsYoMedia.MediaEngine engine;
 			private string dir;
-			private bool rec;
+			private bool recurse;
 
 			Thread th;
-			public ListAdder(MediaEngine engine, string dir, bool r)
+			public ListAdder(MediaEngine engine, string dir, bool recurse)
 			{
 				this.engine = engine;
 				this.dir = dir;
-				this.rec = r;
+				this.recurse = recurse;
 				th = new Thread(thMethod);
 			}
 			private void thMethod()
 			{
-				bool ret = engine.AddDirToPlaylist(dir, rec);
+				engine.AddDirToPlaylist(dir, recurse);
 			}
 			public void Start()
 			{
@@ -1041,7 +1039,7 @@ namespace LetsYo
 				if(th != null)
 					if (th.IsAlive)
 					    th.Abort();
-				rec = false;
+				recurse = false;
 				dir = "";
 			}
 		}

@@ -13,7 +13,7 @@ using LetsYoControls;
 namespace LetsYo
 {
     /// <summary>
-    /// Library browser with two list modes, tracked by showingEnteries: the entries of one
+    /// Library browser with two list modes, tracked by showingEntries: the entries of one
     /// category, or the files of one entry headed by a ".." row at index 0.
     /// </summary>
     public class MediaLibraryPanel
@@ -47,7 +47,7 @@ namespace LetsYo
         /// True while the list shows category entries. False while it shows ".." followed by one
         /// row per path in fileNameHolder.
         /// </summary>
-        protected bool showingEnteries = true;
+        protected bool showingEntries = true;
 
         /// <summary>
         /// Full paths of the files being shown. List row n (n &gt;= 1) displays fileNameHolder[n -
@@ -106,32 +106,32 @@ namespace LetsYo
         /// </summary>
         protected string[] getCategories()
         {
-            string f = LetsYoConfig.CategoriesFileName;
+            string catFile = LetsYoConfig.CategoriesFileName;
 
-            if (System.IO.File.Exists(f))
+            if (System.IO.File.Exists(catFile))
             {
                 System.IO.StreamReader sr = null;
                 try
                 {
-                    sr = System.IO.File.OpenText(f);
+                    sr = System.IO.File.OpenText(catFile);
                 }
                 catch (System.Exception)
                 {
-                    return (null);
+                    return null;
                 }
                 if (sr == null) return null;
 
-                System.Collections.ArrayList al = new System.Collections.ArrayList();
+                System.Collections.ArrayList lines = new System.Collections.ArrayList();
 
-                string s = "";
+                string line;
 
                 try
                 {
                     while (!sr.EndOfStream)
                     {
-                        s = sr.ReadLine();
-                        if (s != null) s = s.Trim();
-                        al.Add(s);
+                        line = sr.ReadLine();
+                        if (line != null) line = line.Trim();
+                        lines.Add(line);
                     }
                 }
                 catch (System.Exception ex)
@@ -148,11 +148,11 @@ namespace LetsYo
                     System.Console.WriteLine("getCategories:Caught Closing " + ex);                
                 }
 
-                string[] ss = new string[al.Count];
+                string[] result = new string[lines.Count];
 
-                for (int i = 0; i < ss.Length; i++) ss[i] = al[i].ToString();
+                for (int i = 0; i < result.Length; i++) result[i] = lines[i].ToString();
 
-                return ss;
+                return result;
             }
 
             return null;
@@ -162,7 +162,7 @@ namespace LetsYo
         /// File, and Rating returns a fixed list without touching the database. The other
         /// categories select Name from their mapped table.
         /// </summary>
-        private System.Collections.ArrayList getEnteriesForCategory(string category)
+        private System.Collections.ArrayList getEntriesForCategory(string category)
         {
             System.Collections.ArrayList al = new System.Collections.ArrayList();
 
@@ -215,19 +215,19 @@ namespace LetsYo
             list.Items.Clear();
             if (valGetter != null) valGetter.Stop();
 
-            System.Collections.ArrayList result = getEnteriesForCategory(category);
+            System.Collections.ArrayList result = getEntriesForCategory(category);
 
             if (result.Count > 0)
             {
-                System.Collections.IEnumerator rtor = result.GetEnumerator();
+                System.Collections.IEnumerator it = result.GetEnumerator();
 
                 int idx = 0;
                 bool match = false;
 
-                while (rtor.MoveNext())
+                while (it.MoveNext())
                 {
-                    this.list.Items.Add(rtor.Current);
-                    if (selectedValue != null && selectedValue.Trim().Length > 0 && rtor.Current.ToString().Equals(selectedValue))
+                    this.list.Items.Add(it.Current);
+                    if (selectedValue != null && selectedValue.Trim().Length > 0 && it.Current.ToString().Equals(selectedValue))
                     {
                         list.SelectedIndex = idx;
                         match = true;
@@ -255,11 +255,11 @@ namespace LetsYo
         /// </summary>
         protected void doListParent()
         {
-            if (!showingEnteries)
+            if (!showingEntries)
             {
                 list.Items.Clear();
                 fillListWith(this.Category, this.Value);
-                showingEnteries = true;
+                showingEntries = true;
             }
         }
         /// <summary>
@@ -269,14 +269,14 @@ namespace LetsYo
         /// </summary>
         protected void doListItemSelected()
         {
-            if (showingEnteries)
+            if (showingEntries)
             {
                 object ent = list.SelectedItem;
 
                 if (ent != null)
                 {
                     // The mode flips here, before the background thread has refilled the list.
-                    showingEnteries = false;
+                    showingEntries = false;
                     string val = ent.ToString();
                     fillListWithValuesInThread(val, this.Category);
                 }
@@ -287,7 +287,7 @@ namespace LetsYo
                 {
                     doListParent();
 
-                    showingEnteries = true;
+                    showingEntries = true;
                 }
                 else
                 {
@@ -312,8 +312,7 @@ namespace LetsYo
         /// </summary>
         protected void attemptPlayback(string fileName)
         {
-            int resumeLoc = 0;
-            resumeLoc = mainForm.GetResumeLocation(fileName);
+            int resumeLoc = mainForm.GetResumeLocation(fileName);
 
             bool doPlay = false;
 
@@ -413,7 +412,7 @@ namespace LetsYo
             double rat = 0.0;
             string opr = "=";
 
-            string query = "";
+            string query;
 
             if (val.Contains("4.5"))
                 rat = 4.5;
@@ -517,7 +516,7 @@ namespace LetsYo
         {
             this.Category = category;
 
-            if (!showingEnteries) showingEnteries = true;
+            if (!showingEntries) showingEntries = true;
             this.fillListWith(Category);
 
             list.Focus();
@@ -560,7 +559,7 @@ namespace LetsYo
         {
             mainForm.showMainPanel(this);
         }
-        private void doAddAll(Object Sender, EventArgs ev)
+        private void doAddAll(Object sender, EventArgs ev)
         {
             doAddAllInThread();
         }
@@ -577,24 +576,24 @@ namespace LetsYo
         /// playlist size is compared before and after to choose the message. If the size drops, for
         /// example because the playlist was cleared midway, no message is shown.
         /// </summary>
-        private void tmAddAllToPlaylist()
+        private void addAllToPlaylist()
         {
-            if (!showingEnteries)
+            if (!showingEntries)
             {
                 System.Collections.ArrayList files = fileNameHolder;
                 if (list.Items.Count > 1)
                 {
-                    int ppp = engine.getPlaylist().Count();
+                    int countBefore = engine.getPlaylist().Count();
 
                     for (int i = 0; i < files.Count; i++)
                     {
                         engine.getPlaylist().Add(files[i].ToString());
                     }
 
-                    int ppp1 = engine.getPlaylist().Count();
+                    int countAfter = engine.getPlaylist().Count();
 
-                    if      (ppp1  > ppp) mainForm.setInfo("Added "      + Category, InfoType.INFO);
-                    else if (ppp1 == ppp) mainForm.setInfo("Cannot Add " + Category, InfoType.INFO);
+                    if      (countAfter  > countBefore) mainForm.setInfo("Added "      + Category, InfoType.INFO);
+                    else if (countAfter == countBefore) mainForm.setInfo("Cannot Add " + Category, InfoType.INFO);
                 }
             }
             FocusList();
@@ -614,14 +613,14 @@ namespace LetsYo
 
             list.Focus();
         }
-        private void AddToPlaylistHandler(object snder, EventArgs ev)
+        private void AddToPlaylistHandler(object sender, EventArgs ev)
         {
             checkAndAddToPlaylist();      
             list.Focus();
         }
         private void AddAndPlayHandler(object sender, EventArgs ev)
         {
-            if (!showingEnteries)
+            if (!showingEntries)
             {
                 if (list.SelectedIndex > 0)
                 {
@@ -680,8 +679,8 @@ namespace LetsYo
         /// </summary>
         private void checkAndAddToPlaylist()
         {
-            int idx = -1;
-            if (!showingEnteries)
+            int idx;
+            if (!showingEntries)
             {
                 if (list.SelectedIndex > 0)
                 {
@@ -694,7 +693,6 @@ namespace LetsYo
             }
             else if (list.SelectedItem != null)
             {
-                string cat = Category;
                 string val = list.SelectedItem.ToString();
                 System.Collections.ArrayList fileNames = getValues(val, Category);
                 mainForm.setInfo("Adding " + Category + " " + val, InfoType.INFO);
@@ -716,17 +714,15 @@ namespace LetsYo
         /// </summary>
         protected string getEntryName(string fname)
         {
-            string r = "";
+            string name = extractTags(fname);
 
-            r = extractTags(fname);
-
-            if (r == null || r.Trim().Length == 0)
+            if (name == null || name.Trim().Length == 0)
             {
-                int nameStart = fname.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
-                int suffix = fname.LastIndexOf('.');
+                int sepIndex = fname.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
+                int dotIndex = fname.LastIndexOf('.');
                 try
                 {
-                    r = fname.Substring(nameStart + 1, suffix - nameStart - 1);
+                    name = fname.Substring(sepIndex + 1, dotIndex - sepIndex - 1);
                 }
                 catch (Exception ex)
                 {
@@ -734,7 +730,7 @@ namespace LetsYo
                 }
             }
 
-            return r;
+            return name;
         }
         /// <summary>
         /// Builds "Title - Artist1, Artist2". The artists alone are used when there is no title,
@@ -742,10 +738,10 @@ namespace LetsYo
         /// </summary>
         protected string extractTags(string fname)
         {
-            string r = null;
+            string name = null;
 
             string title = LetsYoMedia.MediaEngineHelper.getTitle(fname);
-            if (title != null) r += title;
+            if (title != null) name += title;
 
             string[] artists = LetsYoMedia.MediaEngineHelper.getArtists(fname);
 
@@ -758,11 +754,11 @@ namespace LetsYo
                     art += artists[i];
                     if (i != artists.Length - 1) art += ", ";
                 }
-                if (r == null || r.Trim().Length == 0) r += art;
-                else if (art != null && art.Trim().Length != 0) r += " - " + art;
+                if (name == null || name.Trim().Length == 0) name += art;
+                else if (art != null && art.Trim().Length != 0) name += " - " + art;
             }
 
-            return r;
+            return name;
         }
         public void doWork()
         {
@@ -775,16 +771,16 @@ namespace LetsYo
         private class ListAdder
         {
             private System.Threading.Thread th;
-            private MediaLibraryPanel lp;
+            private MediaLibraryPanel panel;
 
-            public ListAdder(MediaLibraryPanel lp)
+            public ListAdder(MediaLibraryPanel panel)
             {
-                this.lp = lp;
+                this.panel = panel;
                 th = new System.Threading.Thread(new System.Threading.ThreadStart(thMethod));
             }
             private void thMethod()
             {
-                lp.tmAddAllToPlaylist();
+                panel.addAllToPlaylist();
             }
             public void Start()
             {
