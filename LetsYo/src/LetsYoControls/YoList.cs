@@ -256,16 +256,15 @@ namespace LetsYoControls
 
                 // Rows are laid out from WinStart, one Font.Height apart, starting at the top
                 // edge.
-                for (int i = this.WinStart, l = 0;
+                for (int i = this.WinStart, row = 0;
                      i < this.Items.Count;
-                     i++, l++) {
-					// Here width holds the row height and height the control width, so rc is one
-					// row tall and as wide as the control.
-					int width = this.getItemHeight();
-					int	height = this.Width;
+                     i++, row++) {
+					// rc is one row tall and as wide as the control.
+					int height = this.getItemHeight();
+					int	width = this.Width;
 					int	x = 0;
-					int	y = l * width;
-					Rectangle	rc = new Rectangle(x, y, height, width);
+					int	y = row * height;
+					Rectangle	rc = new Rectangle(x, y, width, height);
 
 					DrawItemState state = DrawItemState.None;
 					if(this.SelectedIndex == i)
