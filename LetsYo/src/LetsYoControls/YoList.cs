@@ -337,7 +337,6 @@ namespace LetsYoControls
 			{
 				if(e.Index >= 0)
 				{
-					string s = (e.Index + 1) + " ";
 					// Numbers 1 to 9 are indented by 50 / 4 = 12 pixels; larger numbers start at
 					// the row's left edge.
 					int space = 50;
@@ -360,7 +359,7 @@ namespace LetsYoControls
 			else
 			{
 				if(e.Index >= 0)
-					g.DrawString(this.Items[e.Index].ToString(), this.Font, writeBrush, (RectangleF)rect, format);
+					g.DrawString(this.Items[e.Index].ToString(), this.Font, writeBrush, rect, format);
 			}
 			format.Dispose();
 		}
@@ -384,7 +383,6 @@ namespace LetsYoControls
 			{
 				if(e.Index >= 0)
 				{
-					string s = (e.Index + 1) + " ";
 					int space = 50;
 					if(e.Index < 9)
 						rect.X = space / 4;
@@ -401,7 +399,7 @@ namespace LetsYoControls
 			else
 			{
 				if(e.Index >= 0)
-					g.DrawString(this.Items[e.Index].ToString(), this.Font, writeBrush, (RectangleF)rect, format);
+					g.DrawString(this.Items[e.Index].ToString(), this.Font, writeBrush, rect, format);
 			}
 		}
 
