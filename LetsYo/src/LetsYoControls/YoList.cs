@@ -1021,10 +1021,10 @@ namespace LetsYoControls
 			/// <summary>
 			/// Adds an Item to the List.
 			/// </summary>
-			/// <param name="obj"></param>
-			public void Add(object obj)
+			/// <param name="item"></param>
+			public void Add(object item)
 			{
-				Items.Add(obj);
+				Items.Add(item);
 				// ItemAdded fires before the repaint; selection and window are untouched.
 				list.RaiseItemAdded(new EventArgs());
 				list.Invalidate();
@@ -1039,14 +1039,14 @@ namespace LetsYoControls
 			}
 
 			/// <summary> The Item at a particular Index in the list.</summary>
-			public object this [int arg]
+			public object this [int index]
 			{
-				get {if(arg < 0)
+				get {if(index < 0)
 						return null;
 					// Negative indexes give null; indexes at or past Count throw
 					// ArgumentOutOfRangeException from ArrayList.
-					return Items[arg];}
-				set {Items[arg] = value;}
+					return Items[index];}
+				set {Items[index] = value;}
 			}
 
 			/// <summary>
