@@ -364,7 +364,7 @@ namespace LetsYoControls
 			format.Dispose();
 		}
 
-		private void DefaultDrawItemHandler1(DrawItemEventArgs e)
+		private void UncachedDrawItemHandler(DrawItemEventArgs e)
 		{
 			// Same layout as DefaultDrawItemHandler, but fills each row's gradient path directly
 			// instead of using the cached bitmaps.
