@@ -449,9 +449,9 @@ namespace LetsYoControls
 			return gp;
 		}
 
-		private void DrawItemBackground(Graphics g, Rectangle rt, Color startColor, Color endColor, LinearGradientMode gradientMode)
+		private void DrawItemBackground(Graphics g, Rectangle bounds, Color startColor, Color endColor, LinearGradientMode gradientMode)
 		{
-			Rectangle rect = new Rectangle(rt.X, rt.Y, rt.Width, rt.Height);
+			Rectangle rect = new Rectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height);
 			// ItemSpacing is taken out of the row's own height rather than added between rows, so
 			// rows stay Font.Height apart.
 			rect.Height -= this.ItemSpacing;
@@ -465,7 +465,7 @@ namespace LetsYoControls
 			using(GraphicsPath path = this.GetPath(rect, radius))
 			{
 				// The gradient spans the full row bounds, not the spacing-reduced fill.
-				Brush brush = new LinearGradientBrush(rt, startColor, endColor, gradientMode);
+				Brush brush = new LinearGradientBrush(bounds, startColor, endColor, gradientMode);
 				g.FillPath(brush, path);
 				brush.Dispose();
 			}
