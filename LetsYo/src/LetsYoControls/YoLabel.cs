@@ -431,20 +431,20 @@ namespace LetsYoControls
 		#region Event Handlers and OnPaint
 		protected override void OnPaint(PaintEventArgs pev)
 		{
-			Graphics c = pev.Graphics;
-			c.SmoothingMode = SmoothingMode.AntiAlias;
+			Graphics g = pev.Graphics;
+			g.SmoothingMode = SmoothingMode.AntiAlias;
 			if(backImage==null)
 				RecreateBackground();
-			c.DrawImage(backImage,0,0,this.Width,this.Height);
+			g.DrawImage(backImage,0,0,this.Width,this.Height);
 			using(Region clip = new Region(getClipRect()))
-				c.Clip = clip;
+				g.Clip = clip;
 			// Only the size of Bounds matters here. X and Y are replaced with the text position.
 			Rectangle rect = this.Bounds;
-			Point p  =  getWriteLoc(c,rect);
+			Point p  =  getWriteLoc(g,rect);
 			rect.X = p.X;
 			rect.Y = p.Y;
-			c.TextRenderingHint = TextRenderingHint.AntiAlias;
-			paintText(c,rect);			
+			g.TextRenderingHint = TextRenderingHint.AntiAlias;
+			paintText(g,rect);			
 		}
 
 		private void paintText(Graphics g,Rectangle rect)
