@@ -129,10 +129,10 @@ namespace LetsYoControls {
         /// The order of addition sets the left-to-right order. YoYesNoCancelDialog's base
         /// constructor adds Yes and No first, so Cancel is rightmost.
         /// </summary>
-        protected void addButton(YoButton Btn) {
-            BtnList.Add(Btn);
-            this.Controls.Add(Btn);
-            Btn.ByPassRightKey = false;
+        protected void addButton(YoButton btn) {
+            BtnList.Add(btn);
+            this.Controls.Add(btn);
+            btn.ByPassRightKey = false;
             layoutButtons();
         } //addButton
 
@@ -193,31 +193,31 @@ namespace LetsYoControls {
             addButton(okBtn);
         } // YoOKDialog
 
-        private void okHandler(Object om, EventArgs ev) {
+        private void okHandler(Object sender, EventArgs ev) {
             DialogResult = DialogResult.OK;
         } // okHandler
 
     } // YoOKDialog
 
     public class YoYesNoDialog:YoDialog {
-        private YoButton okBtn = new YoButton("Yes", "Accept");
+        private YoButton yesBtn = new YoButton("Yes", "Accept");
 
         private YoButton noBtn = new YoButton("No", "Deny");
 
         public YoYesNoDialog() {
-            okBtn.Selection += new EventHandler(okHandler);
-            addButton(okBtn);
+            yesBtn.Selection += new EventHandler(yesHandler);
+            addButton(yesBtn);
 
             noBtn.Selection += new EventHandler(noHandler);
             addButton(noBtn);
 
         } // YoYesNoDialog
 
-        private void okHandler(Object om, EventArgs ev) {
+        private void yesHandler(Object sender, EventArgs ev) {
             DialogResult = DialogResult.Yes;
-        } // okHandler
+        } // yesHandler
 
-        private void noHandler(Object om, EventArgs ev) {
+        private void noHandler(Object sender, EventArgs ev) {
             DialogResult = DialogResult.No;
         }
     }
@@ -230,7 +230,7 @@ namespace LetsYoControls {
             addButton(cancelBtn);
         }
 
-        private void cancelHandler(Object om, EventArgs ev) {
+        private void cancelHandler(Object sender, EventArgs ev) {
             DialogResult = DialogResult.Cancel;
         }
     }
