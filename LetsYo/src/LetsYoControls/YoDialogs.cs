@@ -70,20 +70,20 @@ namespace LetsYoControls {
                              System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             Graphics g = Graphics.FromImage(img);
 
-            Rectangle r =
+            Rectangle rect =
                         new Rectangle(0, 0, img.Width, img.Height);
 
-            Rectangle cr =
-                new Rectangle(r.Width/10, r.Height/10,
-                              r.Width*8/10, r.Height*8/10);
+            Rectangle innerRect =
+                new Rectangle(rect.Width/10, rect.Height/10,
+                              rect.Width*8/10, rect.Height*8/10);
 
-            Region rr =
-                new Region(r);
+            Region region =
+                new Region(rect);
 
-            Region rcr =
-                new Region(cr);
+            Region innerRegion =
+                new Region(innerRect);
 
-            g.FillRegion(System.Drawing.Brushes.Black, rr);
+            g.FillRegion(System.Drawing.Brushes.Black, region);
 
             return img;
         } // createImage
@@ -94,11 +94,11 @@ namespace LetsYoControls {
             // The dialog only grows to fit the text plus the label's radius on both sides and
             // never shrinks below its starting width. The width is measured with the label font as
             // it is now, so setLabelUI must run before PopUp.
-            int sw;
+            int neededWidth;
             using (Graphics g = CreateGraphics())
-                sw = (int)(g.MeasureString(msg, msgLabel.Font).Width +
+                neededWidth = (int)(g.MeasureString(msg, msgLabel.Font).Width +
                       2*msgLabel.Radius);
-            if (sw>Width) Width = sw;
+            if (neededWidth>Width) Width = neededWidth;
 
             msgLabel.Width = Width-2;
 
@@ -111,13 +111,13 @@ namespace LetsYoControls {
         public DialogResult PopUp(string msg, IWin32Window owner) {
 
             msgLabel.Text = msg;
-            int sw;
+            int neededWidth;
             using (Graphics g = this.CreateGraphics())
-                sw = (int) (g.MeasureString(msg, msgLabel.Font).Width +
+                neededWidth = (int) (g.MeasureString(msg, msgLabel.Font).Width +
                       2*msgLabel.Radius);
 
-            if (sw>Width)
-                Width=sw;
+            if (neededWidth>Width)
+                Width=neededWidth;
 
             msgLabel.Width = Width-2;
             if (BtnList.Count>0) ((YoButton) BtnList[0]).Focus();
@@ -176,8 +176,8 @@ namespace LetsYoControls {
                 Button btn = (Button) BtnList[i];
                 btn.Height = Height/3;
                 btn.Width = w;
-                int bb_width = w*BtnList.Count;
-                int blank = (Width-bb_width)/2;
+                int buttonsWidth = w*BtnList.Count;
+                int blank = (Width-buttonsWidth)/2;
                 x = blank+i*w;
                 btn.Location = new Point(x, y);
             }
@@ -235,7 +235,7 @@ namespace LetsYoControls {
         }
     }
     public class LetsYoDialog {
-        private static YoDialog yes_noDialog = new YoYesNoDialog();
+        private static YoDialog yesNoDialog = new YoYesNoDialog();
 
         /// <summary>
         /// Each helper builds a fresh dialog, applies any styling before PopUp so the width is
