@@ -17,8 +17,8 @@ namespace LetsYo
 
         protected LinearGradientBrush backgroundBrush;
 
-        private int prsdX = 2;
-        private int prsdY = 2;
+        private int pressedOffsetX = 2;
+        private int pressedOffsetY = 2;
 
         protected bool mouseDown = false;
         protected bool keyDown = false;
@@ -146,9 +146,10 @@ namespace LetsYo
             if (isPressed())
             {
                 // Triangle through the middle third of the control. For example, w = h = 30 gives
-                // (10,10), (20,15), (10,20). When pressed, every point moves by prsdX/prsdY.
-                gp.AddLine(w / 3 + prsdX, h / 3 + prsdY, w * 2 / 3 + prsdX, h / 2 + prsdY);
-                gp.AddLine(w * 2 / 3 + prsdX, h / 2 + prsdY, w / 3 + prsdX, h * 2 / 3 + prsdY);
+                // (10,10), (20,15), (10,20). When pressed, every point moves by
+                // pressedOffsetX/pressedOffsetY.
+                gp.AddLine(w / 3 + pressedOffsetX, h / 3 + pressedOffsetY, w * 2 / 3 + pressedOffsetX, h / 2 + pressedOffsetY);
+                gp.AddLine(w * 2 / 3 + pressedOffsetX, h / 2 + pressedOffsetY, w / 3 + pressedOffsetX, h * 2 / 3 + pressedOffsetY);
             }
             else
             {
@@ -168,7 +169,7 @@ namespace LetsYo
                     h = rect.Height;
             GraphicsPath gp = new GraphicsPath();
             if (isPressed())
-                gp.AddRectangle(new Rectangle(w / 3 + prsdX, h / 3 + prsdY, w / 3, h / 3));
+                gp.AddRectangle(new Rectangle(w / 3 + pressedOffsetX, h / 3 + pressedOffsetY, w / 3, h / 3));
             else gp.AddRectangle(new Rectangle(w / 3, h / 3, w / 3, h / 3));
             gp.CloseFigure();
 
@@ -182,19 +183,19 @@ namespace LetsYo
                 w = rect.Width,
                 h = rect.Height;
             GraphicsPath gp = new GraphicsPath();
-            int prsdx = 0, prsdy = 0;
-            if (isPressed()) { prsdx = prsdX; prsdy = prsdY; }
+            int offsetX = 0, offsetY = 0;
+            if (isPressed()) { offsetX = pressedOffsetX; offsetY = pressedOffsetY; }
 
-            gp.AddLine(w / 4 + prsdx, h / 4 + prsdy, w * 2 / 4 + prsdx, h / 2 + prsdy);
-            gp.AddLine(w * 2 / 4 + prsdx, h / 2 + prsdy, w / 4 + prsdx, h * 3 / 4 + prsdy);
+            gp.AddLine(w / 4 + offsetX, h / 4 + offsetY, w * 2 / 4 + offsetX, h / 2 + offsetY);
+            gp.AddLine(w * 2 / 4 + offsetX, h / 2 + offsetY, w / 4 + offsetX, h * 3 / 4 + offsetY);
             gp.CloseFigure();
             g.FillPath(btnBrush, gp);
 
             // CloseAllFigures closes open figures but does not empty the path, so the next
             // FillPath paints the first triangle again together with the second one.
             gp.CloseAllFigures();
-            gp.AddLine(w * 2 / 4 + prsdx, h / 4 + prsdy, w * 3 / 4 + prsdx, h / 2 + prsdy);
-            gp.AddLine(w * 3 / 4 + prsdx, h / 2 + prsdy, w * 2 / 4 + prsdx, h * 3 / 4 + prsdy);
+            gp.AddLine(w * 2 / 4 + offsetX, h / 4 + offsetY, w * 3 / 4 + offsetX, h / 2 + offsetY);
+            gp.AddLine(w * 3 / 4 + offsetX, h / 2 + offsetY, w * 2 / 4 + offsetX, h * 3 / 4 + offsetY);
             gp.CloseFigure();
             g.FillPath(btnBrush, gp);
         }
@@ -206,17 +207,17 @@ namespace LetsYo
                 w = rect.Width,
                 h = rect.Height;
             GraphicsPath gp = new GraphicsPath();
-            int prsdx = 0, prsdy = 0;
-            if (isPressed()) { prsdx = prsdX; prsdy = prsdY; } 
+            int offsetX = 0, offsetY = 0;
+            if (isPressed()) { offsetX = pressedOffsetX; offsetY = pressedOffsetY; } 
 
-            gp.AddLine(w / 4 + prsdx, h / 2 + prsdy, w * 2 / 4 + prsdx, h / 4 + prsdy);
-            gp.AddLine(w * 2 / 4 + prsdx, h / 2 + prsdy, w * 2 / 4 + prsdx, h * 3 / 4 + prsdy);
+            gp.AddLine(w / 4 + offsetX, h / 2 + offsetY, w * 2 / 4 + offsetX, h / 4 + offsetY);
+            gp.AddLine(w * 2 / 4 + offsetX, h / 2 + offsetY, w * 2 / 4 + offsetX, h * 3 / 4 + offsetY);
             gp.CloseFigure();
             g.FillPath(btnBrush, gp);
 
             gp.CloseAllFigures();
-            gp.AddLine(w * 2 / 4 + prsdx, h / 2 + prsdy, w * 3 / 4 + prsdx, h / 4 + prsdy);
-            gp.AddLine(w * 3 / 4 + prsdx, h / 4 + prsdy, w * 3 / 4 + prsdx, h * 3 / 4 + prsdy);
+            gp.AddLine(w * 2 / 4 + offsetX, h / 2 + offsetY, w * 3 / 4 + offsetX, h / 4 + offsetY);
+            gp.AddLine(w * 3 / 4 + offsetX, h / 4 + offsetY, w * 3 / 4 + offsetX, h * 3 / 4 + offsetY);
             gp.CloseFigure();
             g.FillPath(btnBrush, gp);
             gp.Dispose();
@@ -229,18 +230,18 @@ namespace LetsYo
                 w = rect.Width,
                 h = rect.Height;
             GraphicsPath gp = new GraphicsPath();
-            int prsdx = 0, prsdy = 0;
-            if (isPressed()) { prsdx = prsdX; prsdy = prsdY; }
+            int offsetX = 0, offsetY = 0;
+            if (isPressed()) { offsetX = pressedOffsetX; offsetY = pressedOffsetY; }
 
-            gp.AddLine(w / 4 + prsdx, h / 4 + prsdy, w * 2 / 4 + prsdx, h / 2 + prsdy);
-            gp.AddLine(w * 2 / 4 + prsdx, h / 2 + prsdy, w / 4 + prsdx, h * 3 / 4 + prsdy);
+            gp.AddLine(w / 4 + offsetX, h / 4 + offsetY, w * 2 / 4 + offsetX, h / 2 + offsetY);
+            gp.AddLine(w * 2 / 4 + offsetX, h / 2 + offsetY, w / 4 + offsetX, h * 3 / 4 + offsetY);
             gp.CloseFigure();
             g.FillPath(btnBrush, gp);
 
             gp.CloseAllFigures();
             // The bar starts at w/2, where the triangle tip is, and is w/10 wide and h/2 tall. At
             // w = 40 it spans x 20 to 24.
-            gp.AddRectangle(new Rectangle(w / 4 + w / 4 + prsdx, h / 4 + prsdy, w / 10, h * 3 / 6));
+            gp.AddRectangle(new Rectangle(w / 4 + w / 4 + offsetX, h / 4 + offsetY, w / 10, h * 3 / 6));
             g.FillPath(btnBrush, gp);
             gp.Dispose();
         }
@@ -252,17 +253,17 @@ namespace LetsYo
                 w = rect.Width,
                 h = rect.Height;
             GraphicsPath gp = new GraphicsPath();
-            int prsdx = 0, prsdy = 0;
-            if (isPressed()) { prsdx = prsdX; prsdy = prsdY; }
+            int offsetX = 0, offsetY = 0;
+            if (isPressed()) { offsetX = pressedOffsetX; offsetY = pressedOffsetY; }
 
-            gp.AddLine(w / 4 + prsdx, h / 2 + prsdy, w * 2 / 4 + prsdx, h / 4 + prsdy);
-            gp.AddLine(w * 2 / 4 + prsdx, h / 2 + prsdy, w * 2 / 4 + prsdx, h * 3 / 4 + prsdy);
+            gp.AddLine(w / 4 + offsetX, h / 2 + offsetY, w * 2 / 4 + offsetX, h / 4 + offsetY);
+            gp.AddLine(w * 2 / 4 + offsetX, h / 2 + offsetY, w * 2 / 4 + offsetX, h * 3 / 4 + offsetY);
             gp.CloseFigure();
             g.FillPath(btnBrush, gp);
 
             gp.CloseAllFigures();
             // The bar ends at w/4, just left of the triangle tip, and is w/10 wide.
-            gp.AddRectangle(new Rectangle(w / 4 - w / 10 + prsdx, h / 4 + prsdy, w / 10, h * 3 / 6));
+            gp.AddRectangle(new Rectangle(w / 4 - w / 10 + offsetX, h / 4 + offsetY, w / 10, h * 3 / 6));
             g.FillPath(btnBrush, gp);
             gp.Dispose();
         }
@@ -499,7 +500,7 @@ namespace LetsYo
             btnBrush = new LinearGradientBrush(Bounds, GradientStartColor, GradientEndColor, GradientMode);
 
             // The pressed look shifts the whole symbol by 2,2 pixels, the same offset as the
-            // prsdX/prsdY defaults used by the path helpers.
+            // pressedOffsetX/pressedOffsetY defaults used by the path helpers.
             if (keyDown || mouseDown)
             {
                 g.TranslateTransform(2, 2);
