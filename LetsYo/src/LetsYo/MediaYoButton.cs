@@ -459,11 +459,11 @@ namespace LetsYo
                     g.DrawString("1", font, btnBrush, (Width / 2 / 4), Height / 2 - lineRatio * 2);
                     // The measured width and height centre "2" horizontally and keep it above the
                     // bottom edge. "3" is right-aligned the same way.
-                    var size = (int) g.MeasureString("2", font).Width;
-                    var size1 = (int) g.MeasureString("2", font).Height;
-                    g.DrawString("2", font, btnBrush, Width / 2 - size / 2 - Width / (2 * penRatio), Height - lineRatio - size1);
-                    size = (int) g.MeasureString("3", font).Width;
-                    g.DrawString("3", font, btnBrush, Width - Width / 2 / 4 - size - Width / (2 * penRatio), Height / 2 - lineRatio * 2);
+                    var textWidth = (int) g.MeasureString("2", font).Width;
+                    var textHeight = (int) g.MeasureString("2", font).Height;
+                    g.DrawString("2", font, btnBrush, Width / 2 - textWidth / 2 - Width / (2 * penRatio), Height - lineRatio - textHeight);
+                    textWidth = (int) g.MeasureString("3", font).Width;
+                    g.DrawString("3", font, btnBrush, Width - Width / 2 / 4 - textWidth - Width / (2 * penRatio), Height / 2 - lineRatio * 2);
                     g.DrawArc(arrowPen, Width / 2 / 2, Height / 6, Width - Width / 2, (int) (Height / 2.2), 170, 210);
                     break;
             }
