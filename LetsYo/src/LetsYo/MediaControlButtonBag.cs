@@ -21,7 +21,7 @@ namespace LetsYo
         private MediaYoButton rwdBtn, prevBtn, playPauseBtn, stopBtn, nextBtn, fwdBtn;
         protected MediaEngine engine;
         protected MainForm mf;
-        private ToolTip tp = new ToolTip();
+        private ToolTip toolTip = new ToolTip();
         /// <summary>
         /// Alpha value out of 255, used for both gradient colours.
         /// </summary>
@@ -42,22 +42,22 @@ namespace LetsYo
             this.BackColor = Color.Transparent;
 
             this.rwdBtn = new MediaYoButton(MediaYoButton.ButtonType.FastBackward);
-            tp.SetToolTip(rwdBtn, "Rewind");
+            toolTip.SetToolTip(rwdBtn, "Rewind");
             this.rwdBtn.Click += this.mediaButtonHandler;
             this.prevBtn = new MediaYoButton(MediaYoButton.ButtonType.Backward);
-            tp.SetToolTip(prevBtn, "Previous");
+            toolTip.SetToolTip(prevBtn, "Previous");
             this.prevBtn.Click += this.mediaButtonHandler;
             this.playPauseBtn = new MediaYoButton(MediaYoButton.ButtonType.Play);
-            tp.SetToolTip(playPauseBtn, "Play/Pause/Resume");
+            toolTip.SetToolTip(playPauseBtn, "Play/Pause/Resume");
             this.playPauseBtn.Click += this.mediaButtonHandler;
             this.stopBtn = new MediaYoButton(MediaYoButton.ButtonType.Stop);
-            tp.SetToolTip(stopBtn, "Stop");
+            toolTip.SetToolTip(stopBtn, "Stop");
             this.stopBtn.Click += this.mediaButtonHandler;
             this.nextBtn = new MediaYoButton(MediaYoButton.ButtonType.Forward);
-            tp.SetToolTip(nextBtn, "Next");
+            toolTip.SetToolTip(nextBtn, "Next");
             this.nextBtn.Click += this.mediaButtonHandler;
             this.fwdBtn = new MediaYoButton(MediaYoButton.ButtonType.FastForward);
-            tp.SetToolTip(fwdBtn, "Fast Forward");
+            toolTip.SetToolTip(fwdBtn, "Fast Forward");
             this.fwdBtn.Click += this.mediaButtonHandler;
         
 
