@@ -8,7 +8,7 @@ namespace LetsYo
 {
 	/// <summary>
 	/// Seek-position picker. The hr, min and sec labels hold the chosen position and are clamped to
-	/// 0..Dur seconds. TotalTime shows the length of the media and CrntTime shows the time
+	/// 0..Dur seconds. TotalTime shows the length of the media and RemainingTime shows the time
 	/// remaining.
 	/// </summary>
 	public class SeekSettingControl : SettingControl
@@ -17,7 +17,7 @@ namespace LetsYo
 		private YoLabel min = new YoLabel();
 		private YoLabel sec = new YoLabel();
 		private YoLabel TotalTime = new YoLabel();
-		private YoLabel CrntTime = new YoLabel();
+		private YoLabel RemainingTime = new YoLabel();
 		private Font writeFont = new Font(LetsYoConfig.timeFontName, 40);
 		/// <summary>
 		/// 0, 1 and 2 match the Hour, Min and Sec constants. The seconds unit is selected first.
@@ -30,15 +30,15 @@ namespace LetsYo
 		private long Dur = 0;
 		private MediaEngine engine;
 		
-		private Timer crntTimer = new Timer();
+		private Timer remainingTimer = new Timer();
 
 		public SeekSettingControl(MediaEngine engine)
 		{
 			this.engine = engine;
 			engine.notify += new MediaEventHandler(doMediaEvents);
 			
-			crntTimer.Interval = 1000;
-			crntTimer.Tick += new EventHandler(changeHandler);
+			remainingTimer.Interval = 1000;
+			remainingTimer.Tick += new EventHandler(changeHandler);
             
 			screenRect = Screen.PrimaryScreen.Bounds;
 			
@@ -50,14 +50,14 @@ namespace LetsYo
 			Location = new  Point ((screenRect.Width - Width)/2, screenRect.Height - Height);
 
 			// Columns: TotalTime takes ninths 0-3, hr ninth 3, min ninth 4, sec ninth 5, and
-			// CrntTime ninths 6-9.
+			// RemainingTime ninths 6-9.
 			hr.Location = new Point((Width*3)/9 ,0);
 			min.Location = new Point((Width*4)/9 , 0);
 			sec.Location = new Point((Width*5)/9 , 0);
 
 			TotalTime.Location = new Point(0,0);
 			TotalTime.Size = new Size((Width*3)/9, Height);
-			CrntTime.Size = TotalTime.Size; CrntTime.Location = new Point((Width*6)/9, 0);
+			RemainingTime.Size = TotalTime.Size; RemainingTime.Location = new Point((Width*6)/9, 0);
 
 			hr.Size = min.Size = sec.Size = new Size(Width/9, Height);
 
@@ -68,19 +68,19 @@ namespace LetsYo
 			TotalTime.TextAlign = hr.TextAlign = min.TextAlign = sec.TextAlign  = ContentAlignment.MiddleRight;
 			
 			deselectLabel (TotalTime);
-			deselectLabel (CrntTime);
+			deselectLabel (RemainingTime);
 			
 			setUpLabels(hr);
 			setUpLabels(min);
 			setUpLabels(sec);
 			setUpLabels(TotalTime);
-			setUpLabels(CrntTime);
+			setUpLabels(RemainingTime);
 			
 			Controls.Add (hr);
 			Controls.Add (min);
 			Controls.Add (sec);
 			Controls.Add (TotalTime);
-			Controls.Add (CrntTime);
+			Controls.Add (RemainingTime);
 		}
 		
 		protected void setUpLabels (YoLabel lbl)
@@ -106,7 +106,7 @@ namespace LetsYo
 			
 			long remainingTime = totalTime - crntTime;
 
-			CrntTime.Text = "-" +  ToDoubleDigit (MediaEngine.extractHours(remainingTime)) + LetsYoConfig.TimeSeperator + ToDoubleDigit (MediaEngine.extractMinutes(remainingTime )) + LetsYoConfig.TimeSeperator + ToDoubleDigit(MediaEngine.extractSeconds(remainingTime));
+			RemainingTime.Text = "-" +  ToDoubleDigit (MediaEngine.extractHours(remainingTime)) + LetsYoConfig.TimeSeperator + ToDoubleDigit (MediaEngine.extractMinutes(remainingTime )) + LetsYoConfig.TimeSeperator + ToDoubleDigit(MediaEngine.extractSeconds(remainingTime));
 		}
 
 		private void doMediaEvents (object sender , MediaEventArgs mev)
@@ -117,19 +117,19 @@ namespace LetsYo
 				StartThread();
 			else if (mev.Type == MediaEvent.Completed || mev.Type == MediaEvent.Stopped)
 			{
-				CrntTime.Text = "";
+				RemainingTime.Text = "";
 				StopThread();
 			}
 		}
 
 		protected void StartThread()
 		{
-			crntTimer.Enabled = true;
+			remainingTimer.Enabled = true;
 		}
 
 		protected void StopThread()
 		{
-			crntTimer.Enabled = false;
+			remainingTimer.Enabled = false;
 		}
 
 		/// <summary>
