@@ -22,7 +22,7 @@ namespace LetsYo
 		/// <summary>
 		/// 0, 1 and 2 match the Hour, Min and Sec constants. The seconds unit is selected first.
 		/// </summary>
-		private int selectedTimeUnit = 2;
+		private int selectedTimeUnit = Sec;
 		private const int Hour = 0;
 		private const int Min = 1;
 		private const int Sec = 2;
@@ -184,7 +184,7 @@ namespace LetsYo
 						case Sec:
 							selectLabel (hr);
 							deselectLabel (sec);
-							selectedTimeUnit =0;
+							selectedTimeUnit =Hour;
 							break;
 					}
 					kev.Handled = true;
@@ -197,7 +197,7 @@ namespace LetsYo
 						case Hour:
 							selectLabel (sec);
 							deselectLabel (hr);
-							selectedTimeUnit =2;
+							selectedTimeUnit =Sec;
 							break;
 						case Min:
 							selectLabel (hr);
