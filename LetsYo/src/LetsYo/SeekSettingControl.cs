@@ -336,9 +336,9 @@ namespace LetsYo
 		
 		private void incrementMinute()
 		{
-			int min = getMin();
-			min++;
-			long totalTime = getHour() * 3600 + (min*60) + getSec();
+			int minute = getMin();
+			minute++;
+			long totalTime = getHour() * 3600 + (minute*60) + getSec();
 			if (totalTime > Dur)
 				return;
 			resetLabs (totalTime);
@@ -346,9 +346,9 @@ namespace LetsYo
 
 		private void incrementSecond()
 		{
-			int sec = getSec();
-			sec++;
-			long totalTime = getHour()*3600 + getMin() * 60 + (sec);
+			int second = getSec();
+			second++;
+			long totalTime = getHour()*3600 + getMin() * 60 + (second);
 			if (totalTime > Dur)
 				return ;
 			resetLabs(totalTime);
@@ -363,9 +363,9 @@ namespace LetsYo
 		
 		private void decrementSecond()
 		{
-			int sec = getSec();
-			sec--;
-			long totalTime = getHour() * 3600 + getMin()*60 + sec;
+			int second = getSec();
+			second--;
+			long totalTime = getHour() * 3600 + getMin()*60 + second;
 			// A step below zero is ignored. Borrowing goes through resetLabs, so 01:00:00 minus
 			// one minute shows 00:59:00.
 			if (totalTime < 0)
@@ -375,9 +375,9 @@ namespace LetsYo
 		
 		private void decrementMinute()
 		{
-			int min = getMin();
-			min--;
-			long totalTime = getHour()*3600 + min*60 + getSec();
+			int minute = getMin();
+			minute--;
+			long totalTime = getHour()*3600 + minute*60 + getSec();
 			if (totalTime < 0)
 				return ;
 			resetLabs (totalTime);
