@@ -326,12 +326,12 @@ namespace LetsYo
 			
 			int hour = getHour();
 			hour ++;
-			// A step that would pass the duration is ignored. Otherwise resetLabs carries over, so
+			// A step that would pass the duration is ignored. Otherwise resetLabels carries over, so
 			// 00:00:59 plus one second shows 00:01:00.
 			long totalTime = hour * 3600 + getMin() * 60 + getSec();
 			if (totalTime > Dur)
 				return ;
-			resetLabs(totalTime);
+			resetLabels(totalTime);
 		}
 		
 		private void incrementMinute()
@@ -341,7 +341,7 @@ namespace LetsYo
 			long totalTime = getHour() * 3600 + (minute*60) + getSec();
 			if (totalTime > Dur)
 				return;
-			resetLabs (totalTime);
+			resetLabels (totalTime);
 		}
 
 		private void incrementSecond()
@@ -351,10 +351,10 @@ namespace LetsYo
 			long totalTime = getHour()*3600 + getMin() * 60 + (second);
 			if (totalTime > Dur)
 				return ;
-			resetLabs(totalTime);
+			resetLabels(totalTime);
 		}
 
-		private void resetLabs (long totalTime)
+		private void resetLabels (long totalTime)
 		{
 			sec.Text = ToDoubleDigit(MediaEngine.extractSeconds(totalTime));
 			min.Text = ToDoubleDigit(MediaEngine.extractMinutes(totalTime));
@@ -366,11 +366,11 @@ namespace LetsYo
 			int second = getSec();
 			second--;
 			long totalTime = getHour() * 3600 + getMin()*60 + second;
-			// A step below zero is ignored. Borrowing goes through resetLabs, so 01:00:00 minus
+			// A step below zero is ignored. Borrowing goes through resetLabels, so 01:00:00 minus
 			// one minute shows 00:59:00.
 			if (totalTime < 0)
 				return ;
-			resetLabs (totalTime);
+			resetLabels (totalTime);
 		}
 		
 		private void decrementMinute()
@@ -380,7 +380,7 @@ namespace LetsYo
 			long totalTime = getHour()*3600 + minute*60 + getSec();
 			if (totalTime < 0)
 				return ;
-			resetLabs (totalTime);
+			resetLabels (totalTime);
 		}
 		
 		private void decrementHour()
@@ -391,7 +391,7 @@ namespace LetsYo
 			long totalTime = hour*3600 + getMin()*60 + getSec();
 			if (totalTime < 0)
 				return ;
-			resetLabs (totalTime);
+			resetLabels (totalTime);
 		}
 		
 		private void selectLabel (Label lbl)
