@@ -235,13 +235,13 @@ namespace LetsYo
 			return false;
 		}
 		
-		public void setTime (int hour , int minute , int second, int th, int tm, int ts)
+		public void setTime (int hour , int minute , int second, int totalHours, int totalMinutes, int totalSeconds)
 		{
 			hr.Text = ToDoubleDigit(hour);
 			min.Text ="" + ToDoubleDigit(minute) ;
 			sec.Text ="" + ToDoubleDigit (second);
 
-			TotalTime.Text = ToDoubleDigit(th) + LetsYoConfig.TimeSeperator + ToDoubleDigit (tm) + LetsYoConfig.TimeSeperator + ToDoubleDigit (ts);
+			TotalTime.Text = ToDoubleDigit(totalHours) + LetsYoConfig.TimeSeperator + ToDoubleDigit (totalMinutes) + LetsYoConfig.TimeSeperator + ToDoubleDigit (totalSeconds);
 			
 			deselectLabel(hr);
 			deselectLabel (min);
@@ -271,11 +271,11 @@ namespace LetsYo
 			int m = (int) ((crntTime % 3600)/ 60);
 			int s = (int) ((crntTime % 3600)% 60);
 			
-			int th = (int) (dur / 3600);
-			int tm = (int) (dur % 3600/ 60);
-			int ts = (int) (dur % 3600% 60);
+			int totalHours = (int) (dur / 3600);
+			int totalMinutes = (int) (dur % 3600/ 60);
+			int totalSeconds = (int) (dur % 3600% 60);
 			
-			setTime (h , m, s, th, tm, ts);
+			setTime (h , m, s, totalHours, totalMinutes, totalSeconds);
 		}
 		
 		/// <summary>
