@@ -114,20 +114,20 @@ namespace LetsYo
 			// Only Playing starts the countdown. Completed and Stopped clear it, and any other
 			// event leaves the timer as it is.
 			if (mev.Type == MediaEvent.Playing)
-				StartThread();
+				StartTimer();
 			else if (mev.Type == MediaEvent.Completed || mev.Type == MediaEvent.Stopped)
 			{
 				RemainingTime.Text = "";
-				StopThread();
+				StopTimer();
 			}
 		}
 
-		protected void StartThread()
+		protected void StartTimer()
 		{
 			remainingTimer.Enabled = true;
 		}
 
-		protected void StopThread()
+		protected void StopTimer()
 		{
 			remainingTimer.Enabled = false;
 		}

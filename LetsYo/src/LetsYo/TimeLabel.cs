@@ -37,7 +37,7 @@ namespace LetsYo
 			if( mev.Type == MediaEvent.Playing || mev.Type == MediaEvent.Resumed)
 			{
 				paused = false;
-				StartThread();
+				StartTimer();
 			}
 			else if(mev.Type == MediaEvent.Paused)
 			{
@@ -47,7 +47,7 @@ namespace LetsYo
 				mev.Type == MediaEvent.Stopped)
 			{
 				Text="";
-				StopThread();
+				StopTimer();
 			}
 		}
 		/// <summary>
@@ -103,12 +103,12 @@ namespace LetsYo
 			if(LetsYoConfig.ShowRemainingTime)
 				Text = "-" + Text;
 		}
-		protected void StartThread()
+		protected void StartTimer()
 		{
 			showTime();
 			labelTimer.Enabled = true;
 		}
-		protected void StopThread()
+		protected void StopTimer()
 		{
 			labelTimer.Enabled = false;
 		}
