@@ -83,8 +83,8 @@ namespace LetsYo
 			if(engine.Playing)
 			{
 				if(LetsYoConfig.ShowRemainingTime)
-					secs = (long)engine.getDurationInSeconds()-(long)engine.getCurrentPositionInSecs();
-				else secs = (long)engine.getCurrentPositionInSecs();
+					secs = engine.getDurationInSeconds()-engine.getCurrentPositionInSecs();
+				else secs = engine.getCurrentPositionInSecs();
 				mins = MediaEngine.extractSeconds(secs);
 				// This value is the engine's hours times 60 plus its minutes, so the left field is
 				// not capped at 59.
