@@ -90,10 +90,8 @@ namespace LetsYo
 				// not capped at 59.
 				hours = MediaEngine.extractHours(secs)*60+MediaEngine.extractMinutes(secs);
 			}
-			String m="";
-			String h="";
-			m=""+mins;
-			h=""+hours;
+			String m=""+mins;
+			String h=""+hours;
 			// Single digits are zero-padded, so 5 becomes "05".
 			if (mins < 10)
 				m = "0" + mins;
