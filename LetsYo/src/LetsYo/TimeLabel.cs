@@ -77,27 +77,27 @@ namespace LetsYo
 		private void showTime()
 		{
 			long secs = 0L;
-			long mins = 0L;
-			long hours = 0L;
+			long secsPart = 0L;
+			long minsPart = 0L;
 			// When the engine is not playing, both fields stay 0 and the label shows zeros.
 			if(engine.Playing)
 			{
 				if(LetsYoConfig.ShowRemainingTime)
 					secs = engine.getDurationInSeconds()-engine.getCurrentPositionInSecs();
 				else secs = engine.getCurrentPositionInSecs();
-				mins = MediaEngine.extractSeconds(secs);
+				secsPart = MediaEngine.extractSeconds(secs);
 				// This value is the engine's hours times 60 plus its minutes, so the left field is
 				// not capped at 59.
-				hours = MediaEngine.extractHours(secs)*60+MediaEngine.extractMinutes(secs);
+				minsPart = MediaEngine.extractHours(secs)*60+MediaEngine.extractMinutes(secs);
 			}
-			String m=""+mins;
-			String h=""+hours;
+			String secsText=""+secsPart;
+			String minsText=""+minsPart;
 			// Single digits are zero-padded, so 5 becomes "05".
-			if (mins < 10)
-				m = "0" + mins;
-			if (hours <10)
-				h = "0" + hours;
-			Text = h + LetsYoConfig.TimeSeperator + m;
+			if (secsPart < 10)
+				secsText = "0" + secsPart;
+			if (minsPart <10)
+				minsText = "0" + minsPart;
+			Text = minsText + LetsYoConfig.TimeSeperator + secsText;
 			if(LetsYoConfig.ShowRemainingTime)
 				Text = "-" + Text;
 		}
