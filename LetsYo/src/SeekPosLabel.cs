@@ -11,7 +11,7 @@ public class SeekPosLabel : TimeOutYoLabel
     #region Fields
     private MediaEngine engine;
     private Timer posTimer;
-    private Brush brush1, brush2;
+    private Brush barBrush, positionBrush;
     private Color seekBarColor;
     private bool paint;
     private int seekBarWidth;
@@ -60,16 +60,16 @@ public class SeekPosLabel : TimeOutYoLabel
 
     void recreateBrush()
     {
-        if (brush1 != null)
-            brush1.Dispose();
+        if (barBrush != null)
+            barBrush.Dispose();
 
-        if (brush2 != null)
-            brush2.Dispose();
+        if (positionBrush != null)
+            positionBrush.Dispose();
 
-        brush1 = new SolidBrush(seekBarColor);
+        barBrush = new SolidBrush(seekBarColor);
         // The second brush uses the configured position color at 70% brightness and ignores
         // seekBarColor.
-        brush2 = new SolidBrush(RGBHSL.SetBrightness(LetsYoConfig.CurrentPositionColor, brightness));
+        positionBrush = new SolidBrush(RGBHSL.SetBrightness(LetsYoConfig.CurrentPositionColor, brightness));
     }
 
     #endregion
@@ -126,7 +126,7 @@ public class SeekPosLabel : TimeOutYoLabel
 
             int y = Height - seekBarHeight;
             if (LetsYoConfig.SeekBarType == SeekBarType.Linear)
-                g.FillRectangle(brush1, 0, y, seekBarWidth, seekBarHeight);
+                g.FillRectangle(barBrush, 0, y, seekBarWidth, seekBarHeight);
             else // Arrow
             {
                 int x = seekBarWidth;
@@ -137,28 +137,28 @@ public class SeekPosLabel : TimeOutYoLabel
                 GraphicsPath gp = new GraphicsPath();
                 
                 // Draws triangles at the top edge and mirrors them at the bottom edge. The left
-                // half uses brush1 and the right half uses brush2.
+                // half uses barBrush and the right half uses positionBrush.
                 gp.AddLine(x, yOffset, x - (xOffset / 2), 0);
                 gp.AddLine(x - (xOffset / 2), 0, x, 0);
-                g.FillPath(brush1, gp);
+                g.FillPath(barBrush, gp);
                 gp.Dispose();
 
                 gp = new GraphicsPath();
                 gp.AddLine(x, yOffset, x, 0);
                 gp.AddLine(x, 0, x + (xOffset / 2), 0);
-                g.FillPath(brush2, gp);
+                g.FillPath(positionBrush, gp);
                 gp.Dispose();
 
                 gp = new GraphicsPath();
                 gp.AddLine(x, Height - yOffset, x - (xOffset / 2), Height);
                 gp.AddLine(x - (xOffset / 2), Height, x, Height);
-                g.FillPath(brush1, gp);
+                g.FillPath(barBrush, gp);
                 gp.Dispose();
 
                 gp = new GraphicsPath();
                 gp.AddLine(x, Height - yOffset, x + (xOffset / 2), Height);
                 gp.AddLine(x + (xOffset / 2), Height, x, Height);
-                g.FillPath(brush2, gp);
+                g.FillPath(positionBrush, gp);
                 gp.Dispose();
             }
         }

@@ -14,7 +14,7 @@ namespace LetsYo
 	{
 		private MediaEngine engine;
 		private Timer posTimer;
-		private Brush brush1,brush2;
+		private Brush barBrush,positionBrush;
 		private Color seekBarColor;
 		private bool paint=false;
 		private int seekBarWidth=0;
@@ -102,36 +102,36 @@ namespace LetsYo
 				int y =this.Height-seekBarHeight;
 				if(LetsYoConfig.SeekBarType ==0)
 				{
-					g.FillRectangle(brush1,0,y,seekBarWidth,seekBarHeight);
+					g.FillRectangle(barBrush,0,y,seekBarWidth,seekBarHeight);
 				}
 				else
 				{
 					#region Paint A special Seek Bar
 					// Draws a marker at the current position: small triangles at the top and
-					// bottom edges, with the left halves in brush1 and the right halves in brush2.
-					// Each half is Width/70/2 pixels wide, using integer division.
+					// bottom edges, with the left halves in barBrush and the right halves in
+					// positionBrush. Each half is Width/70/2 pixels wide, using integer division.
 					int x = seekBarWidth;
 					int wid = Width/70;
 					int h = seekBarHeight;
 					GraphicsPath gp1 = new GraphicsPath();
 					gp1.AddLine(x,h,x-wid/2,0);
 					gp1.AddLine(x-wid/2,0,x,0);
-					g.FillPath(brush1,gp1);
+					g.FillPath(barBrush,gp1);
 					gp1.Dispose();
 					gp1 = new GraphicsPath();
 					gp1.AddLine(x,h,x,0);
 					gp1.AddLine(x,0,x+wid/2,0);
-					g.FillPath(brush2,gp1);
+					g.FillPath(positionBrush,gp1);
 					gp1.Dispose();
 					gp1 = new GraphicsPath();
 					gp1.AddLine(x,Height-h,x-wid/2,Height);
 					gp1.AddLine(x-wid/2,Height,x,Height);
-					g.FillPath(brush1,gp1);
+					g.FillPath(barBrush,gp1);
 					gp1.Dispose();
 					gp1 = new GraphicsPath();
 					gp1.AddLine(x,Height-h,x+wid/2,Height);
 					gp1.AddLine(x+wid/2,Height,x,Height);
-					g.FillPath(brush2,gp1);
+					g.FillPath(positionBrush,gp1);
 					gp1.Dispose();
 					#endregion
 				}
@@ -139,12 +139,12 @@ namespace LetsYo
 		}
 		private void recreateBrush()
 		{
-			if(brush1!=null) brush1.Dispose();
-			if(brush2!=null) brush2.Dispose();
-			brush1 = new SolidBrush(seekBarColor);
-			// brush2 ignores seekBarColor. It comes from the configured position colour at 0.7
-			// brightness.
-			brush2 = new SolidBrush(RGBHSL.SetBrightness(LetsYoConfig.CurrentPositionColor,brightness));
+			if(barBrush!=null) barBrush.Dispose();
+			if(positionBrush!=null) positionBrush.Dispose();
+			barBrush = new SolidBrush(seekBarColor);
+			// positionBrush ignores seekBarColor. It comes from the configured position colour at
+			// 0.7 brightness.
+			positionBrush = new SolidBrush(RGBHSL.SetBrightness(LetsYoConfig.CurrentPositionColor,brightness));
 			
 		}
 
