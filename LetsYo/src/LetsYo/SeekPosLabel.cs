@@ -113,26 +113,26 @@ namespace LetsYo
 					int x = seekBarWidth;
 					int wid = Width/70;
 					int h = seekBarHeight;
-					GraphicsPath gp1 = new GraphicsPath();
-					gp1.AddLine(x,h,x-wid/2,0);
-					gp1.AddLine(x-wid/2,0,x,0);
-					g.FillPath(barBrush,gp1);
-					gp1.Dispose();
-					gp1 = new GraphicsPath();
-					gp1.AddLine(x,h,x,0);
-					gp1.AddLine(x,0,x+wid/2,0);
-					g.FillPath(positionBrush,gp1);
-					gp1.Dispose();
-					gp1 = new GraphicsPath();
-					gp1.AddLine(x,Height-h,x-wid/2,Height);
-					gp1.AddLine(x-wid/2,Height,x,Height);
-					g.FillPath(barBrush,gp1);
-					gp1.Dispose();
-					gp1 = new GraphicsPath();
-					gp1.AddLine(x,Height-h,x+wid/2,Height);
-					gp1.AddLine(x+wid/2,Height,x,Height);
-					g.FillPath(positionBrush,gp1);
-					gp1.Dispose();
+					GraphicsPath gp = new GraphicsPath();
+					gp.AddLine(x,h,x-wid/2,0);
+					gp.AddLine(x-wid/2,0,x,0);
+					g.FillPath(barBrush,gp);
+					gp.Dispose();
+					gp = new GraphicsPath();
+					gp.AddLine(x,h,x,0);
+					gp.AddLine(x,0,x+wid/2,0);
+					g.FillPath(positionBrush,gp);
+					gp.Dispose();
+					gp = new GraphicsPath();
+					gp.AddLine(x,Height-h,x-wid/2,Height);
+					gp.AddLine(x-wid/2,Height,x,Height);
+					g.FillPath(barBrush,gp);
+					gp.Dispose();
+					gp = new GraphicsPath();
+					gp.AddLine(x,Height-h,x+wid/2,Height);
+					gp.AddLine(x+wid/2,Height,x,Height);
+					g.FillPath(positionBrush,gp);
+					gp.Dispose();
 					#endregion
 				}
 			}
