@@ -62,13 +62,13 @@ namespace LetsYo
 		public override void StartWork()
 		{
 			string file = engine.getCurrentFile();
-			string t = MediaEngineHelper.getTitle(file);
-			if (t == null)
-				t = Path.GetFileName(file);
-			title.Text = t;
+			string titleText = MediaEngineHelper.getTitle(file);
+			if (titleText == null)
+				titleText = Path.GetFileName(file);
+			title.Text = titleText;
 			artists.Text = "Artists: " + join(MediaEngineHelper.getArtists(file));
-			string a = MediaEngineHelper.getAlbum(file);
-			album.Text = "Album: " + (a == null ? "" : a);
+			string albumName = MediaEngineHelper.getAlbum(file);
+			album.Text = "Album: " + (albumName == null ? "" : albumName);
 			genres.Text = "Genres: " + join(MediaEngineHelper.getGenres(file));
 			rating.Text = "Rating: " + MediaEngineHelper.GetRating(file) + " / 5";
 			position.Text = MediaEngineHelper.giveCrntDur(engine);
