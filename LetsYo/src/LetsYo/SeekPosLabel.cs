@@ -89,8 +89,7 @@ namespace LetsYo
 			}
 			else if(mev.Button == MouseButtons.Right)
 			{
-				string file=MediaEngine.extractOnlyFileName(engine.getCurrentFile());
-				setInfo(file,InfoType.INFO);
+				setInfo(MediaEngine.extractOnlyFileName(engine.getCurrentFile()),InfoType.INFO);
 			}
 		}
 		protected override void OnPaint(PaintEventArgs pev)
