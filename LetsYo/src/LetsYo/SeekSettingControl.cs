@@ -8,7 +8,7 @@ namespace LetsYo
 {
 	/// <summary>
 	/// Seek-position picker. The hr, min and sec labels hold the chosen position and are clamped to
-	/// 0..Dur seconds. TotalTime shows the length of the media and CrntTime shows the time
+	/// 0..Dur seconds. TotalTime shows the length of the media and RemainingTime shows the time
 	/// remaining.
 	/// </summary>
 	public class SeekSettingControl : SettingControl
@@ -17,12 +17,12 @@ namespace LetsYo
 		private YoLabel min = new YoLabel();
 		private YoLabel sec = new YoLabel();
 		private YoLabel TotalTime = new YoLabel();
-		private YoLabel CrntTime = new YoLabel();
+		private YoLabel RemainingTime = new YoLabel();
 		private Font writeFont = new Font(LetsYoConfig.timeFontName, 40);
 		/// <summary>
 		/// 0, 1 and 2 match the Hour, Min and Sec constants. The seconds unit is selected first.
 		/// </summary>
-		private int selectedTimeUnit = 2;
+		private int selectedTimeUnit = Sec;
 		private const int Hour = 0;
 		private const int Min = 1;
 		private const int Sec = 2;
@@ -30,15 +30,15 @@ namespace LetsYo
 		private long Dur = 0;
 		private MediaEngine engine;
 		
-		private Timer crntTimer = new Timer();
+		private Timer remainingTimer = new Timer();
 
 		public SeekSettingControl(MediaEngine engine)
 		{
 			this.engine = engine;
 			engine.notify += new MediaEventHandler(doMediaEvents);
 			
-			crntTimer.Interval = 1000;
-			crntTimer.Tick += new EventHandler(changeHandler);
+			remainingTimer.Interval = 1000;
+			remainingTimer.Tick += new EventHandler(changeHandler);
             
 			screenRect = Screen.PrimaryScreen.Bounds;
 			
@@ -50,14 +50,14 @@ namespace LetsYo
 			Location = new  Point ((screenRect.Width - Width)/2, screenRect.Height - Height);
 
 			// Columns: TotalTime takes ninths 0-3, hr ninth 3, min ninth 4, sec ninth 5, and
-			// CrntTime ninths 6-9.
+			// RemainingTime ninths 6-9.
 			hr.Location = new Point((Width*3)/9 ,0);
 			min.Location = new Point((Width*4)/9 , 0);
 			sec.Location = new Point((Width*5)/9 , 0);
 
 			TotalTime.Location = new Point(0,0);
 			TotalTime.Size = new Size((Width*3)/9, Height);
-			CrntTime.Size = TotalTime.Size; CrntTime.Location = new Point((Width*6)/9, 0);
+			RemainingTime.Size = TotalTime.Size; RemainingTime.Location = new Point((Width*6)/9, 0);
 
 			hr.Size = min.Size = sec.Size = new Size(Width/9, Height);
 
@@ -68,19 +68,19 @@ namespace LetsYo
 			TotalTime.TextAlign = hr.TextAlign = min.TextAlign = sec.TextAlign  = ContentAlignment.MiddleRight;
 			
 			deselectLabel (TotalTime);
-			deselectLabel (CrntTime);
+			deselectLabel (RemainingTime);
 			
 			setUpLabels(hr);
 			setUpLabels(min);
 			setUpLabels(sec);
 			setUpLabels(TotalTime);
-			setUpLabels(CrntTime);
+			setUpLabels(RemainingTime);
 			
 			Controls.Add (hr);
 			Controls.Add (min);
 			Controls.Add (sec);
 			Controls.Add (TotalTime);
-			Controls.Add (CrntTime);
+			Controls.Add (RemainingTime);
 		}
 		
 		protected void setUpLabels (YoLabel lbl)
@@ -106,7 +106,7 @@ namespace LetsYo
 			
 			long remainingTime = totalTime - crntTime;
 
-			CrntTime.Text = "-" +  ToDoubleDigit (MediaEngine.extractHours(remainingTime)) + LetsYoConfig.TimeSeparator + ToDoubleDigit (MediaEngine.extractMinutes(remainingTime )) + LetsYoConfig.TimeSeparator + ToDoubleDigit(MediaEngine.extractSeconds(remainingTime));
+			RemainingTime.Text = "-" +  ToDoubleDigit (MediaEngine.extractHours(remainingTime)) + LetsYoConfig.TimeSeparator + ToDoubleDigit (MediaEngine.extractMinutes(remainingTime )) + LetsYoConfig.TimeSeparator + ToDoubleDigit(MediaEngine.extractSeconds(remainingTime));
 		}
 
 		private void doMediaEvents (object sender , MediaEventArgs mev)
@@ -114,22 +114,22 @@ namespace LetsYo
 			// Only Playing starts the countdown. Completed and Stopped clear it, and any other
 			// event leaves the timer as it is.
 			if (mev.Type == MediaEvent.Playing)
-				StartThread();
+				StartTimer();
 			else if (mev.Type == MediaEvent.Completed || mev.Type == MediaEvent.Stopped)
 			{
-				CrntTime.Text = "";
-				StopThread();
+				RemainingTime.Text = "";
+				StopTimer();
 			}
 		}
 
-		protected void StartThread()
+		protected void StartTimer()
 		{
-			crntTimer.Enabled = true;
+			remainingTimer.Enabled = true;
 		}
 
-		protected void StopThread()
+		protected void StopTimer()
 		{
-			crntTimer.Enabled = false;
+			remainingTimer.Enabled = false;
 		}
 
 		/// <summary>
@@ -184,7 +184,7 @@ namespace LetsYo
 						case Sec:
 							selectLabel (hr);
 							deselectLabel (sec);
-							selectedTimeUnit =0;
+							selectedTimeUnit =Hour;
 							break;
 					}
 					kev.Handled = true;
@@ -197,7 +197,7 @@ namespace LetsYo
 						case Hour:
 							selectLabel (sec);
 							deselectLabel (hr);
-							selectedTimeUnit =2;
+							selectedTimeUnit =Sec;
 							break;
 						case Min:
 							selectLabel (hr);
@@ -235,13 +235,13 @@ namespace LetsYo
 			return false;
 		}
 		
-		public void setTime (int hour , int minute , int second, int th, int tm, int ts)
+		public void setTime (int hour , int minute , int second, int totalHours, int totalMinutes, int totalSeconds)
 		{
 			hr.Text = ToDoubleDigit(hour);
 			min.Text ="" + ToDoubleDigit(minute) ;
 			sec.Text ="" + ToDoubleDigit (second);
 
-			TotalTime.Text = ToDoubleDigit(th) + LetsYoConfig.TimeSeparator + ToDoubleDigit (tm) + LetsYoConfig.TimeSeparator + ToDoubleDigit (ts);
+			TotalTime.Text = ToDoubleDigit(totalHours) + LetsYoConfig.TimeSeparator + ToDoubleDigit (totalMinutes) + LetsYoConfig.TimeSeparator + ToDoubleDigit (totalSeconds);
 			
 			deselectLabel(hr);
 			deselectLabel (min);
@@ -271,11 +271,11 @@ namespace LetsYo
 			int m = (int) ((crntTime % 3600)/ 60);
 			int s = (int) ((crntTime % 3600)% 60);
 			
-			int th = (int) (dur / 3600);
-			int tm = (int) (dur % 3600/ 60);
-			int ts = (int) (dur % 3600% 60);
+			int totalHours = (int) (dur / 3600);
+			int totalMinutes = (int) (dur % 3600/ 60);
+			int totalSeconds = (int) (dur % 3600% 60);
 			
-			setTime (h , m, s, th, tm, ts);
+			setTime (h , m, s, totalHours, totalMinutes, totalSeconds);
 		}
 		
 		/// <summary>
@@ -326,35 +326,35 @@ namespace LetsYo
 			
 			int hour = getHour();
 			hour ++;
-			// A step that would pass the duration is ignored. Otherwise resetLabs carries over, so
+			// A step that would pass the duration is ignored. Otherwise resetLabels carries over, so
 			// 00:00:59 plus one second shows 00:01:00.
 			long totalTime = hour * 3600 + getMin() * 60 + getSec();
 			if (totalTime > Dur)
 				return ;
-			resetLabs(totalTime);
+			resetLabels(totalTime);
 		}
 		
 		private void incrementMinute()
 		{
-			int min = getMin();
-			min++;
-			long totalTime = getHour() * 3600 + (min*60) + getSec();
+			int minute = getMin();
+			minute++;
+			long totalTime = getHour() * 3600 + (minute*60) + getSec();
 			if (totalTime > Dur)
 				return;
-			resetLabs (totalTime);
+			resetLabels (totalTime);
 		}
 
 		private void incrementSecond()
 		{
-			int sec = getSec();
-			sec++;
-			long totalTime = getHour()*3600 + getMin() * 60 + (sec);
+			int second = getSec();
+			second++;
+			long totalTime = getHour()*3600 + getMin() * 60 + (second);
 			if (totalTime > Dur)
 				return ;
-			resetLabs(totalTime);
+			resetLabels(totalTime);
 		}
 
-		private void resetLabs (long totalTime)
+		private void resetLabels (long totalTime)
 		{
 			sec.Text = ToDoubleDigit(MediaEngine.extractSeconds(totalTime));
 			min.Text = ToDoubleDigit(MediaEngine.extractMinutes(totalTime));
@@ -363,24 +363,24 @@ namespace LetsYo
 		
 		private void decrementSecond()
 		{
-			int sec = getSec();
-			sec--;
-			long totalTime = getHour() * 3600 + getMin()*60 + sec;
-			// A step below zero is ignored. Borrowing goes through resetLabs, so 01:00:00 minus
+			int second = getSec();
+			second--;
+			long totalTime = getHour() * 3600 + getMin()*60 + second;
+			// A step below zero is ignored. Borrowing goes through resetLabels, so 01:00:00 minus
 			// one minute shows 00:59:00.
 			if (totalTime < 0)
 				return ;
-			resetLabs (totalTime);
+			resetLabels (totalTime);
 		}
 		
 		private void decrementMinute()
 		{
-			int min = getMin();
-			min--;
-			long totalTime = getHour()*3600 + min*60 + getSec();
+			int minute = getMin();
+			minute--;
+			long totalTime = getHour()*3600 + minute*60 + getSec();
 			if (totalTime < 0)
 				return ;
-			resetLabs (totalTime);
+			resetLabels (totalTime);
 		}
 		
 		private void decrementHour()
@@ -391,7 +391,7 @@ namespace LetsYo
 			long totalTime = hour*3600 + getMin()*60 + getSec();
 			if (totalTime < 0)
 				return ;
-			resetLabs (totalTime);
+			resetLabels (totalTime);
 		}
 		
 		private void selectLabel (Label lbl)

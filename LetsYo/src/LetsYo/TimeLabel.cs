@@ -37,7 +37,7 @@ namespace LetsYo
 			if( mev.Type == MediaEvent.Playing || mev.Type == MediaEvent.Resumed)
 			{
 				paused = false;
-				StartThread();
+				StartTimer();
 			}
 			else if(mev.Type == MediaEvent.Paused)
 			{
@@ -47,7 +47,7 @@ namespace LetsYo
 				mev.Type == MediaEvent.Stopped)
 			{
 				Text="";
-				StopThread();
+				StopTimer();
 			}
 		}
 		/// <summary>
@@ -77,38 +77,36 @@ namespace LetsYo
 		private void showTime()
 		{
 			long secs = 0L;
-			long mins = 0L;
-			long hours = 0L;
+			long secsPart = 0L;
+			long minsPart = 0L;
 			// When the engine is not playing, both fields stay 0 and the label shows zeros.
 			if(engine.Playing)
 			{
 				if(LetsYoConfig.ShowRemainingTime)
-					secs = (long)engine.getDurationInSeconds()-(long)engine.getCurrentPositionInSecs();
-				else secs = (long)engine.getCurrentPositionInSecs();
-				mins = MediaEngine.extractSeconds(secs);
+					secs = engine.getDurationInSeconds()-engine.getCurrentPositionInSecs();
+				else secs = engine.getCurrentPositionInSecs();
+				secsPart = MediaEngine.extractSeconds(secs);
 				// This value is the engine's hours times 60 plus its minutes, so the left field is
 				// not capped at 59.
-				hours = MediaEngine.extractHours(secs)*60+MediaEngine.extractMinutes(secs);
+				minsPart = MediaEngine.extractHours(secs)*60+MediaEngine.extractMinutes(secs);
 			}
-			String m="";
-			String h="";
-			m=""+mins;
-			h=""+hours;
+			String secsText=""+secsPart;
+			String minsText=""+minsPart;
 			// Single digits are zero-padded, so 5 becomes "05".
-			if (mins < 10)
-				m = "0" + mins;
-			if (hours <10)
-				h = "0" + hours;
-			Text = h + LetsYoConfig.TimeSeparator + m;
+			if (secsPart < 10)
+				secsText = "0" + secsPart;
+			if (minsPart <10)
+				minsText = "0" + minsPart;
+			Text = minsText + LetsYoConfig.TimeSeparator + secsText;
 			if(LetsYoConfig.ShowRemainingTime)
 				Text = "-" + Text;
 		}
-		protected void StartThread()
+		protected void StartTimer()
 		{
 			showTime();
 			labelTimer.Enabled = true;
 		}
-		protected void StopThread()
+		protected void StopTimer()
 		{
 			labelTimer.Enabled = false;
 		}

@@ -256,16 +256,15 @@ namespace LetsYoControls
 
                 // Rows are laid out from WinStart, one Font.Height apart, starting at the top
                 // edge.
-                for (int i = this.WinStart, l = 0;
+                for (int i = this.WinStart, row = 0;
                      i < this.Items.Count;
-                     i++, l++) {
-					// Here width holds the row height and height the control width, so rc is one
-					// row tall and as wide as the control.
-					int width = this.getItemHeight();
-					int	height = this.Width;
+                     i++, row++) {
+					// rc is one row tall and as wide as the control.
+					int height = this.getItemHeight();
+					int	width = this.Width;
 					int	x = 0;
-					int	y = l * width;
-					Rectangle	rc = new Rectangle(x, y, height, width);
+					int	y = row * height;
+					Rectangle	rc = new Rectangle(x, y, width, height);
 
 					DrawItemState state = DrawItemState.None;
 					if(this.SelectedIndex == i)
@@ -338,7 +337,6 @@ namespace LetsYoControls
 			{
 				if(e.Index >= 0)
 				{
-					string s = (e.Index + 1) + " ";
 					// Numbers 1 to 9 are indented by 50 / 4 = 12 pixels; larger numbers start at
 					// the row's left edge.
 					int space = 50;
@@ -361,12 +359,12 @@ namespace LetsYoControls
 			else
 			{
 				if(e.Index >= 0)
-					g.DrawString(this.Items[e.Index].ToString(), this.Font, writeBrush, (RectangleF)rect, format);
+					g.DrawString(this.Items[e.Index].ToString(), this.Font, writeBrush, rect, format);
 			}
 			format.Dispose();
 		}
 
-		private void DefaultDrawItemHandler1(DrawItemEventArgs e)
+		private void UncachedDrawItemHandler(DrawItemEventArgs e)
 		{
 			// Same layout as DefaultDrawItemHandler, but fills each row's gradient path directly
 			// instead of using the cached bitmaps.
@@ -385,7 +383,6 @@ namespace LetsYoControls
 			{
 				if(e.Index >= 0)
 				{
-					string s = (e.Index + 1) + " ";
 					int space = 50;
 					if(e.Index < 9)
 						rect.X = space / 4;
@@ -402,7 +399,7 @@ namespace LetsYoControls
 			else
 			{
 				if(e.Index >= 0)
-					g.DrawString(this.Items[e.Index].ToString(), this.Font, writeBrush, (RectangleF)rect, format);
+					g.DrawString(this.Items[e.Index].ToString(), this.Font, writeBrush, rect, format);
 			}
 		}
 
@@ -452,9 +449,9 @@ namespace LetsYoControls
 			return gp;
 		}
 
-		private void DrawItemBackground(Graphics g, Rectangle rt, Color startColor, Color endColor, LinearGradientMode gradientMode)
+		private void DrawItemBackground(Graphics g, Rectangle bounds, Color startColor, Color endColor, LinearGradientMode gradientMode)
 		{
-			Rectangle rect = new Rectangle(rt.X, rt.Y, rt.Width, rt.Height);
+			Rectangle rect = new Rectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height);
 			// ItemSpacing is taken out of the row's own height rather than added between rows, so
 			// rows stay Font.Height apart.
 			rect.Height -= this.ItemSpacing;
@@ -468,7 +465,7 @@ namespace LetsYoControls
 			using(GraphicsPath path = this.GetPath(rect, radius))
 			{
 				// The gradient spans the full row bounds, not the spacing-reduced fill.
-				Brush brush = new LinearGradientBrush(rt, startColor, endColor, gradientMode);
+				Brush brush = new LinearGradientBrush(bounds, startColor, endColor, gradientMode);
 				g.FillPath(brush, path);
 				brush.Dispose();
 			}
@@ -1024,10 +1021,10 @@ namespace LetsYoControls
 			/// <summary>
 			/// Adds an Item to the List.
 			/// </summary>
-			/// <param name="obj"></param>
-			public void Add(object obj)
+			/// <param name="item"></param>
+			public void Add(object item)
 			{
-				Items.Add(obj);
+				Items.Add(item);
 				// ItemAdded fires before the repaint; selection and window are untouched.
 				list.RaiseItemAdded(new EventArgs());
 				list.Invalidate();
@@ -1042,14 +1039,14 @@ namespace LetsYoControls
 			}
 
 			/// <summary> The Item at a particular Index in the list.</summary>
-			public object this [int arg]
+			public object this [int index]
 			{
-				get {if(arg < 0)
+				get {if(index < 0)
 						return null;
 					// Negative indexes give null; indexes at or past Count throw
 					// ArgumentOutOfRangeException from ArrayList.
-					return Items[arg];}
-				set {Items[arg] = value;}
+					return Items[index];}
+				set {Items[index] = value;}
 			}
 
 			/// <summary>
