@@ -839,12 +839,12 @@ public class MediaEngine
             dcDSPFilterInterface.get_TrayiconVisible(out icoVis);
             Console.WriteLine("After TrayIco Visible " + icoVis);
 
-            int valo = 0;
-            dcDSPFilterInterface.get_WinampVisInterval(out valo);
-            Console.WriteLine("Before Interval " + valo);
+            int waRefresh = 0;
+            dcDSPFilterInterface.get_WinampVisInterval(out waRefresh);
+            Console.WriteLine("Before Interval " + waRefresh);
             dcDSPFilterInterface.WinampVisInterval = 28;
-            dcDSPFilterInterface.get_WinampVisInterval(out valo);
-            Console.WriteLine("After Interval " + valo);
+            dcDSPFilterInterface.get_WinampVisInterval(out waRefresh);
+            Console.WriteLine("After Interval " + waRefresh);
 
             string name = "C:\\Program Files\\Winamp\\Plugins\\";
             dcDSPFilterInterface.set_WinampVisPlugin(ref name, 1);
@@ -1509,12 +1509,7 @@ public class MediaEngine
 
     #endregion Statics
 
-    #region newMembers
-
-
     protected int VolumeUnit = 200;
-
-    #endregion newMembers
 
     #region types
 
@@ -1638,8 +1633,5 @@ public class MediaEngine
 
     #endregion display
 
-    #region Compilables
-
     protected long seekUnit = 100000000L; // 10 seconds in 100-ns units
-    #endregion Compilables
 }
