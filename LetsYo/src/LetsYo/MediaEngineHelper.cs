@@ -253,21 +253,21 @@ namespace LetsYo
 			string ret = null;
 			// ret starts as null, and appending to null gives just the title, so a missing title
 			// leaves ret null.
-			string sonox = getTitle(fname);
-			if( sonox != null) ret += sonox;
+			string title = getTitle(fname);
+			if( title != null) ret += title;
 
-			string[] bands =  getArtists(fname);
-			if(bands != null && bands.Length != 0)
+			string[] artists =  getArtists(fname);
+			if(artists != null && artists.Length != 0)
 			{
-				string sanat = "";
-				for(int i=0;i<bands.Length;i++)
+				string lstArtists = "";
+				for(int i=0;i<artists.Length;i++)
 				{
 						// Splits each artist on its own, so separators inside one artist name
 						// also become " & ", e.g. "A/B" -> "A & B".
-						sanat += separateEachArtist(bands[i]);
+						lstArtists += separateEachArtist(artists[i]);
 					
-						if(i != bands.Length-1)
-							sanat += " & ";
+						if(i != artists.Length-1)
+							lstArtists += " & ";
 				}
 				
 				// With no title, the file name without extension followed by the artists stands in
@@ -275,17 +275,17 @@ namespace LetsYo
 				if(ret == null || ret.Trim().Length == 0)
 				{
 					ret += reduceEntryName(fname,true) + " ";
-					ret += sanat;
-				}else if(sanat !=null && sanat.Trim().Length != 0) ret += " - " + sanat;
+					ret += lstArtists;
+				}else if(lstArtists !=null && lstArtists.Trim().Length != 0) ret += " - " + lstArtists;
 				
 			}
 
-			string emmorry = getAlbum(fname);
+			string album = getAlbum(fname);
 			// The album is added only after a title or artist, so an album alone gives null and
 			// the caller falls back to the file name.
-			if( emmorry != null)
+			if( album != null)
 				if(ret!=null)
-					ret += ", " + emmorry;
+					ret += ", " + album;
 
 			return ret;
 		}
