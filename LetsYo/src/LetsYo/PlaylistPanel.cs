@@ -64,7 +64,7 @@ namespace LetsYo{
         // Appended at the end, matching the index Add gives the new track.
         list.Items.Add(getEntryName(plev.getFileName()));
         try{
-	  			engine.getPlaylist().getPlayID();
+	  			int trackId = engine.getPlaylist().getPlayID();
 	  		}catch(Exception){
 	  		}
       }

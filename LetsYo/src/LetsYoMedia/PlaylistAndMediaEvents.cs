@@ -13,12 +13,12 @@ namespace LetsYoMedia
         {
             ADDED = 0,
             REMOVED = 1,
-            CLEARED = 2
+            CEARED = 2
         }
         EventType val;
         public static PlaylistEvent Added = new PlaylistEvent(EventType.ADDED);
         public static PlaylistEvent Removed = new PlaylistEvent(EventType.REMOVED);
-        public static PlaylistEvent Cleared = new PlaylistEvent(EventType.CLEARED);
+        public static PlaylistEvent Cleared = new PlaylistEvent(EventType.CEARED);
         /// <summary>
         /// Private so that no instances exist beyond Added, Removed and Cleared.
         /// </summary>
@@ -35,7 +35,7 @@ namespace LetsYoMedia
                 return "Item Added to Playlist";
             else if (val == EventType.REMOVED)
                 return "Removed from Playlist";
-            else if (val == EventType.CLEARED)
+            else if (val == EventType.CEARED)
                 return "Cleared Playlist";
             else
                 return base.ToString();
